@@ -1,0 +1,21 @@
+using BeastBreaker.DebugTools.Tools;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.InputSystem;
+using Vodeo;
+
+namespace BeastBreaker.DebugTools
+{
+	/// <summary>
+	/// Holds the debug tool view prefab, its instance and the input action for the debug key.
+	/// </summary>
+	public class ExpeditionDebugTools: MonoBehaviour
+	{
+		[SerializeField]
+		private DebugToolViewController viewControllerPrefab;
+		[SerializeField]
+		private InputAction debugKey;
+
+		private DebugToolViewController viewController;
+	}
+}

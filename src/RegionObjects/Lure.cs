@@ -1,0 +1,13 @@
+using BeastBreaker.Data;
+using BeastBreaker.Expedition;
+using UnityEngine;
+
+namespace BeastBreaker.RegionObjects
+{
+	/// <summary>
+	/// Marker type with no behaviour beyond the base object.
+	/// </summary>
+	public class Lure: RegionObject
+	{
+	}
+}

@@ -1,0 +1,14 @@
+using BeastBreaker.Data;
+using BeastBreaker.Expedition;
+using UnityEngine;
+using Vodeo;
+
+namespace BeastBreaker.RegionObjects
+{
+	/// <summary>
+	/// Marker type with no behaviour beyond the base object.
+	/// </summary>
+	public class SpawnSite: RegionObject
+	{
+	}
+}

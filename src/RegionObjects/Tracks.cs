@@ -1,0 +1,15 @@
+using BeastBreaker.Data;
+using BeastBreaker.Expedition;
+using UnityEngine;
+
+namespace BeastBreaker.RegionObjects
+{
+	/// <summary>
+	/// Marker type with no behaviour beyond the base object.
+	/// </summary>
+	public class Tracks: RegionObject
+	{
+	}
+
+
+}
