@@ -90,7 +90,7 @@ namespace BeastBreaker.Expedition {
             return path;
         }
 
-        protected Task TravelTo(List<RegionCell> path, bool targetCellCenter) {
+        protected Task TravelTo(List<RegionCell> path, bool targetCellCenter = true) {
             return character.party.TravelToPosition(character, path, VoSingleton<RegionViewController>.I.expeditionData.biome.trackingMoveSound, targetCellCenter);
         }
 

@@ -10,5 +10,6 @@ namespace BeastBreaker.Expedition
 		SettlementDestroyed = 2,
 		FightInitiatedByPlayer = 3,
 		FightInitiatedByBeast = 4,
+		UsedAllResources = 5,
 	}
 }

@@ -462,7 +462,7 @@ namespace BeastBreaker.Expedition
                 TutorialController regionTutorial = await BBAssetManager.I.Instantiate<TutorialController>(
                     expeditionData.quest.trackingTutorial, BBAssetGroup.Tracking);
 
-                await regionTutorial.Init();
+                await regionTutorial.Initialize();
             }
 
             var generatorAsset = await BBAssetManager.I.Load<GameObject>(biome.trackingData.generator, BBAssetGroup.Tracking);

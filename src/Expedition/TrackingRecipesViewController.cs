@@ -85,7 +85,7 @@ namespace BeastBreaker.Expedition {
 		}
 
 		//----------------------------------------------------------------------
-		public async Task Show(bool canCraft, bool everythingIsFree) {
+		public async Task Show(bool canCraft = true, bool everythingIsFree = false) {
 			this.isReady = false;
 			this.isAtSettlement = canCraft;
 			this.isFree = everythingIsFree;

@@ -283,20 +283,20 @@ namespace BeastBreaker.RegionObjects
             var buff = region.stats.beastBuffs[crystalIndex];
             switch (buff.type)
             {
-                case RegionStats.BeastBuffType.Strong:
+                case RegionStats.BeastBuffType.Strength:
                 {
                     // New Game Plus gives 10 strength instead of 3.
                     var gainStr = GlobalGameData.I.avatarData.isNewGamePlus? 10 : 3;
                     AsyncUtils.FireAndForget(() => stats.strength.Gain(gainStr, false));
                     break;
                 }
-                case RegionStats.BeastBuffType.Tough:
+                case RegionStats.BeastBuffType.Defense:
                 {
                     var gainGrw = GlobalGameData.I.avatarData.isNewGamePlus? 10 : 3;
                     AsyncUtils.FireAndForget(() => stats.defense.Gain(gainGrw, false));
                     break;
                 }
-                case RegionStats.BeastBuffType.ReducedRampage:
+                case RegionStats.BeastBuffType.Aggro:
                 {
                     // Aggro is only lowered while it is at least 1, so it never goes below zero.
                     if ((int) stats.aggro >= 1)
@@ -306,7 +306,7 @@ namespace BeastBreaker.RegionObjects
 
                     break;
                 }
-                case RegionStats.BeastBuffType.MoveFaster:
+                case RegionStats.BeastBuffType.Speed:
                 {
                     // Takes effect from the next turn, because this turn's budget was already
                     // cleared when the pool was eaten.

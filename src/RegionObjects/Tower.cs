@@ -41,7 +41,7 @@ namespace BeastBreaker.RegionObjects
 		/// Casts a ray along each neighbor direction until the map edge or a sight-blocking object;
 		/// the blocking cell itself is included.
 		/// </summary>
-		public static List<RegionCell> GetVisibleCells(Region region, Vector3Int coords, bool includeFirstNeighbor)
+		public static List<RegionCell> GetVisibleCells(Region region, Vector3Int coords, bool includeFirstNeighbor = true)
 		{
 			var output = new List<RegionCell>();
 			foreach (Vector3Int dir in Region.neighborDirs)

@@ -1,0 +1,11 @@
+namespace BeastBreaker.Beasts
+{
+    public enum BeastElement
+    {
+        None,
+        Fire,
+        Water,
+        Earth,
+        Air
+    }
+}

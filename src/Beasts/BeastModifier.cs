@@ -1,0 +1,21 @@
+namespace BeastBreaker.Beasts
+{
+    /// <summary>
+    /// A strength or weakness of the beast that applies in battle under a condition.
+    /// </summary>
+    public class BeastModifier
+    {
+        public enum Type
+        {
+            None,
+            Strength,
+            Weakness
+        }
+
+        public Type type = Type.None;
+        public BeastConditionType conditionType;
+
+        /// <summary>False for the hidden sentinel used when conditions are not revealed.</summary>
+        public bool hasKnownCondition => System.Enum.IsDefined(typeof(BeastConditionType), conditionType);
+    }
+}

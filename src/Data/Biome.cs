@@ -1,0 +1,11 @@
+namespace BeastBreaker.Data
+{
+    public enum Biome
+    {
+        Plains,
+        Tutorial,
+        Forest,
+        Mountains,
+        Swamp
+    }
+}

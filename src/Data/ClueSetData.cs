@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace BeastBreaker.Data
+{
+    /// <summary>
+    /// The clues of one quest; the clue objects on the map are named after this asset.
+    /// </summary>
+    public class ClueSetData : ScriptableObject
+    {
+        /// <summary>Text of each clue, in the order they are found.</summary>
+        public string[] clueTexts = new string[0];
+
+        public string GetClueText(int index)
+        {
+            return index >= 0 && index < clueTexts.Length ? clueTexts[index] : string.Empty;
+        }
+    }
+}

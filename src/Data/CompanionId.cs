@@ -1,0 +1,16 @@
+namespace BeastBreaker.Data
+{
+    public enum CompanionId
+    {
+        Alchemilla,
+        Cinnabar,
+        Dandy,
+        Echo,
+        Granny,
+        Jonquil,
+        Mallow,
+        Poppy,
+        Tempest,
+        Umbra
+    }
+}

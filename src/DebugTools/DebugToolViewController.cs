@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using GalnefenInputUtility;
+using UnityEngine;
+
+namespace BeastBreaker.DebugTools
+{
+    /// <summary>
+    /// The debug view: one button per tool (named after the tool), a choice popup whose buttons
+    /// are all named "Choice" (in option order), and a value popup (SubmitValue, then the
+    /// "ConfirmValue" button or the confirm input). Missing parts are created on first use.
+    /// </summary>
+    public class DebugToolViewController : MonoBehaviour
+    {
+        public const string ChoiceButtonName = "Choice";
+        public const string ConfirmValueButtonName = "ConfirmValue";
+
+        [Header("Optional layout (created when empty)")]
+        public Transform toolButtonParent;
+        public GameObject choicePopup;
+        public GameObject valuePopup;
+        public TextView valueText;
+        public ToggleButton confirmValueButton;
+
+        private readonly List<DebugTool> tools = new List<DebugTool>();
+        private readonly List<GameObject> toolButtons = new List<GameObject>();
+        private readonly List<GameObject> choiceButtons = new List<GameObject>();
+
+        private PopupResult<int> pendingChoice;
+        private PopupResult<int> pendingValue;
+        private string enteredValue = string.Empty;
+        private bool isConfirmHooked;
+
+        public IReadOnlyList<DebugTool> currentTools => tools;
+        public bool isShowing => gameObject.activeInHierarchy;
+        public bool isChoicePopupOpen => pendingChoice != null;
+        public bool isValuePopupOpen => pendingValue != null;
+
+        private void Awake()
+        {
+            EnsureLayout();
+        }
+
+        private void Update()
+        {
+            if (GalnefenInput.I.IsCancelButtonDown("Default"))
+            {
+                ClosePopups();
+            }
+            else if (pendingValue != null && GalnefenInput.I.IsConfirmButtonDown("Default"))
+            {
+                ConfirmValue();
+            }
+        }
+
+        public void Show() => gameObject.SetActive(true);
+
+        public void Hide()
+        {
+            ClosePopups();
+            gameObject.SetActive(false);
+        }
+
+        public void Toggle()
+        {
+            if (gameObject.activeSelf)
+            {
+                Hide();
+            }
+            else
+            {
+                Show();
+            }
+        }
+
+        /// <summary>Replaces the tool buttons.</summary>
+        public void SetTools(IEnumerable<DebugTool> newTools)
+        {
+            EnsureLayout();
+            foreach (var button in toolButtons)
+            {
+                Destroy(button);
+            }
+            toolButtons.Clear();
+            tools.Clear();
+
+            foreach (var tool in newTools)
+            {
+                var captured = tool;
+                tools.Add(tool);
+                toolButtons.Add(CreateButton(tool.name, tool.name, toolButtonParent, () => Execute(captured)));
+            }
+        }
+
+        public PopupResult<int> ShowChoicePopup(string[] options)
+        {
+            EnsureLayout();
+            ClosePopups();
+
+            var result = new PopupResult<int>();
+            pendingChoice = result;
+            for (int i = 0; i < options.Length; i++)
+            {
+                var index = i;
+                choiceButtons.Add(CreateButton(ChoiceButtonName, options[i], choicePopup.transform, () => Choose(result, index)));
+            }
+            choicePopup.SetActive(true);
+            return result;
+        }
+
+        public PopupResult<int> ShowValuePopup()
+        {
+            EnsureLayout();
+            ClosePopups();
+
+            var result = new PopupResult<int>();
+            pendingValue = result;
+            enteredValue = string.Empty;
+            valueText.SetString("Enter a value");
+            valuePopup.SetActive(true);
+            return result;
+        }
+
+        /// <summary>Host hook: the text typed into the value popup.</summary>
+        public void SubmitValue(string text)
+        {
+            if (pendingValue == null)
+            {
+                return;
+            }
+
+            enteredValue = text?.Trim() ?? string.Empty;
+            valueText.SetString($"Value: {enteredValue}");
+        }
+
+        /// <summary>Resolves the value popup with the entered number; a non-number keeps it open.</summary>
+        public void ConfirmValue()
+        {
+            if (pendingValue == null)
+            {
+                return;
+            }
+
+            if (!int.TryParse(enteredValue, out var number))
+            {
+                Debug.LogWarning($"Debug value \"{enteredValue}\" is not a whole number");
+                return;
+            }
+
+            var result = pendingValue;
+            pendingValue = null;
+            valuePopup.SetActive(false);
+            result.Resolve(number);
+        }
+
+        /// <summary>Closes any open popup without answering it.</summary>
+        public void ClosePopups()
+        {
+            ClearChoices();
+            pendingChoice?.Cancel();
+            pendingChoice = null;
+            pendingValue?.Cancel();
+            pendingValue = null;
+            if (choicePopup != null)
+            {
+                choicePopup.SetActive(false);
+            }
+            if (valuePopup != null)
+            {
+                valuePopup.SetActive(false);
+            }
+        }
+
+        private void Choose(PopupResult<int> result, int index)
+        {
+            if (pendingChoice != result)
+            {
+                return;
+            }
+
+            pendingChoice = null;
+            ClearChoices();
+            choicePopup.SetActive(false);
+            result.Resolve(index);
+        }
+
+        private void Execute(DebugTool tool)
+        {
+            Debug.Log($"Debug tool: {tool.name}");
+            try
+            {
+                tool.Execute();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
+        private void ClearChoices()
+        {
+            foreach (var button in choiceButtons)
+            {
+                Destroy(button);
+            }
+            choiceButtons.Clear();
+        }
+
+        private void EnsureLayout()
+        {
+            if (toolButtonParent == null)
+            {
+                toolButtonParent = CreateChild("Tools").transform;
+            }
+            if (choicePopup == null)
+            {
+                choicePopup = CreateChild("ChoicePopup");
+                choicePopup.SetActive(false);
+            }
+            if (valuePopup == null)
+            {
+                valuePopup = CreateChild("ValuePopup");
+                valuePopup.SetActive(false);
+            }
+            if (valueText == null)
+            {
+                var textObject = new GameObject("ValueText");
+                textObject.transform.SetParent(valuePopup.transform, false);
+                valueText = textObject.AddComponent<TextView>();
+            }
+            if (confirmValueButton == null)
+            {
+                confirmValueButton = CreateButton(ConfirmValueButtonName, "OK", valuePopup.transform, null)
+                    .GetComponent<ToggleButton>();
+            }
+            if (!isConfirmHooked)
+            {
+                confirmValueButton.onConfirm += ConfirmValue;
+                isConfirmHooked = true;
+            }
+        }
+
+        private GameObject CreateChild(string childName)
+        {
+            var child = new GameObject(childName);
+            child.transform.SetParent(transform, false);
+            return child;
+        }
+
+        /// <summary>A button with a label, confirmed through ToggleButton.onConfirm.</summary>
+        private static GameObject CreateButton(string buttonName, string label, Transform parent, Action onConfirm)
+        {
+            var buttonObject = new GameObject(buttonName);
+            buttonObject.transform.SetParent(parent, false);
+            buttonObject.AddComponent<TextView>().SetString(label);
+            var button = buttonObject.AddComponent<ToggleButton>();
+            if (onConfirm != null)
+            {
+                button.onConfirm += onConfirm;
+            }
+            return buttonObject;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+namespace BeastBreaker.Expedition
+{
+    /// <summary>
+    /// Game-over panel shown when the region is lost.
+    /// </summary>
+    public class TrackingLoseController : MonoBehaviour
+    {
+        public GameObject panel;
+        public TextView messageText;
+        public string message = "The beast destroyed the settlement. The hunt has failed.";
+
+        public bool isShowing { get; private set; }
+
+        public void Show()
+        {
+            isShowing = true;
+            if (messageText != null) messageText.SetString(message);
+            (panel != null ? panel : gameObject).SetActive(true);
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using BeastBreaker.Expedition;
+using UnityAsync;
+using UnityEngine;
+
+namespace Expedition
+{
+    /// <summary>
+    /// Dandy's retinue walking between the settlement and Dandy on the map.
+    /// </summary>
+    public class DandyRetinueView : MonoBehaviour
+    {
+        public float stepSeconds = 0.1f;
+
+        public bool isShowing { get; private set; }
+        public bool isMoving { get; private set; }
+
+        public async Task Show()
+        {
+            isShowing = true;
+            gameObject.SetActive(true);
+            // Lets the retinue appear for a frame before it starts walking.
+            await Await.NextUpdate();
+        }
+
+        /// <summary>
+        /// Walks from the first cell of the path (where it stands) to the last, one cell a step.
+        /// </summary>
+        public async Task MoveTo(List<RegionCell> path)
+        {
+            if (path == null || path.Count == 0) return;
+
+            isMoving = true;
+            try
+            {
+                int start = path.Count > 1 ? 1 : 0;
+                for (int i = start; i < path.Count; i++)
+                {
+                    await Await.Seconds(stepSeconds);
+                    var cellView = RegionViewController.I.view.GetViewForCell(path[i]);
+                    if (cellView != null) transform.position = cellView.transform.position;
+                }
+            }
+            finally
+            {
+                isMoving = false;
+            }
+        }
+
+        public void Hide()
+        {
+            isShowing = false;
+            gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using BeastBreaker.Beasts;
+using GalnefenInputUtility;
+using UnityEngine;
+
+namespace BeastBreaker.Expedition
+{
+    /// <summary>
+    /// Right-hand panel with what the party has learned about the beast. Everything but the name
+    /// stays hidden until recon reveals it.
+    /// </summary>
+    public class TrackingBeastTraitsView : MonoBehaviour
+    {
+        public TextView nameText;
+        public TextView statsText;
+        public TextView elementText;
+        public TextView strengthText;
+        public TextView weaknessText;
+        public string hiddenText = "???";
+
+        public ToggleButtonGroup buttonGroup;
+
+        /// <summary>
+        /// Raised when the focused panel is left towards the map (left or cancel).
+        /// </summary>
+        public event Action onNavigateAway;
+
+        public string beastName { get; private set; }
+        public BeastStats stats { get; private set; }
+        public BeastElement element { get; private set; }
+        public bool statsRevealed { get; private set; }
+        public bool elementRevealed { get; private set; }
+        public bool strengthRevealed { get; private set; }
+        public bool weaknessRevealed { get; private set; }
+
+        private void Awake()
+        {
+            // The tutorial fades this panel through its CanvasGroup.
+            if (GetComponent<CanvasGroup>() == null) gameObject.AddComponent<CanvasGroup>();
+        }
+
+        private void Update()
+        {
+            // Buffs change the stats during the hunt, so revealed numbers are kept current.
+            if (statsRevealed) ShowStats();
+
+            if (buttonGroup != null && ToggleButtonGroup.GetFocusedGroup("Default") == buttonGroup)
+            {
+                if (GalnefenInput.I.IsLeftButtonDown("Default") || GalnefenInput.I.IsCancelButtonDown("Default"))
+                {
+                    onNavigateAway?.Invoke();
+                }
+            }
+        }
+
+        public void SetBeastStats(string name, BeastStats stats, BeastElement element)
+        {
+            beastName = name;
+            this.stats = stats;
+            this.element = element;
+            statsRevealed = false;
+            elementRevealed = false;
+            strengthRevealed = false;
+            weaknessRevealed = false;
+
+            Set(nameText, name);
+            Set(statsText, hiddenText);
+            Set(elementText, hiddenText);
+            Set(strengthText, hiddenText);
+            Set(weaknessText, hiddenText);
+        }
+
+        public void RevealStats()
+        {
+            statsRevealed = true;
+            ShowStats();
+        }
+
+        public void RevealElement()
+        {
+            elementRevealed = true;
+            Set(elementText, element.ToString());
+        }
+
+        public void RevealModifier(BeastModifier.Type type)
+        {
+            if (stats == null) return;
+
+            if (type == BeastModifier.Type.Strength)
+            {
+                strengthRevealed = true;
+                Set(strengthText, Describe(stats.strengthModifier));
+            }
+            else if (type == BeastModifier.Type.Weakness)
+            {
+                weaknessRevealed = true;
+                Set(weaknessText, Describe(stats.weaknessModifier));
+            }
+        }
+
+        private void ShowStats()
+        {
+            if (stats == null) return;
+            Set(statsText, $"Lv {(int)stats.level}  Str {(int)stats.strength}  Def {(int)stats.defense}  Aggro {(int)stats.aggro}");
+        }
+
+        private string Describe(BeastModifier modifier)
+        {
+            if (modifier == null || modifier.type == BeastModifier.Type.None) return "None";
+            return modifier.conditionType.ToString();
+        }
+
+        private static void Set(TextView view, string text)
+        {
+            if (view == null) return;
+            if (view.text == text) return;
+            view.SetString(text);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Shared
+{
+    public enum SceneID
+    {
+        Tracking,
+        Battle
+    }
+}

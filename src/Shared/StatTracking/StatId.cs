@@ -1,0 +1,10 @@
+namespace BeastBreaker.Shared.StatTracking
+{
+    public enum StatId
+    {
+        SpacesMoved,
+        BeastRevealed,
+        MaterialsGained,
+        CrystalsScourged
+    }
+}

@@ -1,0 +1,32 @@
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace BeastBreaker.Shared.Tutorial
+{
+    /// <summary>
+    /// A hint shown on screen during a tutorial.
+    /// </summary>
+    public class TutorialPrompt : MonoBehaviour
+    {
+        public TextView textView;
+        public string message;
+
+        public bool isShowing => gameObject.activeSelf;
+
+        public Task Show()
+        {
+            if (textView != null && !string.IsNullOrEmpty(message))
+            {
+                textView.SetString(message);
+            }
+            gameObject.SetActive(true);
+            return Task.CompletedTask;
+        }
+
+        public Task Hide()
+        {
+            gameObject.SetActive(false);
+            return Task.CompletedTask;
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace BeastBreaker.UI
+{
+    /// <summary>
+    /// Shows a tooltip while its button is the selection of a focused group, or when the pointer
+    /// enters it. Nothing is shown while TooltipData.disableTooltips is set.
+    /// </summary>
+    public abstract class ShowTooltipWhenSelected : MonoBehaviour
+    {
+        public ToggleButton button;
+
+        /// <summary>
+        /// The tooltip this view shows now, or null.
+        /// </summary>
+        public TooltipDetail shownTooltip { get; private set; }
+
+        private bool wasSelected;
+
+        protected virtual void OnEnable()
+        {
+            if (button == null) button = GetComponent<ToggleButton>();
+            wasSelected = false;
+        }
+
+        protected virtual void OnDisable()
+        {
+            wasSelected = false;
+            OnDeselected();
+        }
+
+        protected virtual void Update()
+        {
+            bool isSelected = IsSelected();
+            if (isSelected && !wasSelected) OnSelected();
+            else if (!isSelected && wasSelected) OnDeselected();
+            wasSelected = isSelected;
+        }
+
+        public virtual void OnPointerEnter(PointerEventData eventData)
+        {
+            OnSelected();
+        }
+
+        protected void OnSelected()
+        {
+            if (TooltipData.disableTooltips) return;
+
+            var detail = GetTooltipDetails();
+            if (detail == null) return;
+
+            shownTooltip = detail;
+            TooltipData.Show(detail, this);
+        }
+
+        protected void OnDeselected()
+        {
+            if (shownTooltip == null) return;
+            shownTooltip = null;
+            TooltipData.Hide(this);
+        }
+
+        protected abstract TooltipDetail GetTooltipDetails();
+
+        private bool IsSelected()
+        {
+            if (button == null) return false;
+            var group = button.toggleButtonGroup;
+            return group != null && group.isFocused && group.selected == button;
+        }
+    }
+}

@@ -1,0 +1,230 @@
+// Stand-in for the Addressables package: an in-memory catalogue the host fills; loads complete on the next frame.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using UnityEngine.ResourceManagement.AsyncOperations;
+
+namespace UnityEngine.ResourceManagement.AsyncOperations
+{
+    public enum AsyncOperationStatus { None, Succeeded, Failed }
+
+    internal sealed class LoadOperation<T>
+    {
+        public readonly TaskCompletionSource<T> source = new TaskCompletionSource<T>();
+        public T result;
+        public AsyncOperationStatus status;
+        public Exception exception;
+        public Action<AsyncOperationHandle<T>> completed;
+        public Action runNow;
+
+        public bool isDone => status != AsyncOperationStatus.None;
+
+        public void Succeed(T value)
+        {
+            if (isDone) return;
+            result = value;
+            status = AsyncOperationStatus.Succeeded;
+            Done();
+            source.TrySetResult(value);
+        }
+
+        public void Fail(Exception e)
+        {
+            if (isDone) return;
+            exception = e;
+            status = AsyncOperationStatus.Failed;
+            Debug.LogException(e);
+            Done();
+            source.TrySetException(e);
+        }
+
+        private void Done()
+        {
+            var handlers = completed;
+            completed = null;
+            if (handlers != null) EngineLoop.SafeInvoke(() => handlers(new AsyncOperationHandle<T>(this)));
+        }
+    }
+
+    public struct AsyncOperationHandle<TObject>
+    {
+        private readonly LoadOperation<TObject> op;
+
+        internal AsyncOperationHandle(LoadOperation<TObject> op) { this.op = op; }
+
+        public Task<TObject> Task => op.source.Task;
+        public TObject Result => op.result;
+        public bool IsDone => op.isDone;
+        public AsyncOperationStatus Status => op.status;
+        public Exception OperationException => op.exception;
+        public float PercentComplete => op.isDone ? 1f : 0f;
+        public bool IsValid() => op != null;
+
+        public event Action<AsyncOperationHandle<TObject>> Completed
+        {
+            add
+            {
+                if (op.isDone) value(this);
+                else op.completed += value;
+            }
+            remove => op.completed -= value;
+        }
+
+        /// Finishes the load now instead of on the next frame.
+        public TObject WaitForCompletion()
+        {
+            if (!op.isDone) op.runNow();
+            return op.result;
+        }
+    }
+}
+
+namespace UnityEngine.AddressableAssets
+{
+    public class InvalidKeyException : Exception
+    {
+        public object Key { get; }
+        public Type Type { get; }
+
+        public InvalidKeyException(object key, Type type)
+            : base($"No Location found for Key={key}, Type={type}") { Key = key; Type = type; }
+    }
+
+    public static class Addressables
+    {
+        private sealed class Entry
+        {
+            public object key;
+            public Object asset;
+            public string[] labels;
+        }
+
+        private static readonly List<Entry> catalogue = new List<Entry>();
+
+        /// Host hook: adds an asset under a key (and labels). Registered GameObjects should be assets (EngineLoop.MakeAsset).
+        public static void Register(object key, Object asset, params string[] labels)
+        {
+            key = Resolve(key);
+            catalogue.RemoveAll(e => Equals(e.key, key));
+            catalogue.Add(new Entry { key = key, asset = asset, labels = labels ?? Array.Empty<string>() });
+        }
+
+        internal static void ResetCatalogue() => catalogue.Clear();
+
+        private static object Resolve(object key) => key is AssetReference r ? r.RuntimeKey : key;
+
+        private static bool Matches(Entry e, object key)
+            => Equals(e.key, key) || key is string s && Array.IndexOf(e.labels, s) >= 0;
+
+        public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
+        {
+            key = Resolve(key);
+            var op = new LoadOperation<TObject>();
+            op.runNow = () =>
+            {
+                var entry = catalogue.Find(e => Equals(e.key, key));
+                if (entry != null && entry.asset is TObject asset) op.Succeed(asset);
+                else op.Fail(new InvalidKeyException(key, typeof(TObject)));
+            };
+            EngineLoop.AtFrame(Time.frameCount + 1, () => op.runNow());
+            return new AsyncOperationHandle<TObject>(op);
+        }
+
+        /// Every asset under the key or label, each passed to `callback`, then the list.
+        public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
+        {
+            key = Resolve(key);
+            var op = new LoadOperation<IList<TObject>>();
+            op.runNow = () =>
+            {
+                var found = new List<TObject>();
+                foreach (var e in catalogue)
+                {
+                    if (Matches(e, key) && e.asset is TObject asset) found.Add(asset);
+                }
+                if (found.Count == 0)
+                {
+                    op.Fail(new InvalidKeyException(key, typeof(TObject)));
+                    return;
+                }
+                if (callback != null)
+                {
+                    foreach (var asset in found) EngineLoop.SafeInvoke(() => callback(asset));
+                }
+                op.Succeed(found);
+            };
+            EngineLoop.AtFrame(Time.frameCount + 1, () => op.runNow());
+            return new AsyncOperationHandle<IList<TObject>>(op);
+        }
+
+        /// Loads the prefab and instantiates it (live) when the load completes.
+        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false, bool trackHandle = true)
+        {
+            var load = LoadAssetAsync<GameObject>(key);
+            var op = new LoadOperation<GameObject>();
+            op.runNow = () =>
+            {
+                var prefab = load.WaitForCompletion();
+                if (load.Status == AsyncOperationStatus.Succeeded) op.Succeed(Object.Instantiate(prefab, parent, instantiateInWorldSpace));
+                else op.Fail(load.OperationException);
+            };
+            load.Completed += _ => op.runNow();
+            return new AsyncOperationHandle<GameObject>(op);
+        }
+
+        public static void Release<TObject>(TObject obj) { }
+        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { }
+        public static bool ReleaseInstance(GameObject instance)
+        {
+            Object.Destroy(instance);
+            return true;
+        }
+    }
+
+    /// A serialized key to an addressable asset; RuntimeKey is the GUID.
+    [Serializable]
+    public class AssetReference
+    {
+        [SerializeField] protected internal string m_AssetGUID = "";
+        [SerializeField] private string m_SubObjectName;
+
+        public AssetReference() { }
+        public AssetReference(string guid) { m_AssetGUID = guid ?? ""; }
+
+        public virtual string AssetGUID => m_AssetGUID;
+        public string SubObjectName { get => m_SubObjectName; set => m_SubObjectName = value; }
+        public virtual object RuntimeKey => m_AssetGUID;
+        public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
+
+        public AsyncOperationHandle<TObject> LoadAssetAsync<TObject>() => Addressables.LoadAssetAsync<TObject>(RuntimeKey);
+
+        public AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false)
+            => Addressables.InstantiateAsync(RuntimeKey, parent, instantiateInWorldSpace);
+
+        public virtual void ReleaseAsset() { }
+        public override string ToString() => $"[{m_AssetGUID}]";
+    }
+
+    [Serializable]
+    public class AssetReferenceT<TObject> : AssetReference where TObject : Object
+    {
+        public AssetReferenceT() { }
+        public AssetReferenceT(string guid) : base(guid) { }
+
+        public AsyncOperationHandle<TObject> LoadAssetAsync() => LoadAssetAsync<TObject>();
+    }
+
+    [Serializable]
+    public class AssetReferenceGameObject : AssetReferenceT<GameObject>
+    {
+        public AssetReferenceGameObject() { }
+        public AssetReferenceGameObject(string guid) : base(guid) { }
+    }
+
+    [Serializable]
+    public class AssetReferenceSprite : AssetReferenceT<Sprite>
+    {
+        public AssetReferenceSprite() { }
+        public AssetReferenceSprite(string guid) : base(guid) { }
+    }
+}

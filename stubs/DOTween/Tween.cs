@@ -1,0 +1,148 @@
+// Stand-in for DOTween (DG.Tweening): linear float tweens ticked by the engine loop with Time.deltaTime.
+using System;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public delegate void TweenCallback();
+
+    public abstract class Tween
+    {
+        public TweenCallback onComplete;
+        public TweenCallback onKill;
+
+        private bool killed, complete;
+        private TaskCompletionSource<bool> finished;
+
+        public bool IsActive() => !killed;
+        public bool IsComplete() => complete;
+
+        /// Completes when the tween completes or is killed.
+        public Task AsyncWaitForCompletion()
+        {
+            if (killed) return Task.CompletedTask;
+            finished ??= new TaskCompletionSource<bool>();
+            return finished.Task;
+        }
+
+        /// Stops the tween; with complete=true it first jumps to the end and runs onComplete.
+        public void Kill(bool complete = false)
+        {
+            if (killed) return;
+            if (complete && !this.complete) Finish();
+            else End();
+        }
+
+        public void Complete()
+        {
+            if (!killed && !complete) Finish();
+        }
+
+        internal abstract void Tick(float dt);
+
+        protected void Finish()
+        {
+            complete = true;
+            try
+            {
+                onComplete?.Invoke();
+            }
+            finally
+            {
+                End();
+            }
+        }
+
+        private void End()
+        {
+            if (killed) return;
+            killed = true;
+            EngineLoop.tweens.Remove(this);
+            try
+            {
+                onKill?.Invoke();
+            }
+            finally
+            {
+                finished?.TrySetResult(true);
+            }
+        }
+    }
+
+    public abstract class Tweener : Tween { }
+
+    /// Goes from the value read on its first tick to `end` over `duration` seconds, then sets `end` exactly.
+    internal sealed class FloatTweener : Tweener
+    {
+        private readonly Func<float> getter;
+        private readonly Action<float> setter;
+        private readonly float end, duration;
+        private float start, elapsed;
+        private bool started;
+
+        internal FloatTweener(Func<float> getter, Action<float> setter, float end, float duration)
+        {
+            this.getter = getter;
+            this.setter = setter;
+            this.end = end;
+            this.duration = duration;
+            EngineLoop.tweens.Add(this);
+        }
+
+        internal override void Tick(float dt)
+        {
+            if (!IsActive()) return;
+            if (!started)
+            {
+                started = true;
+                start = getter();
+            }
+            elapsed += dt;
+            if (elapsed >= duration)
+            {
+                setter(end);
+                Finish();
+                return;
+            }
+            setter(start + (end - start) * (elapsed / duration));
+        }
+    }
+
+    public static class DOTween
+    {
+        public static Tweener To(Func<float> getter, Action<float> setter, float endValue, float duration)
+            => new FloatTweener(getter, setter, endValue, duration);
+
+        public static int KillAll(bool complete = false)
+        {
+            var all = EngineLoop.tweens.ToArray();
+            foreach (var t in all) t.Kill(complete);
+            return all.Length;
+        }
+    }
+
+    public static class ShortcutExtensions
+    {
+        public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
+            => new FloatTweener(() => target.alpha, a => target.alpha = a, endValue, duration);
+
+        public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
+            => new FloatTweener(() => target.color.a, a => target.color = new Color(target.color.r, target.color.g, target.color.b, a), endValue, duration);
+    }
+
+    public static class TweenSettingsExtensions
+    {
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onComplete = action;
+            return t;
+        }
+
+        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onKill = action;
+            return t;
+        }
+    }
+}

@@ -1,0 +1,82 @@
+// Stand-in for FMOD for Unity (FMODUnity.RuntimeManager, FMOD.Studio.EventInstance): nothing is played; each call logs a `Sound: …` line.
+using System;
+using UnityEngine;
+
+namespace FMOD
+{
+    public enum RESULT { OK, ERR_INVALID_HANDLE, ERR_EVENT_NOTFOUND }
+}
+
+namespace FMOD.Studio
+{
+    public enum STOP_MODE { ALLOWFADEOUT, IMMEDIATE }
+
+    public enum PLAYBACK_STATE { PLAYING, SUSTAINING, STOPPED, STARTING, STOPPING }
+
+    /// A handle to one event instance; default(EventInstance) is invalid.
+    public struct EventInstance
+    {
+        private readonly string path;
+        private readonly int id;
+
+        internal EventInstance(string path, int id) { this.path = path; this.id = id; }
+
+        public bool isValid() => id != 0 && !FMODUnity.RuntimeManager.IsReleased(id);
+
+        public RESULT start() => Log("start");
+        public RESULT stop(STOP_MODE mode) => Log($"stop {mode}");
+        public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => Log($"set {name}={value.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
+        public RESULT setPaused(bool paused) => Log(paused ? "pause" : "resume");
+        public RESULT setVolume(float volume) => Log($"volume {volume.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
+
+        public RESULT release()
+        {
+            var r = Log("release");
+            if (r == RESULT.OK) FMODUnity.RuntimeManager.Release(id);
+            return r;
+        }
+
+        private RESULT Log(string what)
+        {
+            if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
+            Debug.Log($"Sound: {what} {path} #{id}");
+            return RESULT.OK;
+        }
+    }
+}
+
+namespace FMODUnity
+{
+    /// Marks a string field as an FMOD event path.
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class EventRefAttribute : PropertyAttribute { }
+
+    public class EventNotFoundException : Exception
+    {
+        public EventNotFoundException(string message) : base(message) { }
+    }
+
+    public static class RuntimeManager
+    {
+        private static int nextId;
+        private static readonly System.Collections.Generic.HashSet<int> released = new System.Collections.Generic.HashSet<int>();
+
+        internal static bool IsReleased(int id) => released.Contains(id);
+        internal static void Release(int id) => released.Add(id);
+
+        public static void PlayOneShot(string path, Vector3 position = default)
+        {
+            if (string.IsNullOrEmpty(path)) throw new EventNotFoundException($"[FMOD] Event not found: '{path}'");
+            Debug.Log($"Sound: play {path}");
+        }
+
+        /// A null or empty path throws EventNotFoundException, as an unknown event does in FMOD.
+        public static FMOD.Studio.EventInstance CreateInstance(string path)
+        {
+            if (string.IsNullOrEmpty(path)) throw new EventNotFoundException($"[FMOD] Event not found: '{path}'");
+            var instance = new FMOD.Studio.EventInstance(path, ++nextId);
+            Debug.Log($"Sound: create {path} #{nextId}");
+            return instance;
+        }
+    }
+}

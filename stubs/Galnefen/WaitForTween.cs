@@ -1,0 +1,24 @@
+// Stand-in for the studio's shared library: WaitForTween, an awaitable for a DOTween tween.
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using DG.Tweening;
+
+namespace Galnefen
+{
+    /// <summary>`await new WaitForTween(tween)` resumes once the tween completes or is killed (at once if it already has).</summary>
+    public class WaitForTween
+    {
+        private readonly Tween tween;
+
+        public WaitForTween(Tween tween)
+        {
+            this.tween = tween;
+        }
+
+        public TaskAwaiter GetAwaiter()
+        {
+            if (tween == null || !tween.IsActive() || tween.IsComplete()) return Task.CompletedTask.GetAwaiter();
+            return tween.AsyncWaitForCompletion().GetAwaiter();
+        }
+    }
+}

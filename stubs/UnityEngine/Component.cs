@@ -1,0 +1,190 @@
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (lookups, enabled, coroutines).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        [NonSerialized] internal GameObject owner;
+        // Lifecycle state (never copied by Instantiate).
+        [NonSerialized] internal bool awoken, enableCalled, started, startQueued;
+
+        public GameObject gameObject => owner;
+        public Transform transform => owner?.transform;
+        public string tag { get => owner.tag; set => owner.tag = value; }
+
+        /// Behaviour overrides this; other components count as always enabled.
+        internal virtual bool isEnabledFlag => true;
+
+        public T GetComponent<T>() => owner.GetComponent<T>();
+        public Component GetComponent(Type type) => owner.GetComponent(type);
+        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
+        public T[] GetComponents<T>() => owner.GetComponents<T>();
+        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => owner.GetComponentsInChildren(includeInactive, results);
+        public T GetComponentInParent<T>() => owner.GetComponentInParent<T>(false);
+        public T GetComponentInParent<T>(bool includeInactive) => owner.GetComponentInParent<T>(includeInactive);
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
+        public bool CompareTag(string t) => owner.CompareTag(t);
+    }
+
+    public class Behaviour : Component
+    {
+        [SerializeField] internal bool m_Enabled = true;
+
+        internal override bool isEnabledFlag => m_Enabled;
+
+        /// Setting it runs OnEnable/OnDisable when the GameObject is active.
+        public bool enabled
+        {
+            get => m_Enabled;
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                if (owner != null && owner.isLive) Lifecycle.Refresh(this);
+            }
+        }
+
+        public bool isActiveAndEnabled => m_Enabled && owner != null && owner.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        [NonSerialized] internal readonly List<Coroutine> coroutines = new List<Coroutine>();
+
+        /// Runs synchronously to the first yield, then once a frame after the Updates.
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (owner == null || !owner.isLive)
+            {
+                Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!", this);
+                return null;
+            }
+            var co = new Coroutine(this, routine);
+            coroutines.Add(co);
+            EngineLoop.coroutines.Add(co);
+            co.Step();
+            return co;
+        }
+
+        public void StopCoroutine(Coroutine routine) => routine?.Stop();
+
+        public void StopAllCoroutines()
+        {
+            foreach (var co in coroutines.ToArray()) co.Stop();
+        }
+
+        public static void print(object message) => Debug.Log(message);
+    }
+
+    public class YieldInstruction { }
+
+    /// A running coroutine; awaitable through UnityAsync.
+    public sealed class Coroutine : YieldInstruction
+    {
+        private readonly MonoBehaviour owner;
+        private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        private Coroutine waitingOn;
+        private double waitUntil = -1;
+        internal int lastStepFrame = -1;
+        internal bool isDone, isStopped;
+        private List<Action> continuations;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            this.owner = owner;
+            stack.Push(routine);
+        }
+
+        internal bool isRunning => !isDone && !isStopped;
+
+        internal void OnDone(Action continuation)
+        {
+            if (isDone) { continuation(); return; }
+            (continuations ??= new List<Action>()).Add(continuation);
+        }
+
+        internal void Stop()
+        {
+            if (!isRunning) return;
+            isStopped = true;
+            owner.coroutines.Remove(this);
+        }
+
+        internal void Step()
+        {
+            lastStepFrame = Time.frameCount;
+            while (isRunning)
+            {
+                if (waitingOn != null)
+                {
+                    if (waitingOn.isRunning) return;
+                    waitingOn = null;
+                }
+                if (waitUntil >= 0)
+                {
+                    if (!EngineLoop.TimeReached(waitUntil)) return;
+                    waitUntil = -1;
+                }
+                var top = stack.Peek();
+                bool moved;
+                try
+                {
+                    moved = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    Finish();
+                    return;
+                }
+                if (!isRunning) return;
+                if (!moved)
+                {
+                    stack.Pop();
+                    if (stack.Count == 0) { Finish(); return; }
+                    continue;
+                }
+                switch (top.Current)
+                {
+                    case IEnumerator nested:
+                        stack.Push(nested);
+                        continue;
+                    case Coroutine other:
+                        if (other.isRunning) { waitingOn = other; return; }
+                        continue;
+                    case WaitForSeconds w:
+                        waitUntil = Time.timeAsDouble + w.seconds;
+                        return;
+                    default:
+                        return; // null or anything else: next frame
+                }
+            }
+        }
+
+        private void Finish()
+        {
+            isDone = true;
+            owner.coroutines.Remove(this);
+            var list = continuations;
+            continuations = null;
+            if (list == null) return;
+            foreach (var k in list) EngineLoop.SafeInvoke(k);
+        }
+
+        internal bool isWaitingOnTime => waitUntil >= 0;
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+}

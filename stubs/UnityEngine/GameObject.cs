@@ -1,0 +1,213 @@
+// Stand-in for UnityEngine.GameObject (components, activation, component lookups).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal static readonly List<GameObject> all = new List<GameObject>();
+
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeFlag = true;
+        internal bool assetRoot;     // set by EngineLoop.MakeAsset
+        internal bool constructing;  // Instantiate builds the clone without messages
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, Type.EmptyTypes) { }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            all.Add(this);
+            bool rect = Array.IndexOf(components ?? Type.EmptyTypes, typeof(RectTransform)) >= 0;
+            AddRaw(rect ? new RectTransform() : new Transform());
+            if (components == null) return;
+            foreach (var t in components)
+            {
+                if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
+            }
+        }
+
+        internal GameObject(string name, Transform transformComponent)
+        {
+            this.name = name;
+            all.Add(this);
+            constructing = true;
+            AddRaw(transformComponent);
+        }
+
+        internal void AddRaw(Component c)
+        {
+            c.owner = this;
+            components.Add(c);
+        }
+
+        public Transform transform => components.Count > 0 ? components[0] as Transform : null;
+        public GameObject gameObject => this;
+        public bool activeSelf => activeFlag;
+        public bool activeInHierarchy => activeFlag && (transform?.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool isStatic { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public SceneManagement.Scene scene => default;
+
+        /// True for prefabs/assets (EngineLoop.MakeAsset) and everything under them.
+        internal bool isAsset
+        {
+            get
+            {
+                for (var t = transform; t != null; t = t.parent)
+                {
+                    if (t.gameObject.assetRoot) return true;
+                }
+                return false;
+            }
+        }
+
+        internal bool isLive => !isDestroyed && !constructing && !isAsset && activeInHierarchy;
+
+        public void SetActive(bool value)
+        {
+            if (isDestroyed || activeFlag == value) return;
+            bool was = activeInHierarchy;
+            activeFlag = value;
+            bool now = activeInHierarchy;
+            if (was != now) Lifecycle.HierarchyActiveChanged(this);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(Transform) || componentType == typeof(RectTransform)) return transform;
+            var c = (Component)Activator.CreateInstance(componentType, true);
+            AddRaw(c);
+            if (isLive) Lifecycle.Activate(c);
+            return c;
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (var c in components)
+            {
+                if (c is T t && !IsNull(c)) return t;
+            }
+            return default;
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in components)
+            {
+                if (type.IsInstanceOfType(c) && !IsNull(c)) return c;
+            }
+            return null;
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            foreach (var c in components)
+            {
+                if (c is T t && !IsNull(c)) list.Add(t);
+            }
+            return list.ToArray();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            results.Clear();
+            results.AddRange(GetComponents<T>());
+        }
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return default;
+            var own = GetComponent<T>();
+            if (own != null) return own;
+            foreach (Transform child in transform)
+            {
+                var found = child.gameObject.GetComponentInChildren<T>(includeInactive);
+                if (found != null) return found;
+            }
+            return default;
+        }
+
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            CollectInChildren(list, includeInactive);
+            return list.ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            CollectInChildren(results, includeInactive);
+        }
+
+        private void CollectInChildren<T>(List<T> list, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            list.AddRange(GetComponents<T>());
+            foreach (Transform child in transform) child.gameObject.CollectInChildren(list, includeInactive);
+        }
+
+        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
+
+        public T GetComponentInParent<T>(bool includeInactive)
+        {
+            for (var t = transform; t != null; t = t.parent)
+            {
+                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+                var found = t.gameObject.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default;
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            for (var t = transform; t != null; t = t.parent)
+            {
+                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+            }
+            return list.ToArray();
+        }
+
+        public bool CompareTag(string t) => tag == t;
+
+        public static GameObject Find(string name)
+        {
+            foreach (var go in all)
+            {
+                if (!IsNull(go) && !go.isAsset && go.activeInHierarchy && go.name == name) return go;
+            }
+            return null;
+        }
+    }
+
+}
+
+namespace UnityEngine.SceneManagement
+{
+    /// Only so `gameObject.scene` compiles; there is one implicit scene.
+    public struct Scene
+    {
+        public string name => "Scene";
+        public bool isLoaded => true;
+    }
+}
