@@ -476,7 +476,7 @@ namespace BeastBreaker.Expedition
             view.cellPool.prefab = cellPrefab;
             regionCamera.backgroundColor = expeditionData.biome.trackingData.backgroundColor;
 
-            var generationSeed = expeditionData.locationName.GetHashCode();
+            var generationSeed = expeditionData.locationName.Aggregate(17, (hash, c) => hash * 31 + c);
 
             if (expeditionData.biome.biome == Biome.Tutorial)
             {

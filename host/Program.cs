@@ -1,0 +1,31 @@
+// Host start: [scenario] [--companions A,B,C], then one command a line until quit.
+using System;
+
+namespace Host;
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        var scenario = "plain";
+        string[] companions = null;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--companions" && i + 1 < args.Length) companions = args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries);
+            else if (!args[i].StartsWith("-")) scenario = args[i];
+            else { Console.WriteLine($"usage: [{string.Join("|", GameAssets.Scenarios)}] [--companions A,B,C]"); return 2; }
+        }
+        TrackingScene.Echo = Console.WriteLine;
+        TrackingScene scene;
+        try { scene = TrackingScene.Start(scenario, companions); }
+        catch (ArgumentException e) { Console.WriteLine(e.Message); return 2; }
+        Console.WriteLine(scene.Screen());
+        for (string line; (line = Console.ReadLine()?.Trim()) != null && line != "quit";)
+        {
+            if (line.Length == 0) continue;
+            Console.WriteLine("> " + line);
+            scene.Run(line);
+            Console.WriteLine(scene.Screen());
+        }
+        return 0;
+    }
+}
