@@ -101,6 +101,8 @@ namespace BeastBreaker.Expedition
 
             currentDialogue = data;
             if (panel != null) panel.SetActive(true);
+            // The crafting screen reads confirm in its own Update; the shown line takes the press.
+            RegionViewController.I.recipesViewController.enabled = false;
 
             try
             {
@@ -121,6 +123,7 @@ namespace BeastBreaker.Expedition
                 currentDialogue = null;
                 if (lineText != null) lineText.SetString(null);
                 if (panel != null) panel.SetActive(false);
+                RegionViewController.I.recipesViewController.enabled = true;
             }
         }
     }
