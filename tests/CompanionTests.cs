@@ -1,0 +1,124 @@
+// Companions on the plain map (fixed seed; party starts on the settlement (3,-1,-2)).
+using System.Linq;
+using BeastBreaker;
+using BeastBreaker.Characters;
+using BeastBreaker.Expedition;
+using Host;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Tests
+{
+    public class CompanionTests
+    {
+        static TrackingScene S(string party, string cmds = "") => Do(TrackingScene.Start("plain", party.Split(','), true), cmds);
+        static TrackingScene Do(TrackingScene s, string cmds) { foreach (var c in cmds.Split(';')) s.Run(c); return s; }
+        static Companion Sel(TrackingScene s) => s.rvc.companions.selectedCompanion;
+
+        static Companion C(TrackingScene s, string name) => s.rvc.chosenCompanions.First(c => c.displayName == name);
+        static bool Seen(TrackingScene s, string xyz) { var a = xyz.Split(' ').Select(int.Parse).ToArray(); return s.rvc.region.GetCell(new Vector3Int(a[0], a[1], a[2])).isVisible; }
+        static string Err(Companion c) => "Stamp: " + typeof(Companion).GetField("errorString", (System.Reflection.BindingFlags)36).GetValue(c);
+        static CompanionButtonView Btn(TrackingScene s, string name) => s.rvc.companions.view.buttonPool.GetComponentsInChildren<CompanionButtonView>().First(b => b.nameStringEvent.text == name);
+
+        [Fact]
+        public void MenuPromptAimCancelUse()
+        {
+            var s = S("Echo,Granny");
+            var b = Btn(s, "Echo");
+            Assert.Equal(("Fly Over", true), (b.abilityStringEvent.text, b.icon.enabled && b.icon.sprite != null));
+            s.Run("press Echo");
+            Assert.Contains("[Companions] Header: Echo | Ability: Look far from an obstacle.", s.Screen());
+            Assert.Same(C(s, "Echo"), Sel(s));
+            Assert.NotNull(s.rvc.companions.view.companionParent.GetComponentInChildren<CharacterSpriteCollection>());
+            var cur = BBToolbox.I.cursor;
+            s.Run("hover 3 -2 -1");
+            Assert.True(cur.isAiming && !cur.isDisabled);
+            s.Run("hover 4 -2 -2");
+            Assert.True(cur.isDisabled);
+            s.Run("press Cancel");
+            Assert.Null(Sel(s));
+            Assert.EndsWith("Buttons: Echo, Granny\n", s.Screen());
+
+            Do(s, "press Granny;go 2 0 -2");
+            Assert.Same(C(s, "Granny"), Sel(s));
+            s.Run("cancel");
+            Assert.False(C(s, "Granny").wasUsed);
+            Do(s, "press Echo;go 3 -2 -1");
+            Assert.True(C(s, "Echo").wasUsed);
+            Assert.Contains("Buttons: Echo (used), Granny", s.Screen());
+            foreach (var (name, tip) in new[] { ("Echo", false), ("Granny", true) })
+            {
+                Btn(s, name).OnPointerEnter(new PointerEventData { pointerEnter = Btn(s, name).gameObject });
+                Assert.Equal(tip, Btn(s, name).shownTooltip != null);
+            }
+        }
+
+        // party (first acts), moves, bad target, target, expected log/screen, move after, cell shown then hidden
+        [Theory]
+        [InlineData("Alchemilla", "go 2 0 -2;go 1 1 -2;go 2 0 -2", "3 -2 -1", "0 2 -2", "Stamp: Learned Element!", "go 3 -1 -2", "0 2 -2")]
+        [InlineData("Cinnabar,Umbra", "go 2 0 -2;go 1 1 -2;press Umbra;go 0 2 -2", "3 -2 -1", "0 2 -2", "B Beast (-1,2,-1)", "go 2 0 -2", null)]
+        [InlineData("Echo", "", "4 -2 -2", "3 -2 -1", "2 Material2 (3,-5,2)", "go 4 -2 -2", "3 -5 2")]
+        [InlineData("Jonquil", "", "3 -2 -1", "2 1 -3", null, "go 4 -2 -2", "2 1 -3")]
+        [InlineData("Poppy", "", "3 -2 -1", "3 -1 -2", "Stamp: +1 materials!|Materials: 1", null, null)]
+        [InlineData("Tempest", "go 2 -1 -1;go 1 -1 0;go 0 -1 1", "1 -1 0", "-1 0 1", "Shake: amplitude 0.8|Strength: destroyed|O Pit (-1,0,1)|Stamp: Pool destroyed!", null, null)]
+        [InlineData("Umbra", "go 2 0 -2;go 1 1 -2", "3 -2 -1", "0 2 -2", "Shake: amplitude 0.5|B Beast (0,2,-2)", null, null)]
+        [InlineData("Mallow", "", "3 -2 -1", "2 0 -2", "Item3: Berry Tart", null, null)]
+        public void AbilityRejectsBadTargetThenWorks(string party, string before, string bad, string good, string expect, string after, string shown)
+        {
+            var s = S(party, before);
+            var c = s.rvc.chosenCompanions[0];
+            s.Run("press " + c.displayName);
+            s.Run("go " + bad);
+            Assert.Equal(new[] { Err(c), "Sound: play event:/Tracking/cannotUseCompanionSound" }, s.log.TakeLast(2));
+            Assert.False(c.wasUsed);
+            s.Run("go " + good);
+            Assert.True(c.wasUsed);
+            Assert.Null(Sel(s));
+            if (shown != null) Assert.True(Seen(s, shown));
+            if (after != null) s.Run(after);
+            foreach (var e in expect?.Split('|') ?? new string[0]) Assert.Contains(e, string.Join("\n", s.log) + s.Screen());
+            if (shown != null) Assert.False(Seen(s, shown));
+        }
+
+        [Fact]
+        public void DandyBringsTheShopButOnlyDeselectsOnTheSettlement()
+        {
+            var s = S("Dandy", "press Dandy;go 3 -1 -2");
+            var dandy = (BeastBreaker.Companions.Dandy)C(s, "Dandy");
+            Assert.False(dandy.wasUsed);
+            Assert.Null(Sel(s));
+            Do(s, "go 4 -2 -2;press Dandy;go 3 -2 -1");
+            Assert.Equal(Err(dandy), s.log[^2]);
+            s.Run("go 3 -1 -2");
+            Assert.True(dandy.wasUsed && dandy.retinue.isShowing);
+            Assert.Equal(s.CellView(4, -2, -2).transform.position, dandy.retinue.transform.position);
+            Assert.Contains("[Recipes]", s.Screen());
+            s.Run("press Back");
+            Assert.False(dandy.retinue.isShowing);
+            Assert.Equal(s.CellView(3, -1, -2).transform.position, dandy.retinue.transform.position);
+        }
+
+        [Fact]
+        public void CraftingGivesPoppyABubble()
+        {
+            var s = S("Poppy,Jonquil", "go 2 -1 -1;go 1 -1 0;go 2 -1 -1;go 3 -1 -2;press Health Potion;press Craft;press Back");
+            Assert.NotNull(C(s, "Poppy").dialogueScript);
+            Assert.Null(C(s, "Jonquil").dialogueScript);
+            Assert.Contains("Buttons: Poppy, Talk, Jonquil", s.Screen());
+            s.Run("press Talk");
+            Assert.Contains("[Dialogue] Poppy: That smells strong!", s.Screen());
+            Assert.Null(C(s, "Poppy").dialogueScript);
+            Assert.False(Btn(s, "Poppy").speechBubble.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void StatsCountIntoTheFight()
+        {
+            var s = S("Alchemilla,Poppy,Umbra");
+            Assert.Equal("SpacesMoved: 0, BeastRevealed: 0, MaterialsGained: 0, CrystalsScourged: 3", string.Join(", ", s.rvc.statTracker.allStats));
+            Do(s, "press Poppy;go 3 -1 -2;go 2 0 -2;go 1 1 -2;press Alchemilla;go 0 2 -2;go 2 0 -2;go 2 -1 -1;go 2 0 -2;go 1 1 -2;press Umbra;go 0 2 -2;go 0 2 -2;press SneakAttack");
+            Assert.Contains("stats=[SpacesMoved: 3, BeastRevealed: 1, MaterialsGained: 1, CrystalsScourged: 2]", s.log.Last(l => l.StartsWith("Transition to Battle")));
+        }
+    }
+}
