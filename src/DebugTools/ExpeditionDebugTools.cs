@@ -17,5 +17,31 @@ namespace BeastBreaker.DebugTools
 		private InputAction debugKey;
 
 		private DebugToolViewController viewController;
+
+		private void OnEnable()
+		{
+			debugKey.Enable();
+		}
+
+		private void Update()
+		{
+			if (!debugKey.WasPressedThisFrame())
+			{
+				return;
+			}
+			if (viewController == null)
+			{
+				viewController = Instantiate(viewControllerPrefab);
+				viewController.SetTools(new DebugTool[]
+				{
+					new FreezeBeast(viewController),
+					new ReactivateCompanion(viewController),
+					new RevealMap(viewController),
+					new SetMaterials(viewController),
+					new SwitchCompanion(viewController),
+				});
+			}
+			viewController.Toggle();
+		}
 	}
 }

@@ -98,6 +98,9 @@ namespace GalnefenInputUtility
             return !isDisabled && downActions.Contains(name) && actions.TryGetValue(name, out var action) && processing.Contains(action);
         }
 
+        /// <summary>The action was triggered this frame (what an enabled InputAction's WasPressedThisFrame reads).</summary>
+        public bool WasActionPressed(string name) => downActions.Contains(name);
+
         /// <summary>The one InputAction of this name (created on first request).</summary>
         public InputAction GetAction(string name)
         {

@@ -200,6 +200,7 @@ namespace UnityEngine.InputSystem
         public bool enabled { get; private set; }
         public void Enable() => enabled = true;
         public void Disable() => enabled = false;
+        public bool WasPressedThisFrame() => enabled && GalnefenInputUtility.GalnefenInput.I.WasActionPressed(name);
         public override string ToString() => name;
     }
 }
