@@ -181,8 +181,8 @@ public static class GameAssets
         var pool = Obj<CorruptionPool>(Ty.CorruptionPool, "prefab/corruption-pool", "Corruption Pool", "The beast feeds here.");
         (pool.indicatorSpriteRenderer, pool.canSpawnCaveEntrance) = (Renderer(pool.gameObject, "Indicator"), true);
         Set(Obj<Tower>(Ty.Tower, "prefab/tower", "Watchtower", "See far from here.", sight: true), "climbSound", "event:/Tracking/ClimbTower");
-        Obj<Obstacle>(Ty.Obstacle, "prefab/obstacle", "Thicket", "Blocks the way.", false, true, true).blockMoveSound = "event:/Tracking/BlockedThicket";
-        Obj<Obstacle>(Ty.Obstacle2, "prefab/obstacle2", "Boulder", "Blocks the way.", false, true, true).blockMoveSound = "event:/Tracking/BlockedBoulder";
+        RandomSprites(Obj<Obstacle>(Ty.Obstacle, "prefab/obstacle", "Thicket", "Blocks the way.", false, true, true), 0f).blockMoveSound = "event:/Tracking/BlockedThicket";
+        RandomSprites(Obj<Obstacle>(Ty.Obstacle2, "prefab/obstacle2", "Boulder", "Blocks the way.", false, true, true), 1f).blockMoveSound = "event:/Tracking/BlockedBoulder";
         var types = new[] { Ty.Material1, Ty.Material2, Ty.Material3 };
         for (int i = 0; i < 3; i++)
         {
@@ -318,6 +318,22 @@ public static class GameAssets
             f.partyPoints = new[] { new Vector2(-0.3f, -0.2f), new Vector2(0f, -0.3f), new Vector2(0.3f, -0.2f) };
         }
         if (list) biomeObjects.Add(Ref(key));
+        return o;
+    }
+
+    private static T RandomSprites<T>(T o, float hideChance) where T : RegionObject
+    {
+        var keys = new[] { "a", "b" }.Select(k => $"sprite/{o.name}/{k}").ToArray();
+        foreach (var k in keys) Addressables.Register(k, Sprite.Create(k));
+        RandomSprite visible = null;
+        foreach (var r in new[] { o.visibleSprite, o.fogSprite })
+        {
+            var s = r.gameObject.AddComponent<RandomSprite>();
+            Set(s, "sprites", keys.Select(k => new AssetReferenceSprite(k)).ToArray());
+            Set(s, "hideChance", hideChance);
+            Set(s, "syncSprite", visible);
+            visible ??= s;
+        }
         return o;
     }
 
