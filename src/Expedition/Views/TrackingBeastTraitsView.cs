@@ -62,6 +62,9 @@ namespace BeastBreaker.Expedition
             elementRevealed = false;
             strengthRevealed = false;
             weaknessRevealed = false;
+            // Buffs land after this frame's Update, so a change refreshes the revealed numbers at once.
+            foreach (var stat in new[] { stats.strength, stats.defense, stats.level, stats.aggro })
+                stat.onChanged += _ => { if (statsRevealed) ShowStats(); };
 
             Set(nameText, name);
             Set(statsText, hiddenText);
