@@ -28,6 +28,7 @@ public class BeastTests
     {
         var s = Start();
         var rvc = s.rvc;
+        foreach (var buff in rvc.stats.beastBuffs) buff.type = Buff.Level;
         s.Run("go 2 -1 -1");
         Assert.Equal(V(-1, 2, -1), rvc.beast.coords);
         Assert.Equal(RegionObjectType.Tracks, rvc.region.GetCell(V(0, 2, -2)).regionObject.type);
@@ -136,6 +137,7 @@ public class BeastTests
     public void SettlementFallsOnTurn24AndTheRegionIsLost()
     {
         var s = Start();
+        foreach (var buff in s.rvc.stats.beastBuffs) buff.type = Buff.Level;
         int failed = 0;
         s.rvc.onFailed += () => failed++;
         for (int i = 0; i < 23; i++) s.Run(i % 2 == 0 ? "go 4 -2 -2" : "go 4 -1 -3");
