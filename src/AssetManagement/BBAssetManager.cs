@@ -174,9 +174,6 @@ namespace BeastBreaker.AssetManagement
                 await WaitUntilLoaded(busy.Value);
             }
         }
-
-        /// <summary>Number of loads of the group still running.</summary>
-        public int GetPendingCount(BBAssetGroup group) => GetState(group).pending;
         #endregion
 
         private GroupState GetState(BBAssetGroup group)

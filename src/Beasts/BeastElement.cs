@@ -3,9 +3,6 @@ namespace BeastBreaker.Beasts
     public enum BeastElement
     {
         None,
-        Fire,
-        Water,
-        Earth,
-        Air
+        Earth
     }
 }

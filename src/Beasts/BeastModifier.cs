@@ -14,8 +14,5 @@ namespace BeastBreaker.Beasts
 
         public Type type = Type.None;
         public BeastConditionType conditionType;
-
-        /// <summary>False for the hidden sentinel used when conditions are not revealed.</summary>
-        public bool hasKnownCondition => System.Enum.IsDefined(typeof(BeastConditionType), conditionType);
     }
 }

@@ -23,19 +23,12 @@ namespace BeastBreaker.Characters
         /// Group that loads made for this portrait are counted in.
         /// </summary>
         public BBAssetGroup assetGroup { get; set; }
-        public CharacterExpression expression { get; private set; }
-        public bool isInstant { get; private set; }
-        public bool isVisible { get; private set; }
 
         /// <summary>
-        /// Stores the expression and shows its sprite when one is set up.
+        /// Shows the expression's sprite when one is set up.
         /// </summary>
         public void SetExpression(CharacterExpression expression, bool instant, bool show)
         {
-            this.expression = expression;
-            isInstant = instant;
-            isVisible = show;
-
             if (portrait == null) return;
             if (expressions != null)
             {

@@ -7,7 +7,6 @@ namespace BeastBreaker
     public class ShakeDefinition
     {
         public float amplitude = 0.5f;
-        public float frequency = 20f;
         public float duration = 0.3f;
 
         public override string ToString() => $"amplitude {amplitude}, duration {duration}s";

@@ -3,9 +3,6 @@ namespace BeastBreaker.Data
     public enum Biome
     {
         Plains,
-        Tutorial,
-        Forest,
-        Mountains,
-        Swamp
+        Tutorial
     }
 }

@@ -9,10 +9,5 @@ namespace BeastBreaker.Data
     {
         /// <summary>Text of each clue, in the order they are found.</summary>
         public string[] clueTexts = new string[0];
-
-        public string GetClueText(int index)
-        {
-            return index >= 0 && index < clueTexts.Length ? clueTexts[index] : string.Empty;
-        }
     }
 }

@@ -8,7 +8,6 @@ namespace BeastBreaker.Data
     public class CompanionDataInstance
     {
         public CompanionData data;
-        public bool isUpgraded;
 
         /// <summary>
         /// Tooltip with the name as title and the chosen parts in the description.

@@ -22,7 +22,6 @@ namespace BeastBreaker.DebugTools
         public TextView valueText;
         public ToggleButton confirmValueButton;
 
-        private readonly List<DebugTool> tools = new List<DebugTool>();
         private readonly List<GameObject> toolButtons = new List<GameObject>();
         private readonly List<GameObject> choiceButtons = new List<GameObject>();
 
@@ -31,9 +30,6 @@ namespace BeastBreaker.DebugTools
         private string enteredValue = string.Empty;
         private bool isConfirmHooked;
 
-        public IReadOnlyList<DebugTool> currentTools => tools;
-        public bool isShowing => gameObject.activeInHierarchy;
-        public bool isChoicePopupOpen => pendingChoice != null;
         public bool isValuePopupOpen => pendingValue != null;
 
         private void Awake()
@@ -73,7 +69,6 @@ namespace BeastBreaker.DebugTools
             }
         }
 
-        /// <summary>Replaces the tool buttons.</summary>
         public void SetTools(IEnumerable<DebugTool> newTools)
         {
             EnsureLayout();
@@ -82,12 +77,10 @@ namespace BeastBreaker.DebugTools
                 Destroy(button);
             }
             toolButtons.Clear();
-            tools.Clear();
 
             foreach (var tool in newTools)
             {
                 var captured = tool;
-                tools.Add(tool);
                 toolButtons.Add(CreateButton(tool.name, tool.name, toolButtonParent, () => Execute(captured)));
             }
         }
@@ -247,7 +240,6 @@ namespace BeastBreaker.DebugTools
             return child;
         }
 
-        /// <summary>A button with a label, confirmed through ToggleButton.onConfirm.</summary>
         private static GameObject CreateButton(string buttonName, string label, Transform parent, Action onConfirm)
         {
             var buttonObject = new GameObject(buttonName);

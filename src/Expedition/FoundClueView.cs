@@ -21,8 +21,6 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public string messageFormat = "Found a clue to {0}! ({1}/{2})";
 
-        public bool isShowing { get; private set; }
-
         private bool confirmed;
 
         /// <summary>
@@ -30,7 +28,6 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public async Task Resolve(ExpeditionData expedition)
         {
-            isShowing = true;
             confirmed = false;
 
             string location = expedition != null ? expedition.locationName : "";
@@ -47,7 +44,6 @@ namespace BeastBreaker.Expedition
             finally
             {
                 if (okButton != null) okButton.onConfirm -= OnOk;
-                isShowing = false;
             }
         }
 

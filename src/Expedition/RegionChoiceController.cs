@@ -38,7 +38,6 @@ namespace BeastBreaker.Expedition
         public ToggleButtonGroup buttonGroup;
 
         public bool isShowingChoice { get; private set; }
-        public RegionChoice lastChoice { get; private set; }
 
         private RegionChoice pendingChoice;
 
@@ -109,7 +108,6 @@ namespace BeastBreaker.Expedition
                     if (answered) return true;
                     if (GalnefenInput.I.IsConfirmButtonDown("Default"))
                     {
-                        // The confirm key presses the selected button of the focused group.
                         var selected = buttonGroup != null && buttonGroup.isFocused ? buttonGroup.selected : null;
                         if (second != null && selected == second)
                         {
@@ -140,7 +138,6 @@ namespace BeastBreaker.Expedition
                 isShowingChoice = false;
             }
 
-            lastChoice = pendingChoice;
             return pendingChoice;
         }
 

@@ -23,7 +23,6 @@ namespace BeastBreaker.Expedition
         public SpriteRenderer fogSprite;
 
         public Vector3Int coords { get; set; }
-        public bool isInFog { get; private set; }
         public bool isFacingRight { get; private set; } = true;
 
         /// <summary>
@@ -64,7 +63,6 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public void SetIsInFog(bool inFog)
         {
-            isInFog = inFog;
             if (visibleSprite != null) visibleSprite.enabled = !inFog;
             if (fogSprite != null) fogSprite.enabled = inFog;
         }

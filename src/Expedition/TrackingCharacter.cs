@@ -22,7 +22,6 @@ namespace BeastBreaker.Expedition
         /// Name of the animation state playing now.
         /// </summary>
         public string state { get; private set; } = Idle;
-        public bool isFacingRight { get; private set; } = true;
 
         private int stateId;
         private Task stateTask = Task.CompletedTask;
@@ -64,7 +63,6 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public void SetFacing(bool faceRight)
         {
-            isFacingRight = faceRight;
             if (spriteRenderer != null) spriteRenderer.flipX = !faceRight;
         }
     }

@@ -21,8 +21,6 @@ namespace BeastBreaker.Expedition
         /// True from the moment a dialogue is requested until the last queued one closes.
         /// </summary>
         public bool isPlayingDialogue => pendingCount > 0;
-        public DialogueData currentDialogue { get; private set; }
-        public int currentLineIndex { get; private set; } = -1;
 
         private int pendingCount;
         private Task queue = Task.CompletedTask;
@@ -99,7 +97,6 @@ namespace BeastBreaker.Expedition
 
             if (data == null || data.lines == null || data.lines.Length == 0) return;
 
-            currentDialogue = data;
             if (panel != null) panel.SetActive(true);
             // The crafting screen reads confirm in its own Update; the shown line takes the press.
             RegionViewController.I.recipesViewController.enabled = false;
@@ -108,7 +105,6 @@ namespace BeastBreaker.Expedition
             {
                 for (int i = 0; i < data.lines.Length; i++)
                 {
-                    currentLineIndex = i;
                     if (lineText != null) lineText.SetString(data.lines[i]);
 
                     // The press that advanced the previous line (or opened the dialogue) must
@@ -119,8 +115,6 @@ namespace BeastBreaker.Expedition
             }
             finally
             {
-                currentLineIndex = -1;
-                currentDialogue = null;
                 if (lineText != null) lineText.SetString(null);
                 if (panel != null) panel.SetActive(false);
                 RegionViewController.I.recipesViewController.enabled = true;

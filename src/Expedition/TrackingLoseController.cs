@@ -11,11 +11,8 @@ namespace BeastBreaker.Expedition
         public TextView messageText;
         public string message = "The beast destroyed the settlement. The hunt has failed.";
 
-        public bool isShowing { get; private set; }
-
         public void Show()
         {
-            isShowing = true;
             if (messageText != null) messageText.SetString(message);
             (panel != null ? panel : gameObject).SetActive(true);
         }

@@ -19,7 +19,6 @@ namespace BeastBreaker.Expedition
 
         public List<TrackingCharacter> characters { get; } = new();
         public RegionCell currentCell { get; private set; }
-        public bool isTraveling { get; private set; }
 
         private void Update()
         {
@@ -80,35 +79,27 @@ namespace BeastBreaker.Expedition
             if (path == null || path.Count == 0) return;
 
             var view = GetView();
-            isTraveling = true;
-            try
+            // Everyone walks bunched on the cell centre.
+            if (skipper != null) skipper.localPosition = Vector3.zero;
+            foreach (var character in characters)
             {
-                // Everyone walks bunched on the cell centre.
-                if (skipper != null) skipper.localPosition = Vector3.zero;
-                foreach (var character in characters)
-                {
-                    if (character != null) character.transform.localPosition = Vector3.zero;
-                }
-
-                int start = path[0] == currentCell ? 1 : 0;
-                for (int i = start; i < path.Count; i++)
-                {
-                    await Await.Seconds(stepSeconds);
-
-                    if (view != null)
-                    {
-                        Vector3 target = view.CoordsToWorld(path[i].coords);
-                        if (target.x != transform.localPosition.x) SetFacing(target.x > transform.localPosition.x);
-                        transform.localPosition = target;
-                    }
-
-                    currentCell = path[i];
-                    SoundController.I.PlayOneShot(moveSound);
-                }
+                if (character != null) character.transform.localPosition = Vector3.zero;
             }
-            finally
+
+            int start = path[0] == currentCell ? 1 : 0;
+            for (int i = start; i < path.Count; i++)
             {
-                isTraveling = false;
+                await Await.Seconds(stepSeconds);
+
+                if (view != null)
+                {
+                    Vector3 target = view.CoordsToWorld(path[i].coords);
+                    if (target.x != transform.localPosition.x) SetFacing(target.x > transform.localPosition.x);
+                    transform.localPosition = target;
+                }
+
+                currentCell = path[i];
+                SoundController.I.PlayOneShot(moveSound);
             }
 
             GetIntoFormation(path[path.Count - 1]);

@@ -12,11 +12,8 @@ namespace BeastBreaker.Expedition
         public TextView costText;
         public TextView descriptionText;
 
-        public object data { get; private set; }
-
         public void Clear()
         {
-            data = null;
             Set(nameText, null);
             Set(costText, null);
             Set(descriptionText, null);
@@ -29,7 +26,7 @@ namespace BeastBreaker.Expedition
                 Clear();
                 return;
             }
-            Show(consumable, consumable.displayName, consumable.craftCost, consumable.description);
+            Show(consumable.displayName, consumable.craftCost, consumable.description);
         }
 
         public void SetData(EssenceData essence)
@@ -39,12 +36,11 @@ namespace BeastBreaker.Expedition
                 Clear();
                 return;
             }
-            Show(essence, essence.displayName, essence.craftCost, essence.description);
+            Show(essence.displayName, essence.craftCost, essence.description);
         }
 
-        private void Show(object data, string displayName, int cost, string description)
+        private void Show(string displayName, int cost, string description)
         {
-            this.data = data;
             Set(nameText, displayName);
             Set(costText, $"Cost: {cost}");
             Set(descriptionText, description);

@@ -20,9 +20,6 @@ namespace BeastBreaker.Expedition
         public TextView nameText;
         public TextView costText;
         public Image icon;
-        /// <summary>
-        /// Shown while the recipe cannot be crafted.
-        /// </summary>
         public GameObject cannotCraftOverlay;
         public string freeText = "Free";
 
@@ -32,9 +29,6 @@ namespace BeastBreaker.Expedition
         /// The ConsumableData or EssenceData shown, or null for a blank slot.
         /// </summary>
         public object data { get; private set; }
-        public bool isFree { get; private set; }
-        public bool canCraft { get; private set; }
-        public bool isContentsVisible { get; private set; } = true;
 
         private bool wasSelected;
 
@@ -84,7 +78,6 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public void SetContentsVisible(bool visible)
         {
-            isContentsVisible = visible;
             if (contents != null) contents.SetActive(visible);
             if (!visible)
             {
@@ -97,14 +90,12 @@ namespace BeastBreaker.Expedition
 
         public void SetCanCraft(bool canCraft)
         {
-            this.canCraft = canCraft;
             if (cannotCraftOverlay != null) cannotCraftOverlay.SetActive(!canCraft);
         }
 
         private void Show(object data, string displayName, int cost, AssetReferenceSprite iconRef, bool isFree)
         {
             this.data = data;
-            this.isFree = isFree;
             SetContentsVisible(true);
             Set(nameText, displayName);
             Set(costText, isFree ? freeText : cost.ToString());

@@ -12,7 +12,6 @@ namespace BeastBreaker.Resources
         public int amount { get; private set; }
         public int max { get; private set; }
 
-        /// <summary>amount / max, 0 when max is 0.</summary>
         public float percent => max == 0 ? 0f : (float)amount / max;
 
         /// <summary>Raised and awaited after every gain (including an increase by SetAmount).</summary>
@@ -33,7 +32,7 @@ namespace BeastBreaker.Resources
         /// </summary>
         public async Task<bool> Gain(int amount, bool animate = true)
         {
-            var change = ChangeBy(Math.Max(0, amount), animate);
+            var change = ChangeBy(Math.Max(0, amount));
             if (change == null)
             {
                 return false;
@@ -43,10 +42,9 @@ namespace BeastBreaker.Resources
             return true;
         }
 
-        /// <summary>Removes down to 0.</summary>
         public async Task Lose(int amount)
         {
-            var change = ChangeBy(-Math.Max(0, amount), true);
+            var change = ChangeBy(-Math.Max(0, amount));
             if (change != null)
             {
                 await RaiseAsync(change);
@@ -59,7 +57,7 @@ namespace BeastBreaker.Resources
         /// </summary>
         public void SetAmount(int amount)
         {
-            var change = ChangeBy(Math.Clamp(amount, 0, max) - this.amount, true);
+            var change = ChangeBy(Math.Clamp(amount, 0, max) - this.amount);
             if (change != null)
             {
                 RaiseAndForget(change);
@@ -70,7 +68,7 @@ namespace BeastBreaker.Resources
 
         public override string ToString() => $"{amount}/{max}";
 
-        private ResourceChangeRecord ChangeBy(int delta, bool animate)
+        private ResourceChangeRecord ChangeBy(int delta)
         {
             var previous = amount;
             amount = Math.Clamp(amount + delta, 0, max);
@@ -81,10 +79,7 @@ namespace BeastBreaker.Resources
 
             return new ResourceChangeRecord
             {
-                changeAmount = amount - previous,
-                previousAmount = previous,
-                newAmount = amount,
-                animate = animate
+                changeAmount = amount - previous
             };
         }
 

@@ -7,9 +7,5 @@ namespace BeastBreaker.Resources
     {
         /// <summary>Actual change after clamping; negative for a loss.</summary>
         public int changeAmount;
-        public int previousAmount;
-        public int newAmount;
-        /// <summary>The flag given to Gain; views may skip their animation when false.</summary>
-        public bool animate = true;
     }
 }

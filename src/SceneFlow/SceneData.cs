@@ -15,7 +15,6 @@ namespace Shared
 
         public IReadOnlyList<object> allItems => items;
 
-        /// <summary>The first item of type T, or null when there is none.</summary>
         public T GetData<T>() where T : class
         {
             return items.OfType<T>().FirstOrDefault();

@@ -2,7 +2,6 @@ namespace Shared
 {
     public enum SceneID
     {
-        Tracking,
         Battle
     }
 }

@@ -14,27 +14,21 @@ namespace Shared
         public class SceneTransitionMetadata
         {
             public bool justLoadedSave;
-            public SceneID fromScene;
         }
 
         public event Action<SceneID, SceneData> onTransition;
 
-        public bool isSceneSetUp { get; private set; }
-        public SceneID? lastTransition { get; private set; }
         public SceneData lastSceneData { get; private set; }
 
         /// <summary>Called by a scene once it is ready; ends the loading screen.</summary>
         public Task MarkSceneAsSetUp(bool isSetUp)
         {
-            isSceneSetUp = isSetUp;
             Debug.Log(isSetUp ? "Scene set up" : "Scene not set up");
             return Task.CompletedTask;
         }
 
         public void TransitionToScene(SceneID id, params object[] data)
         {
-            isSceneSetUp = false;
-            lastTransition = id;
             lastSceneData = new SceneData(data);
             Debug.Log($"Scene transition: {id}");
             onTransition?.Invoke(id, lastSceneData);

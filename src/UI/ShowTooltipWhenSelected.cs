@@ -11,9 +11,6 @@ namespace BeastBreaker.UI
     {
         public ToggleButton button;
 
-        /// <summary>
-        /// The tooltip this view shows now, or null.
-        /// </summary>
         public TooltipDetail shownTooltip { get; private set; }
 
         private bool wasSelected;
@@ -51,14 +48,11 @@ namespace BeastBreaker.UI
             if (detail == null) return;
 
             shownTooltip = detail;
-            TooltipData.Show(detail, this);
         }
 
         protected void OnDeselected()
         {
-            if (shownTooltip == null) return;
             shownTooltip = null;
-            TooltipData.Hide(this);
         }
 
         protected abstract TooltipDetail GetTooltipDetails();

@@ -7,17 +7,5 @@ namespace BeastBreaker.UI
     {
         public string title;
         public string description;
-
-        public TooltipDetail()
-        {
-        }
-
-        public TooltipDetail(string title, string description)
-        {
-            this.title = title;
-            this.description = description;
-        }
-
-        public override string ToString() => $"{title}: {description}";
     }
 }

@@ -14,7 +14,6 @@ namespace Expedition
         public float stepSeconds = 0.1f;
 
         public bool isShowing { get; private set; }
-        public bool isMoving { get; private set; }
 
         public async Task Show()
         {
@@ -31,20 +30,12 @@ namespace Expedition
         {
             if (path == null || path.Count == 0) return;
 
-            isMoving = true;
-            try
+            int start = path.Count > 1 ? 1 : 0;
+            for (int i = start; i < path.Count; i++)
             {
-                int start = path.Count > 1 ? 1 : 0;
-                for (int i = start; i < path.Count; i++)
-                {
-                    await Await.Seconds(stepSeconds);
-                    var cellView = RegionViewController.I.view.GetViewForCell(path[i]);
-                    if (cellView != null) transform.position = cellView.transform.position;
-                }
-            }
-            finally
-            {
-                isMoving = false;
+                await Await.Seconds(stepSeconds);
+                var cellView = RegionViewController.I.view.GetViewForCell(path[i]);
+                if (cellView != null) transform.position = cellView.transform.position;
             }
         }
 

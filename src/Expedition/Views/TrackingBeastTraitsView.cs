@@ -25,13 +25,9 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public event Action onNavigateAway;
 
-        public string beastName { get; private set; }
         public BeastStats stats { get; private set; }
         public BeastElement element { get; private set; }
         public bool statsRevealed { get; private set; }
-        public bool elementRevealed { get; private set; }
-        public bool strengthRevealed { get; private set; }
-        public bool weaknessRevealed { get; private set; }
 
         private void Awake()
         {
@@ -55,13 +51,9 @@ namespace BeastBreaker.Expedition
 
         public void SetBeastStats(string name, BeastStats stats, BeastElement element)
         {
-            beastName = name;
             this.stats = stats;
             this.element = element;
             statsRevealed = false;
-            elementRevealed = false;
-            strengthRevealed = false;
-            weaknessRevealed = false;
             // Buffs land after this frame's Update, so a change refreshes the revealed numbers at once.
             foreach (var stat in new[] { stats.strength, stats.defense, stats.level, stats.aggro })
                 stat.onChanged += _ => { if (statsRevealed) ShowStats(); };
@@ -81,7 +73,6 @@ namespace BeastBreaker.Expedition
 
         public void RevealElement()
         {
-            elementRevealed = true;
             Set(elementText, element.ToString());
         }
 
@@ -91,12 +82,10 @@ namespace BeastBreaker.Expedition
 
             if (type == BeastModifier.Type.Strength)
             {
-                strengthRevealed = true;
                 Set(strengthText, Describe(stats.strengthModifier));
             }
             else if (type == BeastModifier.Type.Weakness)
             {
-                weaknessRevealed = true;
                 Set(weaknessText, Describe(stats.weaknessModifier));
             }
         }

@@ -16,8 +16,6 @@ namespace BeastBreaker.Expedition
         public PrefabPool entryPool;
         public string unknownText = "???";
 
-        public Region region { get; private set; }
-
         private readonly List<TextView> entries = new();
         private RegionStats stats;
 
@@ -36,7 +34,6 @@ namespace BeastBreaker.Expedition
         {
             if (stats != null) stats.onUpdateBuff -= OnUpdateBuff;
 
-            this.region = region;
             stats = region.stats;
             stats.onUpdateBuff += OnUpdateBuff;
 

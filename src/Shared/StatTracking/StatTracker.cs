@@ -19,14 +19,11 @@ namespace BeastBreaker.Shared.StatTracking
             }
         }
 
-        /// <summary>Adds delta (may be negative); registers the stat first if needed.</summary>
         public void ModifyStat(StatId id, int delta)
         {
             RegisterStat(id);
             Find(id).value += delta;
         }
-
-        public int GetStat(StatId id) => Find(id)?.value ?? 0;
 
         private StatData Find(StatId id) => stats.Find(x => x.id == id);
     }

@@ -11,8 +11,6 @@ namespace BeastBreaker.Shared.Tutorial
         public TextView textView;
         public string message;
 
-        public bool isShowing => gameObject.activeSelf;
-
         public Task Show()
         {
             if (textView != null && !string.IsNullOrEmpty(message))
