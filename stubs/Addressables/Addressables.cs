@@ -13,8 +13,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public readonly TaskCompletionSource<T> source = new TaskCompletionSource<T>();
         public T result;
         public AsyncOperationStatus status;
-        public Exception exception;
-        public Action<AsyncOperationHandle<T>> completed;
         public Action runNow;
 
         public bool isDone => status != AsyncOperationStatus.None;
@@ -24,25 +22,15 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             if (isDone) return;
             result = value;
             status = AsyncOperationStatus.Succeeded;
-            Done();
             source.TrySetResult(value);
         }
 
         public void Fail(Exception e)
         {
             if (isDone) return;
-            exception = e;
             status = AsyncOperationStatus.Failed;
             Debug.LogException(e);
-            Done();
             source.TrySetException(e);
-        }
-
-        private void Done()
-        {
-            var handlers = completed;
-            completed = null;
-            if (handlers != null) EngineLoop.SafeInvoke(() => handlers(new AsyncOperationHandle<T>(this)));
         }
     }
 
@@ -53,22 +41,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal AsyncOperationHandle(LoadOperation<TObject> op) { this.op = op; }
 
         public Task<TObject> Task => op.source.Task;
-        public TObject Result => op.result;
-        public bool IsDone => op.isDone;
-        public AsyncOperationStatus Status => op.status;
-        public Exception OperationException => op.exception;
-        public float PercentComplete => op.isDone ? 1f : 0f;
-        public bool IsValid() => op != null;
-
-        public event Action<AsyncOperationHandle<TObject>> Completed
-        {
-            add
-            {
-                if (op.isDone) value(this);
-                else op.completed += value;
-            }
-            remove => op.completed -= value;
-        }
 
         /// Finishes the load now instead of on the next frame.
         public TObject WaitForCompletion()
@@ -156,29 +128,6 @@ namespace UnityEngine.AddressableAssets
             EngineLoop.AtFrame(Time.frameCount + 1, () => op.runNow());
             return new AsyncOperationHandle<IList<TObject>>(op);
         }
-
-        /// Loads the prefab and instantiates it (live) when the load completes.
-        public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false, bool trackHandle = true)
-        {
-            var load = LoadAssetAsync<GameObject>(key);
-            var op = new LoadOperation<GameObject>();
-            op.runNow = () =>
-            {
-                var prefab = load.WaitForCompletion();
-                if (load.Status == AsyncOperationStatus.Succeeded) op.Succeed(Object.Instantiate(prefab, parent, instantiateInWorldSpace));
-                else op.Fail(load.OperationException);
-            };
-            load.Completed += _ => op.runNow();
-            return new AsyncOperationHandle<GameObject>(op);
-        }
-
-        public static void Release<TObject>(TObject obj) { }
-        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { }
-        public static bool ReleaseInstance(GameObject instance)
-        {
-            Object.Destroy(instance);
-            return true;
-        }
     }
 
     /// A serialized key to an addressable asset; RuntimeKey is the GUID.
@@ -186,22 +135,13 @@ namespace UnityEngine.AddressableAssets
     public class AssetReference
     {
         [SerializeField] protected internal string m_AssetGUID = "";
-        [SerializeField] private string m_SubObjectName;
 
         public AssetReference() { }
         public AssetReference(string guid) { m_AssetGUID = guid ?? ""; }
 
-        public virtual string AssetGUID => m_AssetGUID;
-        public string SubObjectName { get => m_SubObjectName; set => m_SubObjectName = value; }
         public virtual object RuntimeKey => m_AssetGUID;
         public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
 
-        public AsyncOperationHandle<TObject> LoadAssetAsync<TObject>() => Addressables.LoadAssetAsync<TObject>(RuntimeKey);
-
-        public AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false)
-            => Addressables.InstantiateAsync(RuntimeKey, parent, instantiateInWorldSpace);
-
-        public virtual void ReleaseAsset() { }
         public override string ToString() => $"[{m_AssetGUID}]";
     }
 
@@ -210,8 +150,6 @@ namespace UnityEngine.AddressableAssets
     {
         public AssetReferenceT() { }
         public AssetReferenceT(string guid) : base(guid) { }
-
-        public AsyncOperationHandle<TObject> LoadAssetAsync() => LoadAssetAsync<TObject>();
     }
 
     [Serializable]

@@ -10,7 +10,6 @@ namespace DG.Tweening
     public abstract class Tween
     {
         public TweenCallback onComplete;
-        public TweenCallback onKill;
 
         private bool killed, complete;
         private TaskCompletionSource<bool> finished;
@@ -24,19 +23,6 @@ namespace DG.Tweening
             if (killed) return Task.CompletedTask;
             finished ??= new TaskCompletionSource<bool>();
             return finished.Task;
-        }
-
-        /// Stops the tween; with complete=true it first jumps to the end and runs onComplete.
-        public void Kill(bool complete = false)
-        {
-            if (killed) return;
-            if (complete && !this.complete) Finish();
-            else End();
-        }
-
-        public void Complete()
-        {
-            if (!killed && !complete) Finish();
         }
 
         internal abstract void Tick(float dt);
@@ -59,14 +45,7 @@ namespace DG.Tweening
             if (killed) return;
             killed = true;
             EngineLoop.tweens.Remove(this);
-            try
-            {
-                onKill?.Invoke();
-            }
-            finally
-            {
-                finished?.TrySetResult(true);
-            }
+            finished?.TrySetResult(true);
         }
     }
 
@@ -109,40 +88,9 @@ namespace DG.Tweening
         }
     }
 
-    public static class DOTween
-    {
-        public static Tweener To(Func<float> getter, Action<float> setter, float endValue, float duration)
-            => new FloatTweener(getter, setter, endValue, duration);
-
-        public static int KillAll(bool complete = false)
-        {
-            var all = EngineLoop.tweens.ToArray();
-            foreach (var t in all) t.Kill(complete);
-            return all.Length;
-        }
-    }
-
     public static class ShortcutExtensions
     {
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
             => new FloatTweener(() => target.alpha, a => target.alpha = a, endValue, duration);
-
-        public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
-            => new FloatTweener(() => target.color.a, a => target.color = new Color(target.color.r, target.color.g, target.color.b, a), endValue, duration);
-    }
-
-    public static class TweenSettingsExtensions
-    {
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onComplete = action;
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onKill = action;
-            return t;
-        }
     }
 }

@@ -4,14 +4,12 @@ using UnityEngine;
 
 namespace FMOD
 {
-    public enum RESULT { OK, ERR_INVALID_HANDLE, ERR_EVENT_NOTFOUND }
+    public enum RESULT { OK, ERR_INVALID_HANDLE }
 }
 
 namespace FMOD.Studio
 {
-    public enum STOP_MODE { ALLOWFADEOUT, IMMEDIATE }
-
-    public enum PLAYBACK_STATE { PLAYING, SUSTAINING, STOPPED, STARTING, STOPPING }
+    public enum STOP_MODE { ALLOWFADEOUT }
 
     /// A handle to one event instance; default(EventInstance) is invalid.
     public struct EventInstance
@@ -26,8 +24,6 @@ namespace FMOD.Studio
         public RESULT start() => Log("start");
         public RESULT stop(STOP_MODE mode) => Log($"stop {mode}");
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => Log($"set {name}={value.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
-        public RESULT setPaused(bool paused) => Log(paused ? "pause" : "resume");
-        public RESULT setVolume(float volume) => Log($"volume {volume.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
 
         public RESULT release()
         {

@@ -30,9 +30,7 @@ public class AsyncCallback
     }
 
     public static AsyncCallback operator +(AsyncCallback callback, Action handler) => Callbacks.Add(callback, handler);
-    public static AsyncCallback operator +(AsyncCallback callback, Func<Task> handler) => Callbacks.Add(callback, handler);
     public static AsyncCallback operator -(AsyncCallback callback, Action handler) => Callbacks.Remove(callback, handler);
-    public static AsyncCallback operator -(AsyncCallback callback, Func<Task> handler) => Callbacks.Remove(callback, handler);
 
     internal List<Delegate> list => handlers;
 }
@@ -86,9 +84,6 @@ public class AsyncCallback<T1, T2>
     }
 
     public static AsyncCallback<T1, T2> operator +(AsyncCallback<T1, T2> callback, Action<T1, T2> handler) => Callbacks.Add(callback, handler);
-    public static AsyncCallback<T1, T2> operator +(AsyncCallback<T1, T2> callback, Func<T1, T2, Task> handler) => Callbacks.Add(callback, handler);
-    public static AsyncCallback<T1, T2> operator -(AsyncCallback<T1, T2> callback, Action<T1, T2> handler) => Callbacks.Remove(callback, handler);
-    public static AsyncCallback<T1, T2> operator -(AsyncCallback<T1, T2> callback, Func<T1, T2, Task> handler) => Callbacks.Remove(callback, handler);
 
     internal List<Delegate> list => handlers;
 }
@@ -124,12 +119,6 @@ internal static class Callbacks
     }
 
     public static AsyncCallback<T> Remove<T>(AsyncCallback<T> callback, Delegate handler)
-    {
-        if (callback != null) RemoveLast(callback.list, handler);
-        return callback;
-    }
-
-    public static AsyncCallback<T1, T2> Remove<T1, T2>(AsyncCallback<T1, T2> callback, Delegate handler)
     {
         if (callback != null) RemoveLast(callback.list, handler);
         return callback;

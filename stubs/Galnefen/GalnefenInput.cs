@@ -11,11 +11,6 @@ namespace GalnefenInputUtility
     public struct Pointer
     {
         public Vector2 screenPosition;
-
-        public Pointer(Vector2 screenPosition)
-        {
-            this.screenPosition = screenPosition;
-        }
     }
 
     /// <summary>Which device family is in use; the stand-in defaults to pad/keyboard.</summary>
@@ -74,12 +69,6 @@ namespace GalnefenInputUtility
         {
             Hook();
             queuedActions.Add(action);
-        }
-
-        /// <summary>Places the active pointer; null means no pointer is active.</summary>
-        public void SetPointer(Vector2? screenPosition)
-        {
-            pointer = screenPosition.HasValue ? new Pointer(screenPosition.Value) : (Pointer?)null;
         }
 
         //----------------------------------------------------------------------

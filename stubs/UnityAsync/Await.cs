@@ -13,9 +13,6 @@ namespace UnityAsync
         /// Resumes once game time has advanced by `duration`.
         public static SecondsAwaitable Seconds(float duration) => new SecondsAwaitable(Time.timeAsDouble + duration);
 
-        /// Completes at once if the predicate already holds, else it is checked once a frame.
-        public static UntilAwaitable Until(Func<bool> condition) => new UntilAwaitable(condition);
-
         public static UntilAwaitable Until<TState>(TState state, Func<TState, bool> condition) => new UntilAwaitable(() => condition(state));
 
         public readonly struct NextUpdateAwaitable : ICriticalNotifyCompletion

@@ -13,24 +13,15 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner?.transform;
-        public string tag { get => owner.tag; set => owner.tag = value; }
 
         /// Behaviour overrides this; other components count as always enabled.
         internal virtual bool isEnabledFlag => true;
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => owner.GetComponentsInChildren(includeInactive, results);
-        public T GetComponentInParent<T>() => owner.GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => owner.GetComponentInParent<T>(includeInactive);
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
-        public bool CompareTag(string t) => owner.CompareTag(t);
     }
 
     public class Behaviour : Component
@@ -50,8 +41,6 @@ namespace UnityEngine
                 if (owner != null && owner.isLive) Lifecycle.Refresh(this);
             }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && owner != null && owner.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -74,25 +63,18 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
-
         public void StopAllCoroutines()
         {
             foreach (var co in coroutines.ToArray()) co.Stop();
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
-    public class YieldInstruction { }
-
     /// A running coroutine; awaitable through UnityAsync.
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         private readonly MonoBehaviour owner;
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         private Coroutine waitingOn;
-        private double waitUntil = -1;
         internal int lastStepFrame = -1;
         internal bool isDone, isStopped;
         private List<Action> continuations;
@@ -128,11 +110,6 @@ namespace UnityEngine
                     if (waitingOn.isRunning) return;
                     waitingOn = null;
                 }
-                if (waitUntil >= 0)
-                {
-                    if (!EngineLoop.TimeReached(waitUntil)) return;
-                    waitUntil = -1;
-                }
                 var top = stack.Peek();
                 bool moved;
                 try
@@ -160,9 +137,6 @@ namespace UnityEngine
                     case Coroutine other:
                         if (other.isRunning) { waitingOn = other; return; }
                         continue;
-                    case WaitForSeconds w:
-                        waitUntil = Time.timeAsDouble + w.seconds;
-                        return;
                     default:
                         return; // null or anything else: next frame
                 }
@@ -178,13 +152,5 @@ namespace UnityEngine
             if (list == null) return;
             foreach (var k in list) EngineLoop.SafeInvoke(k);
         }
-
-        internal bool isWaitingOnTime => waitUntil >= 0;
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 }

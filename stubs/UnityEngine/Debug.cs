@@ -12,10 +12,6 @@ namespace UnityEngine
         /// Receives every Debug line; the stand-in prints nothing itself.
         public static event LogCallback logMessageReceived;
 
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static int targetFrameRate { get; set; } = 60;
-
         internal static void Emit(string condition, string stackTrace, LogType type)
         {
             var handlers = logMessageReceived;
@@ -39,14 +35,9 @@ namespace UnityEngine
         private static string Text(object message) => message == null ? "Null" : message.ToString();
 
         public static void Log(object message) => Application.Emit(Text(message), "", LogType.Log);
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Application.Emit(Text(message), "", LogType.Warning);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Application.Emit(Text(message), "", LogType.Error);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 
         public static void LogException(Exception exception)
         {
@@ -54,33 +45,17 @@ namespace UnityEngine
             Application.Emit($"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "", LogType.Exception);
         }
 
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-
         public static void Assert(bool condition)
         {
             if (!condition) Application.Emit("Assertion failed", "", LogType.Assert);
         }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition) Application.Emit(Text(message), "", LogType.Assert);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
     }
 
     /// Fixed step of 1/60 s per frame.
     public static class Time
     {
         public static float deltaTime => EngineLoop.DeltaTime;
-        public static float unscaledDeltaTime => EngineLoop.DeltaTime;
-        public static float smoothDeltaTime => EngineLoop.DeltaTime;
-        public static float fixedDeltaTime => EngineLoop.DeltaTime;
-        public static float time => (float)EngineLoop.time;
         public static double timeAsDouble => EngineLoop.time;
-        public static float unscaledTime => (float)EngineLoop.time;
-        public static float realtimeSinceStartup => (float)EngineLoop.time;
         public static int frameCount => EngineLoop.frameCount;
     }
 
@@ -99,19 +74,8 @@ namespace UnityEngine
             return minInclusive - (int)(rng.NextDouble() * ((long)minInclusive - maxExclusive));
         }
 
-        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
-
         /// In [0, 1].
         public static float value => (float)rng.NextDouble();
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float a = value * 2f * Mathf.PI, r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-            }
-        }
     }
 
     public static class Screen

@@ -121,17 +121,6 @@ namespace UnityEngine
             for (int i = 0; i < n; i++) RunFrame();
         }
 
-        /// True once done() holds; checked before each frame and after the last.
-        public static bool RunUntil(Func<bool> done, int maxFrames = 10000)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (done()) return true;
-                RunFrame();
-            }
-            return done();
-        }
-
         /// Runs at least one frame, then frames until nothing timed is pending. Returns the frames run.
         public static int RunUntilIdle(int maxFrames = 6000)
         {

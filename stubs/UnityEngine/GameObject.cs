@@ -48,10 +48,8 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activeFlag;
         public bool activeInHierarchy => activeFlag && (transform?.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public SceneManagement.Scene scene => default;
 
         /// True for prefabs/assets (EngineLoop.MakeAsset) and everything under them.
         internal bool isAsset
@@ -97,15 +95,6 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in components)
-            {
-                if (type.IsInstanceOfType(c) && !IsNull(c)) return c;
-            }
-            return null;
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
@@ -122,14 +111,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) return default;
@@ -143,8 +124,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
@@ -152,30 +131,11 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            CollectInChildren(results, includeInactive);
-        }
-
         private void CollectInChildren<T>(List<T> list, bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) return;
             list.AddRange(GetComponents<T>());
             foreach (Transform child in transform) child.gameObject.CollectInChildren(list, includeInactive);
-        }
-
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                var found = t.gameObject.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default;
         }
 
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
@@ -187,27 +147,6 @@ namespace UnityEngine
             }
             return list.ToArray();
         }
-
-        public bool CompareTag(string t) => tag == t;
-
-        public static GameObject Find(string name)
-        {
-            foreach (var go in all)
-            {
-                if (!IsNull(go) && !go.isAsset && go.activeInHierarchy && go.name == name) return go;
-            }
-            return null;
-        }
     }
 
-}
-
-namespace UnityEngine.SceneManagement
-{
-    /// Only so `gameObject.scene` compiles; there is one implicit scene.
-    public struct Scene
-    {
-        public string name => "Scene";
-        public bool isLoaded => true;
-    }
 }

@@ -38,21 +38,8 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, true);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false);
-
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
             => (T)Cloner.Clone(original, parent, instantiateInWorldSpace);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => Instantiate(original, position, rotation, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            var clone = (T)Cloner.Clone(original, parent, true);
-            var t = clone is GameObject g ? g.transform : (clone as Component)?.transform;
-            if (t != null) t.position = position;
-            return clone;
-        }
 
         /// Deferred to the end of the frame, as in the engine.
         public static void Destroy(Object obj) => Destroy(obj, 0f);
@@ -63,22 +50,6 @@ namespace UnityEngine
             if (t > 0f) EngineLoop.AtTime(Time.timeAsDouble + t, () => Destroy(obj));
             else EngineLoop.QueueDestroy(obj);
         }
-
-        public static void DestroyImmediate(Object obj) => Lifecycle.DestroyNow(obj);
-
-        public static void DontDestroyOnLoad(Object target) { }
-
-        public static T FindObjectOfType<T>() where T : Object => FindAnyObjectByType<T>();
-
-        public static T FindAnyObjectByType<T>() where T : Object
-        {
-            var all = FindObjectsByType<T>(FindObjectsSortMode.None);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static T FindFirstObjectByType<T>() where T : Object => FindAnyObjectByType<T>();
-
-        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None);
 
         /// Live (non-asset) objects whose GameObject is active in the hierarchy.
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object
@@ -97,7 +68,7 @@ namespace UnityEngine
         }
     }
 
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
     /// Data asset. CreateInstance runs field initializers; no messages are sent.
     public class ScriptableObject : Object

@@ -10,7 +10,6 @@ namespace UnityEngine
 
         [SerializeField] private Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         [SerializeField] private float m_OrthographicSize = 5.4f;
-        [SerializeField] private bool m_Orthographic = true;
 
         /// The camera set here while alive, else the first enabled camera.
         public static Camera main
@@ -34,10 +33,6 @@ namespace UnityEngine
         }
 
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
-        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         // World units per screen pixel: the view is 2*orthographicSize high.
         private float unitsPerPixel => m_OrthographicSize * 2f / Screen.height;
@@ -50,45 +45,25 @@ namespace UnityEngine
             return new Ray(origin, Vector3.forward);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 pos)
-        {
-            var r = ScreenPointToRay(pos);
-            return r.origin + Vector3.forward * pos.z;
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 world)
-        {
-            var p = transform.position;
-            return new Vector3((world.x - p.x) / unitsPerPixel + Screen.width / 2f, (world.y - p.y) / unitsPerPixel + Screen.height / 2f, world.z - p.z);
-        }
-
         private void OnEnable() => enabledCameras.Add(this);
         private void OnDisable() => EngineLoop.RemoveRef(enabledCameras, this);
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public sealed class Canvas : Behaviour
     {
         [SerializeField] private Camera m_Camera;
-        [SerializeField] private RenderMode m_RenderMode;
-        [SerializeField] private int m_SortingOrder;
 
         public Camera worldCamera { get => m_Camera; set => m_Camera = value; }
-        public RenderMode renderMode { get => m_RenderMode; set => m_RenderMode = value; }
-        public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_BlocksRaycasts = true;
         [SerializeField] private bool m_IgnoreParentGroups;
 
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
         public bool ignoreParentGroups { get => m_IgnoreParentGroups; set => m_IgnoreParentGroups = value; }
     }
 
@@ -104,30 +79,24 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField] private bool m_Enabled = true;
-        [SerializeField] private int m_SortingOrder;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
-        public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
     }
 
     public sealed class SpriteRenderer : Renderer
     {
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_FlipX, m_FlipY;
+        [SerializeField] private bool m_FlipX;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
         public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-        public bool flipY { get => m_FlipY; set => m_FlipY = value; }
     }
 
     public sealed class ParticleSystem : Component
     {
         [SerializeField] private bool m_PlayOnAwake = true;
-        [SerializeField] private float m_Duration = 1f;
-        [SerializeField] private bool m_Loop;
         private bool playing;
 
         /// Writes go through to the system, as the engine's module structs do.
@@ -138,19 +107,14 @@ namespace UnityEngine
             internal MainModule(ParticleSystem system) { this.system = system; }
 
             public bool playOnAwake { get => system.m_PlayOnAwake; set => system.m_PlayOnAwake = value; }
-            public float duration { get => system.m_Duration; set => system.m_Duration = value; }
-            public bool loop { get => system.m_Loop; set => system.m_Loop = value; }
         }
 
         public MainModule main => new MainModule(this);
-        public bool isPlaying => playing;
-        public bool isStopped => !playing;
 
         public void Play() => Play(true);
         public void Play(bool withChildren) => playing = true;
         public void Stop() => Stop(true);
         public void Stop(bool withChildren) => playing = false;
-        public void Clear() { }
 
         private void OnEnable()
         {

@@ -32,24 +32,9 @@ namespace UnityEngine
             set => local = parentT == null ? value : value - parentT.position;
         }
 
-        public Vector3 localScale { get; set; } = Vector3.one;
-        public Vector3 lossyScale => Vector3.one;
-        public Quaternion rotation { get => Quaternion.identity; set { } }
-        public Quaternion localRotation { get => Quaternion.identity; set { } }
-        public Vector3 eulerAngles { get => Vector3.zero; set { } }
-        public Vector3 localEulerAngles { get => Vector3.zero; set { } }
         public Vector3 forward => Vector3.forward;
-        public Vector3 up => Vector3.up;
-        public Vector3 right => Vector3.right;
 
         public Vector3 TransformPoint(Vector3 p) => position + p;
-        public Vector3 InverseTransformPoint(Vector3 p) => p - position;
-        public Vector3 TransformDirection(Vector3 d) => d;
-        public Vector3 InverseTransformDirection(Vector3 d) => d;
-        public Vector3 TransformVector(Vector3 v) => v;
-        public void Translate(Vector3 delta) => position += delta;
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -74,10 +59,6 @@ namespace UnityEngine
             p?.children.Add(this);
         }
 
-        public void SetPositionAndRotation(Vector3 pos, Quaternion rot) => position = pos;
-
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
@@ -87,16 +68,6 @@ namespace UnityEngine
         }
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.parentT)
-            {
-                if (ReferenceEquals(t, p)) return true;
-            }
-            return false;
-        }
 
         public Transform Find(string n)
         {
@@ -107,27 +78,11 @@ namespace UnityEngine
             return null;
         }
 
-        public void DetachChildren()
-        {
-            foreach (var c in children.ToArray()) c.SetParent(null, true);
-        }
-
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
 
     /// UI transform; only its type matters here (`transform as RectTransform`).
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchoredPosition
-        {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
-
-        public Vector2 sizeDelta { get; set; }
-        public Vector2 anchorMin { get; set; }
-        public Vector2 anchorMax { get; set; }
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
     }
 }
