@@ -5,26 +5,5 @@ namespace BeastBreaker
     {
         public AimingCursor cursor;
         public global::Shared.SceneTransitioner sceneTransitioner;
-
-        public override void Awake()
-        {
-            base.Awake();
-            if (cursor == null)
-            {
-                cursor = GetComponent<AimingCursor>();
-            }
-            if (cursor == null)
-            {
-                cursor = gameObject.AddComponent<AimingCursor>();
-            }
-            if (sceneTransitioner == null)
-            {
-                sceneTransitioner = GetComponent<global::Shared.SceneTransitioner>();
-            }
-            if (sceneTransitioner == null)
-            {
-                sceneTransitioner = gameObject.AddComponent<global::Shared.SceneTransitioner>();
-            }
-        }
     }
 }

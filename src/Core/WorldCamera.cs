@@ -4,18 +4,5 @@ namespace BeastBreaker
     public class WorldCamera : VoSingleton<WorldCamera>
     {
         public CameraShaker shaker;
-
-        public override void Awake()
-        {
-            base.Awake();
-            if (shaker == null)
-            {
-                shaker = GetComponent<CameraShaker>();
-            }
-            if (shaker == null)
-            {
-                shaker = gameObject.AddComponent<CameraShaker>();
-            }
-        }
     }
 }

@@ -8,14 +8,13 @@ namespace BeastBreaker.DebugTools
     /// <summary>
     /// The debug view: one button per tool (named after the tool), a choice popup whose buttons
     /// are all named "Choice" (in option order), and a value popup (SubmitValue, then the
-    /// "ConfirmValue" button or the confirm input). Missing parts are created on first use.
+    /// "ConfirmValue" button or the confirm input).
     /// </summary>
     public class DebugToolViewController : MonoBehaviour
     {
         public const string ChoiceButtonName = "Choice";
         public const string ConfirmValueButtonName = "ConfirmValue";
 
-        [Header("Optional layout (created when empty)")]
         public Transform toolButtonParent;
         public GameObject choicePopup;
         public GameObject valuePopup;
@@ -28,13 +27,12 @@ namespace BeastBreaker.DebugTools
         private PopupResult<int> pendingChoice;
         private PopupResult<int> pendingValue;
         private string enteredValue = string.Empty;
-        private bool isConfirmHooked;
 
         public bool isValuePopupOpen => pendingValue != null;
 
         private void Awake()
         {
-            EnsureLayout();
+            confirmValueButton.onConfirm += ConfirmValue;
         }
 
         private void Update()
@@ -71,7 +69,6 @@ namespace BeastBreaker.DebugTools
 
         public void SetTools(IEnumerable<DebugTool> newTools)
         {
-            EnsureLayout();
             foreach (var button in toolButtons)
             {
                 Destroy(button);
@@ -87,7 +84,6 @@ namespace BeastBreaker.DebugTools
 
         public PopupResult<int> ShowChoicePopup(string[] options)
         {
-            EnsureLayout();
             ClosePopups();
 
             var result = new PopupResult<int>();
@@ -103,7 +99,6 @@ namespace BeastBreaker.DebugTools
 
         public PopupResult<int> ShowValuePopup()
         {
-            EnsureLayout();
             ClosePopups();
 
             var result = new PopupResult<int>();
@@ -199,57 +194,12 @@ namespace BeastBreaker.DebugTools
             choiceButtons.Clear();
         }
 
-        private void EnsureLayout()
-        {
-            if (toolButtonParent == null)
-            {
-                toolButtonParent = CreateChild("Tools").transform;
-            }
-            if (choicePopup == null)
-            {
-                choicePopup = CreateChild("ChoicePopup");
-                choicePopup.SetActive(false);
-            }
-            if (valuePopup == null)
-            {
-                valuePopup = CreateChild("ValuePopup");
-                valuePopup.SetActive(false);
-            }
-            if (valueText == null)
-            {
-                var textObject = new GameObject("ValueText");
-                textObject.transform.SetParent(valuePopup.transform, false);
-                valueText = textObject.AddComponent<TextView>();
-            }
-            if (confirmValueButton == null)
-            {
-                confirmValueButton = CreateButton(ConfirmValueButtonName, "OK", valuePopup.transform, null)
-                    .GetComponent<ToggleButton>();
-            }
-            if (!isConfirmHooked)
-            {
-                confirmValueButton.onConfirm += ConfirmValue;
-                isConfirmHooked = true;
-            }
-        }
-
-        private GameObject CreateChild(string childName)
-        {
-            var child = new GameObject(childName);
-            child.transform.SetParent(transform, false);
-            return child;
-        }
-
         private static GameObject CreateButton(string buttonName, string label, Transform parent, Action onConfirm)
         {
             var buttonObject = new GameObject(buttonName);
             buttonObject.transform.SetParent(parent, false);
             buttonObject.AddComponent<TextView>().SetString(label);
-            var button = buttonObject.AddComponent<ToggleButton>();
-            if (onConfirm != null)
-            {
-                button.onConfirm += onConfirm;
-            }
+            buttonObject.AddComponent<ToggleButton>().onConfirm += onConfirm;
             return buttonObject;
         }
     }

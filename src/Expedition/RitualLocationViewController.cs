@@ -7,9 +7,6 @@ namespace BeastBreaker.Expedition
     /// </summary>
     public class RitualLocationViewController : MonoBehaviour
     {
-        /// <summary>
-        /// Marker shown on the cell; when left empty a plain object is created.
-        /// </summary>
         public GameObject markerPrefab;
 
         public GameObject marker { get; private set; }
@@ -18,18 +15,14 @@ namespace BeastBreaker.Expedition
         public void SpawnRitualLocation(RegionCell cell)
         {
             ritualCell = cell;
-            if (cell == null) return;
 
             if (marker == null)
             {
-                marker = markerPrefab != null ? Instantiate(markerPrefab) : new GameObject("RitualLocation");
+                marker = Instantiate(markerPrefab);
                 marker.transform.SetParent(transform, true);
             }
 
-            var cellView = RegionViewController.I.view.GetViewForCell(cell);
-            marker.transform.position = cellView != null
-                ? cellView.transform.position
-                : RegionViewController.I.view.transform.TransformPoint(RegionViewController.I.view.CoordsToWorld(cell.coords));
+            marker.transform.position = RegionViewController.I.view.GetViewForCell(cell).transform.position;
             marker.SetActive(true);
         }
     }

@@ -29,12 +29,6 @@ namespace BeastBreaker.Expedition
         public BeastElement element { get; private set; }
         public bool statsRevealed { get; private set; }
 
-        private void Awake()
-        {
-            // The tutorial fades this panel through its CanvasGroup.
-            if (GetComponent<CanvasGroup>() == null) gameObject.AddComponent<CanvasGroup>();
-        }
-
         private void Update()
         {
             // Buffs change the stats during the hunt, so revealed numbers are kept current.

@@ -19,12 +19,6 @@ namespace BeastBreaker.Expedition
         private readonly List<TextView> entries = new();
         private RegionStats stats;
 
-        private void Awake()
-        {
-            // The tutorial fades this panel through its CanvasGroup.
-            if (GetComponent<CanvasGroup>() == null) gameObject.AddComponent<CanvasGroup>();
-        }
-
         private void OnDestroy()
         {
             if (stats != null) stats.onUpdateBuff -= OnUpdateBuff;
