@@ -50,15 +50,8 @@ namespace BeastBreaker.AssetManagement
             where T : UnityEngine.Object
         {
             var state = BeginLoad(group);
-            T asset = null;
-            try
-            {
-                asset = await LoadAsset<T>(reference, label);
-            }
-            finally
-            {
-                EndLoad(state, asset != null);
-            }
+            var asset = await LoadAsset<T>(reference, label);
+            EndLoad(state, asset != null);
             return asset;
         }
 
@@ -70,23 +63,12 @@ namespace BeastBreaker.AssetManagement
             where T : UnityEngine.Object
         {
             var state = BeginLoad(group);
-            T asset = null;
-            try
+            var asset = await LoadAsset<T>(reference, label);
+            if (asset != null)
             {
-                asset = await LoadAsset<T>(reference, label);
-                if (asset != null)
-                {
-                    onLoaded?.Invoke(asset);
-                }
+                onLoaded(asset);
             }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
-            finally
-            {
-                EndLoad(state, asset != null);
-            }
+            EndLoad(state, asset != null);
         }
         #endregion
 
@@ -98,7 +80,7 @@ namespace BeastBreaker.AssetManagement
             where T : Component
         {
             var prefab = await Load<GameObject>(reference, group, label);
-            return prefab == null ? null : Spawn<T>(prefab, null, label ?? KeyOf(reference));
+            return prefab == null ? null : Spawn<T>(prefab, null);
         }
 
         /// <summary>
@@ -111,25 +93,16 @@ namespace BeastBreaker.AssetManagement
             var label = $"prefab with {typeof(T).Name}";
             return Load<GameObject>(reference, prefab =>
             {
-                var component = Spawn<T>(prefab, parent, label);
-                if (component != null)
-                {
-                    onCreated?.Invoke(component);
-                }
+                onCreated(Spawn<T>(prefab, parent));
             }, group, label);
         }
 
-        private static T Spawn<T>(GameObject prefab, Transform parent, string label) where T : Component
+        private static T Spawn<T>(GameObject prefab, Transform parent) where T : Component
         {
             var instance = parent != null
                 ? UnityEngine.Object.Instantiate(prefab, parent, false)
                 : UnityEngine.Object.Instantiate(prefab);
-            var component = instance.GetComponent<T>();
-            if (component == null)
-            {
-                Debug.LogError($"Instantiated {label} ({prefab.name}) has no {typeof(T).Name} component");
-            }
-            return component;
+            return instance.GetComponent<T>();
         }
         #endregion
 
@@ -222,30 +195,18 @@ namespace BeastBreaker.AssetManagement
             return count;
         }
 
-        private static string KeyOf(AssetReference reference) => reference?.RuntimeKey?.ToString() ?? "null";
 
         private static async Task<T> LoadAsset<T>(AssetReference reference, string label) where T : UnityEngine.Object
         {
             var what = string.IsNullOrEmpty(label) ? typeof(T).Name : label;
 
-            if (reference == null || !reference.RuntimeKeyIsValid())
-            {
-                Debug.LogError($"Failed to load {what}: the asset reference is not set");
-                return null;
-            }
-
             try
             {
-                var asset = await Addressables.LoadAssetAsync<T>(reference.RuntimeKey).Task;
-                if (asset == null)
-                {
-                    Debug.LogError($"Failed to load {what} (key {KeyOf(reference)})");
-                }
-                return asset;
+                return await Addressables.LoadAssetAsync<T>(reference.RuntimeKey).Task;
             }
             catch (Exception e)
             {
-                Debug.LogError($"Failed to load {what} (key {KeyOf(reference)}): {e.Message}");
+                Debug.LogError($"Failed to load {what} (key {reference.RuntimeKey}): {e.Message}");
                 return null;
             }
         }

@@ -35,14 +35,8 @@ namespace BeastBreaker
 
         private void Refresh()
         {
-            if (aimingVisual != null)
-            {
-                aimingVisual.SetActive(isAiming && !isDisabled);
-            }
-            if (disabledVisual != null)
-            {
-                disabledVisual.SetActive(isDisabled);
-            }
+            aimingVisual.SetActive(isAiming && !isDisabled);
+            disabledVisual.SetActive(isDisabled);
         }
     }
 }

@@ -112,23 +112,13 @@ namespace BeastBreaker.DebugTools
         /// <summary>Host hook: the text typed into the value popup.</summary>
         public void SubmitValue(string text)
         {
-            if (pendingValue == null)
-            {
-                return;
-            }
-
-            enteredValue = text?.Trim() ?? string.Empty;
+            enteredValue = text.Trim();
             valueText.SetString($"Value: {enteredValue}");
         }
 
         /// <summary>Resolves the value popup with the entered number; a non-number keeps it open.</summary>
         public void ConfirmValue()
         {
-            if (pendingValue == null)
-            {
-                return;
-            }
-
             if (!int.TryParse(enteredValue, out var number))
             {
                 Debug.LogWarning($"Debug value \"{enteredValue}\" is not a whole number");
@@ -149,23 +139,12 @@ namespace BeastBreaker.DebugTools
             pendingChoice = null;
             pendingValue?.Cancel();
             pendingValue = null;
-            if (choicePopup != null)
-            {
-                choicePopup.SetActive(false);
-            }
-            if (valuePopup != null)
-            {
-                valuePopup.SetActive(false);
-            }
+            choicePopup.SetActive(false);
+            valuePopup.SetActive(false);
         }
 
         private void Choose(PopupResult<int> result, int index)
         {
-            if (pendingChoice != result)
-            {
-                return;
-            }
-
             pendingChoice = null;
             ClearChoices();
             choicePopup.SetActive(false);
@@ -175,14 +154,7 @@ namespace BeastBreaker.DebugTools
         private void Execute(DebugTool tool)
         {
             Debug.Log($"Debug tool: {tool.name}");
-            try
-            {
-                tool.Execute();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
+            tool.Execute();
         }
 
         private void ClearChoices()

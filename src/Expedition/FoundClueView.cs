@@ -13,7 +13,7 @@ namespace BeastBreaker.Expedition
     {
         public TextView messageText;
         /// <summary>
-        /// Optional button that closes the overlay like the confirm key.
+        /// Button that closes the overlay like the confirm key.
         /// </summary>
         public ToggleButton okButton;
         /// <summary>
@@ -30,21 +30,12 @@ namespace BeastBreaker.Expedition
         {
             confirmed = false;
 
-            string location = expedition != null ? expedition.locationName : "";
-            int number = expedition != null ? expedition.cluesFound + 1 : 1;
-            int required = expedition != null ? expedition.cluesRequired : 0;
-            if (messageText != null) messageText.SetString(string.Format(messageFormat, location, number, required));
+            messageText.SetString(string.Format(messageFormat, expedition.locationName, expedition.cluesFound + 1, expedition.cluesRequired));
 
-            if (okButton != null) okButton.onConfirm += OnOk;
-            try
-            {
-                await Await.NextUpdate();
-                await Await.Until(this, x => x.confirmed || GalnefenInput.I.IsConfirmButtonDown("Default"));
-            }
-            finally
-            {
-                if (okButton != null) okButton.onConfirm -= OnOk;
-            }
+            okButton.onConfirm += OnOk;
+            await Await.NextUpdate();
+            await Await.Until(this, x => x.confirmed || GalnefenInput.I.IsConfirmButtonDown("Default"));
+            okButton.onConfirm -= OnOk;
         }
 
         private void OnOk()

@@ -33,19 +33,18 @@ namespace BeastBreaker.Expedition
         public string sneakMessageBeastMove = "The beast stumbled onto the party. Attack it, or back off?";
 
         /// <summary>
-        /// Optional group focused while a panel is open, so pad navigation reaches its buttons.
+        /// Group focused while a panel is open, so pad navigation reaches its buttons.
         /// </summary>
         public ToggleButtonGroup buttonGroup;
 
-        public bool isShowingChoice { get; private set; }
 
         private RegionChoice pendingChoice;
 
         private void Awake()
         {
-            SetPanel(notYetPanel, false);
-            SetPanel(ambushPanel, false);
-            SetPanel(sneakPanel, false);
+            notYetPanel.SetActive(false);
+            ambushPanel.SetActive(false);
+            sneakPanel.SetActive(false);
         }
 
         public async Task ResolveNotYet()
@@ -77,73 +76,55 @@ namespace BeastBreaker.Expedition
         private async Task<RegionChoice> Prompt(GameObject panel, TextView text, string message,
             ToggleButton first, RegionChoice firstChoice, ToggleButton second, RegionChoice secondChoice, bool confirmKeyCloses)
         {
-            // One prompt at a time.
-            if (isShowingChoice) await Await.Until(this, x => !x.isShowingChoice);
-
-            isShowingChoice = true;
             pendingChoice = RegionChoice.None;
             bool answered = false;
 
             Action onFirst = () => { pendingChoice = firstChoice; answered = true; };
             Action onSecond = () => { pendingChoice = secondChoice; answered = true; };
 
-            if (first != null) first.onConfirm += onFirst;
+            first.onConfirm += onFirst;
             if (second != null) second.onConfirm += onSecond;
 
-            if (text != null) text.SetString(message);
-            SetPanel(panel, true);
-            if (buttonGroup != null)
-            {
-                if (first != null) buttonGroup.defaultSelection = first;
-                buttonGroup.BuildSortedToggleList();
-                buttonGroup.Focus();
-            }
+            text.SetString(message);
+            panel.SetActive(true);
+            buttonGroup.defaultSelection = first;
+            buttonGroup.BuildSortedToggleList();
+            buttonGroup.Focus();
 
-            try
+            // A key press from the frame that opened the prompt must not answer it.
+            await Await.NextUpdate();
+            await Await.Until(this, x =>
             {
-                // A key press from the frame that opened the prompt must not answer it.
-                await Await.NextUpdate();
-                await Await.Until(this, x =>
+                if (answered) return true;
+                if (GalnefenInput.I.IsConfirmButtonDown("Default"))
                 {
-                    if (answered) return true;
-                    if (GalnefenInput.I.IsConfirmButtonDown("Default"))
+                    var selected = buttonGroup.isFocused ? buttonGroup.selected : null;
+                    if (second != null && selected == second)
                     {
-                        var selected = buttonGroup != null && buttonGroup.isFocused ? buttonGroup.selected : null;
-                        if (second != null && selected == second)
-                        {
-                            pendingChoice = secondChoice;
-                            return true;
-                        }
-                        if (confirmKeyCloses || (first != null && selected == first))
-                        {
-                            pendingChoice = firstChoice;
-                            return true;
-                        }
-                    }
-                    if (GalnefenInput.I.IsCancelButtonDown("Default"))
-                    {
-                        pendingChoice = second != null ? secondChoice : firstChoice;
+                        pendingChoice = secondChoice;
                         return true;
                     }
-                    return false;
-                });
-            }
-            finally
-            {
-                if (first != null) first.onConfirm -= onFirst;
-                if (second != null) second.onConfirm -= onSecond;
-                if (buttonGroup != null) buttonGroup.LoseFocus();
-                SetPanel(panel, false);
-                if (text != null) text.SetString(null);
-                isShowingChoice = false;
-            }
+                    if (confirmKeyCloses || selected == first)
+                    {
+                        pendingChoice = firstChoice;
+                        return true;
+                    }
+                }
+                if (GalnefenInput.I.IsCancelButtonDown("Default"))
+                {
+                    pendingChoice = second != null ? secondChoice : firstChoice;
+                    return true;
+                }
+                return false;
+            });
+
+            first.onConfirm -= onFirst;
+            if (second != null) second.onConfirm -= onSecond;
+            buttonGroup.LoseFocus();
+            panel.SetActive(false);
+            text.SetString(null);
 
             return pendingChoice;
-        }
-
-        private static void SetPanel(GameObject panel, bool active)
-        {
-            if (panel != null) panel.SetActive(active);
         }
     }
 }

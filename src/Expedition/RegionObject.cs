@@ -30,7 +30,7 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public virtual bool IsValidCell(RegionCell cell, Region region)
         {
-            return cell != null && cell.regionObject == null;
+            return cell.regionObject == null;
         }
 
         public virtual Task OnAvatarEnter(Region region) => Task.CompletedTask;
@@ -55,7 +55,7 @@ namespace BeastBreaker.Expedition
 
         public virtual Task<Sprite> GetSprite()
         {
-            return Task.FromResult(visibleSprite != null ? visibleSprite.sprite : null);
+            return Task.FromResult(visibleSprite.sprite);
         }
 
         /// <summary>
@@ -63,8 +63,8 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public void SetIsInFog(bool inFog)
         {
-            if (visibleSprite != null) visibleSprite.enabled = !inFog;
-            if (fogSprite != null) fogSprite.enabled = inFog;
+            visibleSprite.enabled = !inFog;
+            fogSprite.enabled = inFog;
         }
 
         public void FaceLeft() => SetFacing(false);
@@ -77,8 +77,8 @@ namespace BeastBreaker.Expedition
         private void SetFacing(bool faceRight)
         {
             isFacingRight = faceRight;
-            if (visibleSprite != null) visibleSprite.flipX = !faceRight;
-            if (fogSprite != null) fogSprite.flipX = !faceRight;
+            visibleSprite.flipX = !faceRight;
+            fogSprite.flipX = !faceRight;
         }
     }
 }

@@ -63,7 +63,7 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public void SetFacing(bool faceRight)
         {
-            if (spriteRenderer != null) spriteRenderer.flipX = !faceRight;
+            spriteRenderer.flipX = !faceRight;
         }
     }
 }

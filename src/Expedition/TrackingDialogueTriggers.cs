@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using BeastBreaker.AssetManagement;
 using BeastBreaker.Dialogue;
@@ -27,7 +26,7 @@ namespace BeastBreaker.Expedition
 
         private void Awake()
         {
-            if (panel != null) panel.SetActive(false);
+            panel.SetActive(false);
         }
 
         public Task PlayDialogue(AssetReferenceDialogueData dialogue)
@@ -37,7 +36,6 @@ namespace BeastBreaker.Expedition
 
         public Task PlayDialogue(DialogueScriptMetadata script)
         {
-            if (script == null) return Task.CompletedTask;
             return Enqueue(script.dialogue);
         }
 
@@ -53,8 +51,6 @@ namespace BeastBreaker.Expedition
 
         private Task Enqueue(AssetReferenceDialogueData dialogue)
         {
-            if (dialogue == null || !dialogue.RuntimeKeyIsValid()) return Task.CompletedTask;
-
             pendingCount++;
             var task = PlayAfter(queue, dialogue);
             queue = task;
@@ -63,62 +59,34 @@ namespace BeastBreaker.Expedition
 
         private async Task PlayAfter(Task previous, AssetReferenceDialogueData dialogue)
         {
-            try
-            {
-                try
-                {
-                    await previous;
-                }
-                catch (Exception)
-                {
-                    // The previous dialogue already reported its own failure.
-                }
-
-                await Play(dialogue);
-            }
-            finally
-            {
-                pendingCount--;
-            }
+            await previous;
+            await Play(dialogue);
+            pendingCount--;
         }
 
         private async Task Play(AssetReferenceDialogueData dialogue)
         {
-            DialogueData data;
-            try
-            {
-                data = await BBAssetManager.I.Load<DialogueData>(dialogue, BBAssetGroup.UI, "tracking dialogue");
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-                return;
-            }
+            var data = await BBAssetManager.I.Load<DialogueData>(dialogue, BBAssetGroup.UI, "tracking dialogue");
+            // A failed load has already been logged.
+            if (data == null) return;
 
-            if (data == null || data.lines == null || data.lines.Length == 0) return;
-
-            if (panel != null) panel.SetActive(true);
+            panel.SetActive(true);
             // The crafting screen reads confirm in its own Update; the shown line takes the press.
             RegionViewController.I.recipesViewController.enabled = false;
 
-            try
+            for (int i = 0; i < data.lines.Length; i++)
             {
-                for (int i = 0; i < data.lines.Length; i++)
-                {
-                    if (lineText != null) lineText.SetString(data.lines[i]);
+                lineText.SetString(data.lines[i]);
 
-                    // The press that advanced the previous line (or opened the dialogue) must
-                    // not also advance this one.
-                    await Await.NextUpdate();
-                    await Await.Until(this, x => GalnefenInput.I.IsConfirmButtonDown("Default"));
-                }
+                // The press that advanced the previous line (or opened the dialogue) must
+                // not also advance this one.
+                await Await.NextUpdate();
+                await Await.Until(this, x => GalnefenInput.I.IsConfirmButtonDown("Default"));
             }
-            finally
-            {
-                if (lineText != null) lineText.SetString(null);
-                if (panel != null) panel.SetActive(false);
-                RegionViewController.I.recipesViewController.enabled = true;
-            }
+
+            lineText.SetString(null);
+            panel.SetActive(false);
+            RegionViewController.I.recipesViewController.enabled = true;
         }
     }
 }

@@ -13,8 +13,8 @@ namespace BeastBreaker.Expedition
 
         public void Show()
         {
-            if (messageText != null) messageText.SetString(message);
-            (panel != null ? panel : gameObject).SetActive(true);
+            messageText.SetString(message);
+            panel.SetActive(true);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace BeastBreaker.Expedition
     public class TrackingParty : MonoBehaviour
     {
         /// <summary>
-        /// Optional figure for the party leader; it stands on PartyFormation.skipperPoint.
+        /// Figure for the party leader; it stands on PartyFormation.skipperPoint.
         /// </summary>
         public Transform skipper;
         public float stepSeconds = 0.1f;
@@ -31,7 +31,7 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public void AddCharacter(TrackingCharacter character)
         {
-            if (character == null || characters.Contains(character)) return;
+            if (character == null) return;
 
             character.party = this;
             character.transform.SetParent(transform, false);
@@ -40,7 +40,7 @@ namespace BeastBreaker.Expedition
             if (currentCell != null)
             {
                 character.transform.localPosition = GetFormationOffset(characters.Count - 1, currentCell.GetPartyFormation());
-                if (character.companion != null) character.companion.coords = currentCell.coords;
+                character.companion.coords = currentCell.coords;
             }
         }
 
@@ -50,21 +50,14 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public void GetIntoFormation(RegionCell cell)
         {
-            if (cell == null) return;
             currentCell = cell;
-
-            var view = GetView();
-            if (view != null) transform.localPosition = view.CoordsToWorld(cell.coords);
+            transform.localPosition = GetView().CoordsToWorld(cell.coords);
 
             var formation = cell.GetPartyFormation();
-            if (skipper != null)
-            {
-                skipper.localPosition = formation != null ? (Vector3)formation.skipperPoint : Vector3.zero;
-            }
+            skipper.localPosition = formation != null ? (Vector3)formation.skipperPoint : Vector3.zero;
 
             for (int i = 0; i < characters.Count; i++)
             {
-                if (characters[i] == null) continue;
                 characters[i].transform.localPosition = GetFormationOffset(i, formation);
             }
 
@@ -76,14 +69,14 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public async Task TravelToPosition(List<RegionCell> path, string moveSound)
         {
-            if (path == null || path.Count == 0) return;
+            if (path == null) return;
 
             var view = GetView();
             // Everyone walks bunched on the cell centre.
-            if (skipper != null) skipper.localPosition = Vector3.zero;
+            skipper.localPosition = Vector3.zero;
             foreach (var character in characters)
             {
-                if (character != null) character.transform.localPosition = Vector3.zero;
+                character.transform.localPosition = Vector3.zero;
             }
 
             int start = path[0] == currentCell ? 1 : 0;
@@ -91,12 +84,9 @@ namespace BeastBreaker.Expedition
             {
                 await Await.Seconds(stepSeconds);
 
-                if (view != null)
-                {
-                    Vector3 target = view.CoordsToWorld(path[i].coords);
-                    if (target.x != transform.localPosition.x) SetFacing(target.x > transform.localPosition.x);
-                    transform.localPosition = target;
-                }
+                Vector3 target = view.CoordsToWorld(path[i].coords);
+                if (target.x != transform.localPosition.x) SetFacing(target.x > transform.localPosition.x);
+                transform.localPosition = target;
 
                 currentCell = path[i];
                 SoundController.I.PlayOneShot(moveSound);
@@ -111,14 +101,11 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public async Task TravelToPosition(TrackingCharacter who, List<RegionCell> path, string moveSound, bool targetCellCenter)
         {
-            if (who == null || path == null || path.Count == 0) return;
-
             // The first cell is where the character already stands, unless it is the only one.
             int start = path.Count > 1 ? 1 : 0;
             for (int i = start; i < path.Count; i++)
             {
                 await Await.Seconds(stepSeconds);
-                if (who == null) return;
 
                 bool isLast = i == path.Count - 1;
                 Vector3 target = isLast && !targetCellCenter ? GetFormationWorldPosition(who) : GetCellWorldPosition(path[i]);
@@ -134,7 +121,7 @@ namespace BeastBreaker.Expedition
         {
             foreach (var character in characters)
             {
-                if (character != null) character.SetFacing(faceRight);
+                character.SetFacing(faceRight);
             }
         }
 
@@ -144,29 +131,19 @@ namespace BeastBreaker.Expedition
         /// </summary>
         private void SyncCompanionCoords(RegionCell cell)
         {
-            foreach (var character in characters)
+            foreach (var companion in RegionViewController.I.chosenCompanions)
             {
-                if (character != null && character.companion != null) character.companion.coords = cell.coords;
-            }
-
-            var rvc = RegionViewController.I;
-            if (rvc != null && rvc.chosenCompanions != null)
-            {
-                foreach (var companion in rvc.chosenCompanions)
-                {
-                    if (companion != null) companion.coords = cell.coords;
-                }
+                companion.coords = cell.coords;
             }
         }
 
         private void AdoptLateCharacters()
         {
-            var rvc = RegionViewController.I;
-            if (rvc == null || rvc.chosenCompanions == null || currentCell == null) return;
+            // The companions are chosen before the party first takes a cell.
+            if (currentCell == null) return;
 
-            foreach (var companion in rvc.chosenCompanions)
+            foreach (var companion in RegionViewController.I.chosenCompanions)
             {
-                if (companion == null) continue;
                 var character = companion.character;
                 if (character != null && character.party == null) AddCharacter(character);
             }
@@ -174,7 +151,7 @@ namespace BeastBreaker.Expedition
 
         private Vector3 GetFormationOffset(int index, PartyFormation formation)
         {
-            if (formation == null || formation.partyPoints == null || index < 0 || index >= formation.partyPoints.Length)
+            if (formation == null || index >= formation.partyPoints.Length)
             {
                 return Vector3.zero;
             }
@@ -184,26 +161,14 @@ namespace BeastBreaker.Expedition
         private Vector3 GetFormationWorldPosition(TrackingCharacter who)
         {
             int index = characters.IndexOf(who);
-            var formation = currentCell != null ? currentCell.GetPartyFormation() : null;
-            return transform.TransformPoint(GetFormationOffset(index, formation));
+            return transform.TransformPoint(GetFormationOffset(index, currentCell.GetPartyFormation()));
         }
 
         private Vector3 GetCellWorldPosition(RegionCell cell)
         {
-            var view = GetView();
-            if (view == null) return transform.position;
-
-            var cellView = view.GetViewForCell(cell);
-            if (cellView != null) return cellView.transform.position;
-
-            var local = view.CoordsToWorld(cell.coords);
-            return transform.parent != null ? transform.parent.TransformPoint(local) : local;
+            return GetView().GetViewForCell(cell).transform.position;
         }
 
-        private static RegionView GetView()
-        {
-            var rvc = RegionViewController.I;
-            return rvc != null ? rvc.view : null;
-        }
+        private static RegionView GetView() => RegionViewController.I.view;
     }
 }

@@ -21,21 +21,11 @@ namespace BeastBreaker.Expedition
 
         public void SetData(ConsumableData consumable)
         {
-            if (consumable == null)
-            {
-                Clear();
-                return;
-            }
             Show(consumable.displayName, consumable.craftCost, consumable.description);
         }
 
         public void SetData(EssenceData essence)
         {
-            if (essence == null)
-            {
-                Clear();
-                return;
-            }
             Show(essence.displayName, essence.craftCost, essence.description);
         }
 
@@ -48,7 +38,7 @@ namespace BeastBreaker.Expedition
 
         private static void Set(TextView view, string text)
         {
-            if (view != null) view.SetString(text);
+            view.SetString(text);
         }
     }
 }

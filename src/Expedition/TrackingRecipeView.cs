@@ -12,9 +12,6 @@ namespace BeastBreaker.Expedition
     /// </summary>
     public class TrackingRecipeView : MonoBehaviour
     {
-        /// <summary>
-        /// The slot's button; taken from this object when left empty.
-        /// </summary>
         public ToggleButton button;
         public GameObject contents;
         public TextView nameText;
@@ -34,13 +31,12 @@ namespace BeastBreaker.Expedition
 
         private void OnEnable()
         {
-            if (button == null) button = GetComponent<ToggleButton>();
-            if (button != null) button.onConfirm += OnConfirm;
+            button.onConfirm += OnConfirm;
         }
 
         private void OnDisable()
         {
-            if (button != null) button.onConfirm -= OnConfirm;
+            button.onConfirm -= OnConfirm;
             wasSelected = false;
         }
 
@@ -55,21 +51,11 @@ namespace BeastBreaker.Expedition
 
         public void SetData(EssenceData essence, bool isFree)
         {
-            if (essence == null)
-            {
-                SetContentsVisible(false);
-                return;
-            }
             Show(essence, essence.displayName, essence.craftCost, essence.icon, isFree);
         }
 
         public void SetData(ConsumableData consumable, bool isFree)
         {
-            if (consumable == null)
-            {
-                SetContentsVisible(false);
-                return;
-            }
             Show(consumable, consumable.displayName, consumable.craftCost, consumable.icon, isFree);
         }
 
@@ -78,39 +64,36 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public void SetContentsVisible(bool visible)
         {
-            if (contents != null) contents.SetActive(visible);
+            contents.SetActive(visible);
             if (!visible)
             {
                 data = null;
-                Set(nameText, null);
-                Set(costText, null);
-                if (cannotCraftOverlay != null) cannotCraftOverlay.SetActive(false);
+                nameText.SetString(null);
+                costText.SetString(null);
+                cannotCraftOverlay.SetActive(false);
             }
         }
 
         public void SetCanCraft(bool canCraft)
         {
-            if (cannotCraftOverlay != null) cannotCraftOverlay.SetActive(!canCraft);
+            cannotCraftOverlay.SetActive(!canCraft);
         }
 
         private void Show(object data, string displayName, int cost, AssetReferenceSprite iconRef, bool isFree)
         {
             this.data = data;
             SetContentsVisible(true);
-            Set(nameText, displayName);
-            Set(costText, isFree ? freeText : cost.ToString());
+            nameText.SetString(displayName);
+            costText.SetString(isFree ? freeText : cost.ToString());
 
-            if (icon != null && iconRef != null && iconRef.RuntimeKeyIsValid())
+            icon.enabled = false;
+            BBAssetManager.I.Load<Sprite>(iconRef, sprite =>
             {
-                icon.enabled = false;
-                BBAssetManager.I.Load<Sprite>(iconRef, sprite =>
-                {
-                    // The slot may show another recipe by the time the icon arrives.
-                    if (this.data != data || icon == null) return;
-                    icon.sprite = sprite;
-                    icon.enabled = true;
-                }, BBAssetGroup.UI, $"recipe icon for \"{displayName}\"");
-            }
+                // The slot may show another recipe by the time the icon arrives.
+                if (this.data != data) return;
+                icon.sprite = sprite;
+                icon.enabled = true;
+            }, BBAssetGroup.UI, $"recipe icon for \"{displayName}\"");
         }
 
         private void OnConfirm()
@@ -122,14 +105,8 @@ namespace BeastBreaker.Expedition
 
         private bool IsSelected()
         {
-            if (button == null) return false;
             var group = button.toggleButtonGroup;
-            return group != null && group.isFocused && group.selected == button;
-        }
-
-        private static void Set(TextView view, string text)
-        {
-            if (view != null) view.SetString(text);
+            return group.isFocused && group.selected == button;
         }
     }
 }

@@ -34,13 +34,13 @@ namespace BeastBreaker.Save
         /// <summary>Saves the selected expedition on entering a tracking region.</summary>
         public Task AutosaveTracking()
         {
-            var expedition = GlobalGameData.I?.selectedExpedition;
+            var expedition = GlobalGameData.I.selectedExpedition;
             var data = new Dictionary<string, object>
             {
                 ["kind"] = "tracking",
-                ["expedition"] = expedition != null ? expedition.name : null,
-                ["location"] = expedition != null ? expedition.locationName : null,
-                ["cluesFound"] = expedition != null ? expedition.cluesFound : 0,
+                ["expedition"] = expedition.name,
+                ["location"] = expedition.locationName,
+                ["cluesFound"] = expedition.cluesFound,
                 ["savedAtUtc"] = DateTime.UtcNow.ToString("o")
             };
 

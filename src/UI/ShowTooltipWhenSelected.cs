@@ -17,7 +17,6 @@ namespace BeastBreaker.UI
 
         protected virtual void OnEnable()
         {
-            if (button == null) button = GetComponent<ToggleButton>();
             wasSelected = false;
         }
 
@@ -59,9 +58,8 @@ namespace BeastBreaker.UI
 
         private bool IsSelected()
         {
-            if (button == null) return false;
             var group = button.toggleButtonGroup;
-            return group != null && group.isFocused && group.selected == button;
+            return group.isFocused && group.selected == button;
         }
     }
 }

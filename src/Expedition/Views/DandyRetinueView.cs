@@ -28,14 +28,12 @@ namespace Expedition
         /// </summary>
         public async Task MoveTo(List<RegionCell> path)
         {
-            if (path == null || path.Count == 0) return;
-
             int start = path.Count > 1 ? 1 : 0;
             for (int i = start; i < path.Count; i++)
             {
                 await Await.Seconds(stepSeconds);
                 var cellView = RegionViewController.I.view.GetViewForCell(path[i]);
-                if (cellView != null) transform.position = cellView.transform.position;
+                transform.position = cellView.transform.position;
             }
         }
 

@@ -38,11 +38,6 @@ namespace BeastBreaker.Expedition
             Unsubscribe();
         }
 
-        private void OnEnable()
-        {
-            if (region != null) Subscribe();
-        }
-
         public void SetRegion(Region region)
         {
             Unsubscribe();
@@ -53,10 +48,7 @@ namespace BeastBreaker.Expedition
 
         private void Update()
         {
-            // Also catches resources the controller replaces after SetRegion.
-            if (region != null) RefreshResources();
-
-            if (buttonGroup != null && ToggleButtonGroup.GetFocusedGroup("Default") == buttonGroup)
+            if (ToggleButtonGroup.GetFocusedGroup("Default") == buttonGroup)
             {
                 if (GalnefenInput.I.IsRightButtonDown("Default") || GalnefenInput.I.IsCancelButtonDown("Default"))
                 {
@@ -67,7 +59,6 @@ namespace BeastBreaker.Expedition
 
         private void Subscribe()
         {
-            if (region == null || stats != null) return;
             stats = region.stats;
             materials = stats.materials;
             turns = stats.turns;
@@ -94,14 +85,12 @@ namespace BeastBreaker.Expedition
 
         private void Hook(Resource resource)
         {
-            if (resource == null) return;
             resource.onGain += OnResourceChanged;
             resource.onLose += OnResourceChanged;
         }
 
         private void Unhook(Resource resource)
         {
-            if (resource == null) return;
             resource.onGain -= OnResourceChanged;
             resource.onLose -= OnResourceChanged;
         }
@@ -119,40 +108,25 @@ namespace BeastBreaker.Expedition
 
         private void RefreshResources()
         {
-            var s = region.stats;
-            // The controller may have replaced crystals/recon after SetRegion.
-            if (s != stats || s.crystals != crystals || s.recon != recon || s.materials != materials || s.turns != turns)
-            {
-                Unsubscribe();
-                Subscribe();
-            }
-
-            Set(turnsText, s.turns != null ? ((int)s.turns).ToString() : "0");
-            Set(materialsText, s.materials != null ? ((int)s.materials).ToString() : "0");
-            Set(crystalsText, s.crystals != null ? $"{(int)s.crystals}/{s.crystals.max}" : "0/0");
-            Set(reconText, s.recon != null ? $"{(int)s.recon}/{s.recon.max}" : "0/0");
+            Set(turnsText, ((int)turns).ToString());
+            Set(materialsText, ((int)materials).ToString());
+            Set(crystalsText, $"{(int)crystals}/{crystals.max}");
+            Set(reconText, $"{(int)recon}/{recon.max}");
         }
 
         private void RefreshItems()
         {
-            if (region == null) return;
-            var s = region.stats;
-
-            if (consumableTexts != null)
+            for (int i = 0; i < consumableTexts.Length; i++)
             {
-                for (int i = 0; i < consumableTexts.Length; i++)
-                {
-                    var item = s.consumables != null && i < s.consumables.Length ? s.consumables[i] : null;
-                    Set(consumableTexts[i], item != null ? item.displayName : emptySlotText);
-                }
+                var item = stats.consumables[i];
+                Set(consumableTexts[i], item != null ? item.displayName : emptySlotText);
             }
 
-            Set(essenceText, s.essence != null ? s.essence.displayName : emptySlotText);
+            Set(essenceText, stats.essence != null ? stats.essence.displayName : emptySlotText);
         }
 
         private static void Set(TextView view, string text)
         {
-            if (view == null) return;
             if (view.text == text) return;
             view.SetString(text);
         }

@@ -32,7 +32,7 @@ namespace BeastBreaker.Expedition
 
         private readonly Dictionary<RegionCell, RegionCellView> views = new();
 
-        private Transform mapRoot => cellPool != null ? cellPool.transform : transform;
+        private Transform mapRoot => cellPool.transform;
 
         /// <summary>
         /// Map-local position of a cell centre; works for coordinates outside the map too.
@@ -52,15 +52,12 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public RegionCell GetCellAtPoint(Vector3 worldPoint)
         {
-            if (region == null) return null;
-
             float maxDistance = cellSize / Mathf.Sqrt(3f);
             float bestSqr = maxDistance * maxDistance;
             RegionCell best = null;
 
             foreach (var pair in views)
             {
-                if (pair.Value == null) continue;
                 Vector3 centre = pair.Value.transform.position;
                 float dx = centre.x - worldPoint.x;
                 float dy = centre.y - worldPoint.y;
@@ -100,11 +97,8 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public void AlignCameraToRegion()
         {
-            var rvc = RegionViewController.I;
-            if (rvc == null || rvc.regionCamera == null) return;
-
             Vector3 centre = mapRoot.TransformPoint(CoordsToWorld(Vector3Int.zero));
-            var cameraTransform = rvc.regionCamera.transform;
+            var cameraTransform = RegionViewController.I.regionCamera.transform;
             Vector3 current = cameraTransform.position;
             cameraTransform.position = new Vector3(centre.x, centre.y, current.z);
         }

@@ -34,7 +34,7 @@ namespace BeastBreaker.Expedition
             // Buffs change the stats during the hunt, so revealed numbers are kept current.
             if (statsRevealed) ShowStats();
 
-            if (buttonGroup != null && ToggleButtonGroup.GetFocusedGroup("Default") == buttonGroup)
+            if (ToggleButtonGroup.GetFocusedGroup("Default") == buttonGroup)
             {
                 if (GalnefenInput.I.IsLeftButtonDown("Default") || GalnefenInput.I.IsCancelButtonDown("Default"))
                 {
@@ -72,8 +72,6 @@ namespace BeastBreaker.Expedition
 
         public void RevealModifier(BeastModifier.Type type)
         {
-            if (stats == null) return;
-
             if (type == BeastModifier.Type.Strength)
             {
                 Set(strengthText, Describe(stats.strengthModifier));
@@ -86,19 +84,17 @@ namespace BeastBreaker.Expedition
 
         private void ShowStats()
         {
-            if (stats == null) return;
             Set(statsText, $"Lv {(int)stats.level}  Str {(int)stats.strength}  Def {(int)stats.defense}  Aggro {(int)stats.aggro}");
         }
 
         private string Describe(BeastModifier modifier)
         {
-            if (modifier == null || modifier.type == BeastModifier.Type.None) return "None";
+            if (modifier.type == BeastModifier.Type.None) return "None";
             return modifier.conditionType.ToString();
         }
 
         private static void Set(TextView view, string text)
         {
-            if (view == null) return;
             if (view.text == text) return;
             view.SetString(text);
         }

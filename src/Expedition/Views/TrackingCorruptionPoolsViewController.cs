@@ -10,7 +10,7 @@ namespace BeastBreaker.Expedition
     public class TrackingCorruptionPoolsViewController : MonoBehaviour
     {
         /// <summary>
-        /// Pool of entry prefabs: a TextView, optionally with an Image on the same object for the
+        /// Pool of entry prefabs: a TextView with an Image on the same object for the
         /// buff icon.
         /// </summary>
         public PrefabPool entryPool;
@@ -26,8 +26,6 @@ namespace BeastBreaker.Expedition
 
         public void SetRegion(Region region)
         {
-            if (stats != null) stats.onUpdateBuff -= OnUpdateBuff;
-
             stats = region.stats;
             stats.onUpdateBuff += OnUpdateBuff;
 
@@ -49,7 +47,7 @@ namespace BeastBreaker.Expedition
         private void Refresh()
         {
             var buffs = stats.beastBuffs;
-            for (int i = 0; i < entries.Count && i < buffs.Length; i++)
+            for (int i = 0; i < entries.Count; i++)
             {
                 var buff = buffs[i];
                 var entry = entries[i];
@@ -64,11 +62,8 @@ namespace BeastBreaker.Expedition
                 if (entry.text != text) entry.SetString(text);
 
                 var icon = entry.GetComponent<Image>();
-                if (icon != null)
-                {
-                    icon.sprite = known ? RegionViewController.I.GetBeastBuffSprite(buff.type) : null;
-                    icon.enabled = known;
-                }
+                icon.sprite = known ? RegionViewController.I.GetBeastBuffSprite(buff.type) : null;
+                icon.enabled = known;
             }
         }
     }
