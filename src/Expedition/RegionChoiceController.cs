@@ -37,7 +37,6 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public ToggleButtonGroup buttonGroup;
 
-
         private RegionChoice pendingChoice;
 
         private void Awake()
