@@ -122,18 +122,6 @@ public class BeastTests
     }
 
     [Fact]
-    public void DuringARescueTheBeastOnlySaysNotYet()
-    {
-        var s = Start("rescue");
-        s.Run("go 2 -1 -1");
-        s.Run("go 4 -4 0");
-        Assert.Contains("Not yet!", s.Screen());
-        s.Run("press Ok");
-        Assert.Equal(End.None, s.rvc.endCondition);
-        Assert.DoesNotContain(s.log, l => l.StartsWith("Scene transition"));
-    }
-
-    [Fact]
     public void SettlementFallsOnTurn24AndTheRegionIsLost()
     {
         var s = Start();

@@ -10,6 +10,8 @@ using UnityEngine.AddressableAssets;
 using Xunit;
 using Ty = BeastBreaker.Expedition.RegionObjectType;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests;
 public class MapTests
 {
@@ -24,10 +26,15 @@ public class MapTests
     [Theory, InlineData(false), InlineData(true)]
     public void Starting(bool skip)
     {
-        var (s, snd) = (S(skip), SoundController.I);
+        TrackingScene.Echo = l => { if (l.Contains("utosave")) Camera.main.transform.position = new Vector3(5, 5, -10); };
+        TrackingScene s;
+        try { s = S(skip); } finally { TrackingScene.Echo = null; }
+        var snd = SoundController.I;
         var ring = s.rvc.region.GetCellsInRange(Home, 1);
         Assert.StartsWith(skip ? "Skipping tracking autosave" : "Autosaved tracking", s.log[0]);
-        Assert.True(snd.playingMusic.Contains("event:/Music/Tracking") && snd.playingAmbience.Contains("event:/Ambience/Plains") && Has(s, "Name: Thornback") && Has(s, "Turns: 1 | Materials: 0 | Crystals: 0/3 | Recon: 0/1 ") && Has(s, "PoolEntry: ??? | PoolEntry: ??? | PoolEntry: ???\n"));
+        Assert.True(snd.playingMusic.Contains("event:/Music/Tracking") && snd.playingAmbience.Contains("event:/Ambience/Plains") && Has(s, "Name: Thornback") && Has(s, "Turns: 1 | Materials: 0 | Crystals: 0/3 | Recon: 0/1 ") && Has(s, "PoolEntry: ??? | PoolEntry: ??? | PoolEntry: ???\n") && Has(s, "Buttons: Alchemilla, Poppy, Jonquil\n"));
+        var (c, cam) = (s.CellView(0, 0, 0).transform.position, s.rvc.regionCamera.transform.position);
+        Assert.Equal((c.x, c.y), (cam.x, cam.y));
         Assert.All(s.rvc.region.allCells, c => Assert.True(V(s, c).gameObject.activeInHierarchy && On(V(s, c).unexplored) != ring.Contains(c)));
     }
 
@@ -44,6 +51,13 @@ public class MapTests
         gen.objects[3].maxCount = gen.objects[3].minCount = 3;
         Assert.Equal("Could not generate region after 50 attempts", gen.Generate(0).Exception.InnerException.Message);
         Assert.True(Has(s, "Settlement can't reach") && Has(s, "Beast can't reach"));
+        TrackingScene.Echo = l => // a first region without a beast makes the scene retry
+        {
+            var beast = Addressables.LoadAssetAsync<GameObject>("prefab/generator/default").WaitForCompletion().GetComponent<DefaultRegionGenerator>().objects[1];
+            if (l.StartsWith("Skipping tracking") || l.StartsWith("Map generation failed")) beast.minCount = beast.maxCount = l[0] == 'S' ? 0 : 1;
+        };
+        try { s = S(); } finally { TrackingScene.Echo = null; }
+        Assert.True(Has(s, "Map generation failed. Retrying") && s.rvc.beast != null && Has(s, "Name: Thornback"));
     }
 
     [Fact]

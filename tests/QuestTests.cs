@@ -51,10 +51,12 @@ public class QuestTests
         Assert.Equal(0, data.clueIndex);
     }
 
-    [Fact]
-    public void PlainSkipsClueGeneration()
+    [Theory, InlineData("plain"), InlineData("clue")]
+    public void WithoutAQuestNeedingCluesClueGenerationIsSkipped(string scenario)
     {
-        var s = TrackingScene.Start("plain", skipAutosave: true);
+        TrackingScene.Echo = l => { if (l.StartsWith("Skipping tracking")) foreach (var e in GlobalGameData.I.avatarData.availableExpeditions) e.cluesFound = 3; };
+        TrackingScene s;
+        try { s = TrackingScene.Start(scenario, skipAutosave: true); } finally { TrackingScene.Echo = null; }
         Assert.Contains("Skipping clue generation since there are no quests in need of clues", s.log);
         Assert.Empty(Of(s, RegionObjectType.Clue));
     }
