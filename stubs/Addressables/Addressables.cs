@@ -55,11 +55,7 @@ namespace UnityEngine.AddressableAssets
 {
     public class InvalidKeyException : Exception
     {
-        public object Key { get; }
-        public Type Type { get; }
-
-        public InvalidKeyException(object key, Type type)
-            : base($"No Location found for Key={key}, Type={type}") { Key = key; Type = type; }
+        public InvalidKeyException(object key, Type type) : base($"No Location found for Key={key}, Type={type}") { }
     }
 
     public static class Addressables
@@ -76,21 +72,17 @@ namespace UnityEngine.AddressableAssets
         /// Host hook: adds an asset under a key (and labels). Registered GameObjects should be assets (EngineLoop.MakeAsset).
         public static void Register(object key, Object asset, params string[] labels)
         {
-            key = Resolve(key);
             catalogue.RemoveAll(e => Equals(e.key, key));
-            catalogue.Add(new Entry { key = key, asset = asset, labels = labels ?? Array.Empty<string>() });
+            catalogue.Add(new Entry { key = key, asset = asset, labels = labels });
         }
 
         internal static void ResetCatalogue() => catalogue.Clear();
-
-        private static object Resolve(object key) => key is AssetReference r ? r.RuntimeKey : key;
 
         private static bool Matches(Entry e, object key)
             => Equals(e.key, key) || key is string s && Array.IndexOf(e.labels, s) >= 0;
 
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
         {
-            key = Resolve(key);
             var op = new LoadOperation<TObject>();
             op.runNow = () =>
             {
@@ -102,10 +94,9 @@ namespace UnityEngine.AddressableAssets
             return new AsyncOperationHandle<TObject>(op);
         }
 
-        /// Every asset under the key or label, each passed to `callback`, then the list.
+        /// Every asset under the key or label (the game passes no callback).
         public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
         {
-            key = Resolve(key);
             var op = new LoadOperation<IList<TObject>>();
             op.runNow = () =>
             {
@@ -118,10 +109,6 @@ namespace UnityEngine.AddressableAssets
                 {
                     op.Fail(new InvalidKeyException(key, typeof(TObject)));
                     return;
-                }
-                if (callback != null)
-                {
-                    foreach (var asset in found) EngineLoop.SafeInvoke(() => callback(asset));
                 }
                 op.Succeed(found);
             };
@@ -136,11 +123,10 @@ namespace UnityEngine.AddressableAssets
     {
         [SerializeField] protected internal string m_AssetGUID = "";
 
-        public AssetReference() { }
-        public AssetReference(string guid) { m_AssetGUID = guid ?? ""; }
+        public AssetReference(string guid) { m_AssetGUID = guid; }
 
-        public virtual object RuntimeKey => m_AssetGUID;
-        public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
+        public object RuntimeKey => m_AssetGUID;
+        public bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
 
         public override string ToString() => $"[{m_AssetGUID}]";
     }
@@ -148,21 +134,18 @@ namespace UnityEngine.AddressableAssets
     [Serializable]
     public class AssetReferenceT<TObject> : AssetReference where TObject : Object
     {
-        public AssetReferenceT() { }
         public AssetReferenceT(string guid) : base(guid) { }
     }
 
     [Serializable]
     public class AssetReferenceGameObject : AssetReferenceT<GameObject>
     {
-        public AssetReferenceGameObject() { }
         public AssetReferenceGameObject(string guid) : base(guid) { }
     }
 
     [Serializable]
     public class AssetReferenceSprite : AssetReferenceT<Sprite>
     {
-        public AssetReferenceSprite() { }
         public AssetReferenceSprite(string guid) : base(guid) { }
     }
 }

@@ -17,10 +17,9 @@ namespace DG.Tweening
         public bool IsActive() => !killed;
         public bool IsComplete() => complete;
 
-        /// Completes when the tween completes or is killed.
+        /// Completes when the tween completes.
         public Task AsyncWaitForCompletion()
         {
-            if (killed) return Task.CompletedTask;
             finished ??= new TaskCompletionSource<bool>();
             return finished.Task;
         }
@@ -30,21 +29,8 @@ namespace DG.Tweening
         protected void Finish()
         {
             complete = true;
-            try
-            {
-                onComplete?.Invoke();
-            }
-            finally
-            {
-                End();
-            }
-        }
-
-        private void End()
-        {
-            if (killed) return;
+            onComplete?.Invoke();
             killed = true;
-            EngineLoop.tweens.Remove(this);
             finished?.TrySetResult(true);
         }
     }
@@ -71,7 +57,6 @@ namespace DG.Tweening
 
         internal override void Tick(float dt)
         {
-            if (!IsActive()) return;
             if (!started)
             {
                 started = true;

@@ -4,14 +4,14 @@ using UnityEngine;
 
 namespace FMOD
 {
-    public enum RESULT { OK, ERR_INVALID_HANDLE }
+    public enum RESULT { OK }
 }
 
 namespace FMOD.Studio
 {
     public enum STOP_MODE { ALLOWFADEOUT }
 
-    /// A handle to one event instance; default(EventInstance) is invalid.
+    /// A handle to one event instance.
     public struct EventInstance
     {
         private readonly string path;
@@ -19,22 +19,14 @@ namespace FMOD.Studio
 
         internal EventInstance(string path, int id) { this.path = path; this.id = id; }
 
-        public bool isValid() => id != 0 && !FMODUnity.RuntimeManager.IsReleased(id);
-
         public RESULT start() => Log("start");
         public RESULT stop(STOP_MODE mode) => Log($"stop {mode}");
-        public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => Log($"set {name}={value.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
+        public RESULT setParameterByName(string name, float value) => Log($"set {name}={value.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
 
-        public RESULT release()
-        {
-            var r = Log("release");
-            if (r == RESULT.OK) FMODUnity.RuntimeManager.Release(id);
-            return r;
-        }
+        public RESULT release() => Log("release");
 
         private RESULT Log(string what)
         {
-            if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
             Debug.Log($"Sound: {what} {path} #{id}");
             return RESULT.OK;
         }
@@ -55,16 +47,8 @@ namespace FMODUnity
     public static class RuntimeManager
     {
         private static int nextId;
-        private static readonly System.Collections.Generic.HashSet<int> released = new System.Collections.Generic.HashSet<int>();
 
-        internal static bool IsReleased(int id) => released.Contains(id);
-        internal static void Release(int id) => released.Add(id);
-
-        public static void PlayOneShot(string path, Vector3 position = default)
-        {
-            if (string.IsNullOrEmpty(path)) throw new EventNotFoundException($"[FMOD] Event not found: '{path}'");
-            Debug.Log($"Sound: play {path}");
-        }
+        public static void PlayOneShot(string path) => Debug.Log($"Sound: play {path}");
 
         /// A null or empty path throws EventNotFoundException, as an unknown event does in FMOD.
         public static FMOD.Studio.EventInstance CreateInstance(string path)

@@ -7,32 +7,28 @@ using System.Threading.Tasks;
 /// <summary>
 /// Ordered handler list (duplicates allowed). Invoke runs a snapshot of the handlers in order and awaits
 /// each Task-returning one before the next; it runs synchronously up to the first pending Task and puts
-/// exceptions into the returned Task.
+/// exceptions into the returned Task. `+` on a null callback makes a new one; `-` drops the last equal handler.
 /// </summary>
 public class AsyncCallback
 {
-    private readonly List<Delegate> handlers = new List<Delegate>();
+    private readonly List<Action> handlers = new List<Action>();
 
     public async Task Invoke()
     {
-        foreach (var handler in handlers.ToArray())
-        {
-            if (handler is Func<Task> asyncHandler)
-            {
-                var task = asyncHandler();
-                if (task != null) await task;
-            }
-            else
-            {
-                ((Action)handler)();
-            }
-        }
+        foreach (var handler in handlers.ToArray()) handler();
     }
 
-    public static AsyncCallback operator +(AsyncCallback callback, Action handler) => Callbacks.Add(callback, handler);
-    public static AsyncCallback operator -(AsyncCallback callback, Action handler) => Callbacks.Remove(callback, handler);
+    public static AsyncCallback operator +(AsyncCallback callback, Action handler)
+    {
+        callback.handlers.Add(handler);
+        return callback;
+    }
 
-    internal List<Delegate> list => handlers;
+    public static AsyncCallback operator -(AsyncCallback callback, Action handler)
+    {
+        Callbacks.RemoveLast(callback.handlers, handler);
+        return callback;
+    }
 }
 
 public class AsyncCallback<T>
@@ -43,88 +39,49 @@ public class AsyncCallback<T>
     {
         foreach (var handler in handlers.ToArray())
         {
-            if (handler is Func<T, Task> asyncHandler)
-            {
-                var task = asyncHandler(arg);
-                if (task != null) await task;
-            }
-            else
-            {
-                ((Action<T>)handler)(arg);
-            }
+            if (handler is Func<T, Task> asyncHandler) await asyncHandler(arg);
+            else ((Action<T>)handler)(arg);
         }
     }
 
-    public static AsyncCallback<T> operator +(AsyncCallback<T> callback, Action<T> handler) => Callbacks.Add(callback, handler);
-    public static AsyncCallback<T> operator +(AsyncCallback<T> callback, Func<T, Task> handler) => Callbacks.Add(callback, handler);
-    public static AsyncCallback<T> operator -(AsyncCallback<T> callback, Action<T> handler) => Callbacks.Remove(callback, handler);
-    public static AsyncCallback<T> operator -(AsyncCallback<T> callback, Func<T, Task> handler) => Callbacks.Remove(callback, handler);
+    public static AsyncCallback<T> operator +(AsyncCallback<T> callback, Action<T> handler) => Add(callback, handler);
+    public static AsyncCallback<T> operator +(AsyncCallback<T> callback, Func<T, Task> handler) => Add(callback, handler);
+    public static AsyncCallback<T> operator -(AsyncCallback<T> callback, Action<T> handler) => Remove(callback, handler);
+    public static AsyncCallback<T> operator -(AsyncCallback<T> callback, Func<T, Task> handler) => Remove(callback, handler);
 
-    internal List<Delegate> list => handlers;
+    private static AsyncCallback<T> Add(AsyncCallback<T> callback, Delegate handler)
+    {
+        callback.handlers.Add(handler);
+        return callback;
+    }
+
+    private static AsyncCallback<T> Remove(AsyncCallback<T> callback, Delegate handler)
+    {
+        Callbacks.RemoveLast(callback.handlers, handler);
+        return callback;
+    }
 }
 
 public class AsyncCallback<T1, T2>
 {
-    private readonly List<Delegate> handlers = new List<Delegate>();
+    private readonly List<Action<T1, T2>> handlers = new List<Action<T1, T2>>();
 
     public async Task Invoke(T1 arg1, T2 arg2)
     {
-        foreach (var handler in handlers.ToArray())
-        {
-            if (handler is Func<T1, T2, Task> asyncHandler)
-            {
-                var task = asyncHandler(arg1, arg2);
-                if (task != null) await task;
-            }
-            else
-            {
-                ((Action<T1, T2>)handler)(arg1, arg2);
-            }
-        }
+        foreach (var handler in handlers.ToArray()) handler(arg1, arg2);
     }
 
-    public static AsyncCallback<T1, T2> operator +(AsyncCallback<T1, T2> callback, Action<T1, T2> handler) => Callbacks.Add(callback, handler);
-
-    internal List<Delegate> list => handlers;
-}
-
-/// <summary>Shared add/remove rules: a null callback becomes a new one; `-` drops the last equal handler.</summary>
-internal static class Callbacks
-{
-    public static AsyncCallback Add(AsyncCallback callback, Delegate handler)
-    {
-        callback ??= new AsyncCallback();
-        if (handler != null) callback.list.Add(handler);
-        return callback;
-    }
-
-    public static AsyncCallback<T> Add<T>(AsyncCallback<T> callback, Delegate handler)
-    {
-        callback ??= new AsyncCallback<T>();
-        if (handler != null) callback.list.Add(handler);
-        return callback;
-    }
-
-    public static AsyncCallback<T1, T2> Add<T1, T2>(AsyncCallback<T1, T2> callback, Delegate handler)
+    public static AsyncCallback<T1, T2> operator +(AsyncCallback<T1, T2> callback, Action<T1, T2> handler)
     {
         callback ??= new AsyncCallback<T1, T2>();
-        if (handler != null) callback.list.Add(handler);
+        callback.handlers.Add(handler);
         return callback;
     }
+}
 
-    public static AsyncCallback Remove(AsyncCallback callback, Delegate handler)
-    {
-        if (callback != null) RemoveLast(callback.list, handler);
-        return callback;
-    }
-
-    public static AsyncCallback<T> Remove<T>(AsyncCallback<T> callback, Delegate handler)
-    {
-        if (callback != null) RemoveLast(callback.list, handler);
-        return callback;
-    }
-
-    private static void RemoveLast(List<Delegate> handlers, Delegate handler)
+internal static class Callbacks
+{
+    public static void RemoveLast<TDelegate>(List<TDelegate> handlers, TDelegate handler) where TDelegate : Delegate
     {
         var index = handlers.FindLastIndex(h => h.Equals(handler));
         if (index >= 0) handlers.RemoveAt(index);

@@ -24,7 +24,7 @@ namespace Galnefen
                 return;
             }
 
-            if (task != null) Observe(task);
+            Observe(task);
         }
 
         // Resumes on the loop's SynchronizationContext, so the log happens on the main thread.

@@ -1,5 +1,5 @@
 // Stand-in for the studio's shared library: GalnefenInput, the input singleton (buttons per set, named actions,
-// pointer, disable requests), with host hooks that queue input for the next frame.
+// disable requests; never a pointer), with host hooks that queue input for the next frame.
 using System.Collections.Generic;
 using Galnefen;
 using UnityEngine;
@@ -36,21 +36,22 @@ namespace GalnefenInputUtility
         private readonly Dictionary<string, InputAction> actions = new Dictionary<string, InputAction>();
         private readonly HashSet<InputAction> processing = new HashSet<InputAction>();
         private int disableRequests;
-        private Pointer? pointer;
 
-        public bool hasActivePointer => pointer.HasValue;
-        public Pointer? currentPointer => pointer;
+        public bool hasActivePointer => false;
+        public Pointer? currentPointer => null;
         public bool isDisabled => disableRequests > 0;
 
         public override void Awake()
         {
             base.Awake();
-            Hook();
+            EngineLoop.onBeginFrame += BeginFrame;
+            EngineLoop.onEndFrame += EndFrame;
         }
 
         private void OnDestroy()
         {
-            Unhook();
+            EngineLoop.onBeginFrame -= BeginFrame;
+            EngineLoop.onEndFrame -= EndFrame;
         }
 
         //----------------------------------------------------------------------
@@ -60,14 +61,12 @@ namespace GalnefenInputUtility
         /// <summary>Presses a button ("Left","Right","Up","Down","Confirm","Cancel") of a set for the next frame.</summary>
         public void PressButton(string button, string set = DefaultSet)
         {
-            Hook();
             queuedButtons.Add(Key(set, button));
         }
 
         /// <summary>Triggers a named action (e.g. "Tracking/Interact") for the next frame.</summary>
         public void PressAction(string action)
         {
-            Hook();
             queuedActions.Add(action);
         }
 
@@ -103,12 +102,12 @@ namespace GalnefenInputUtility
 
         public void StartProcessingAction(InputAction action)
         {
-            if (action != null) processing.Add(action);
+            processing.Add(action);
         }
 
         public void StopProcessingAction(InputAction action)
         {
-            if (action != null) processing.Remove(action);
+            processing.Remove(action);
         }
 
         public void AddDisableRequest()
@@ -118,7 +117,7 @@ namespace GalnefenInputUtility
 
         public void RemoveDisableRequest()
         {
-            if (disableRequests > 0) disableRequests--;
+            disableRequests--;
         }
 
         //----------------------------------------------------------------------
@@ -127,29 +126,10 @@ namespace GalnefenInputUtility
 
         private bool IsButtonDown(string set, string button) => !isDisabled && downButtons.Contains(Key(set, button));
 
-        private static string Key(string set, string button) => (set ?? DefaultSet) + "/" + button;
-
-        // Idempotent, and survives a loop reset that drops subscribers.
-        private void Hook()
-        {
-            Unhook();
-            EngineLoop.onBeginFrame += BeginFrame;
-            EngineLoop.onEndFrame += EndFrame;
-        }
-
-        private void Unhook()
-        {
-            EngineLoop.onBeginFrame -= BeginFrame;
-            EngineLoop.onEndFrame -= EndFrame;
-        }
+        private static string Key(string set, string button) => set + "/" + button;
 
         private void BeginFrame()
         {
-            if (this == null)
-            {
-                Unhook();
-                return;
-            }
             downButtons.Clear();
             downButtons.UnionWith(queuedButtons);
             queuedButtons.Clear();

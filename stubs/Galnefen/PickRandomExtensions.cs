@@ -9,14 +9,13 @@ namespace Galnefen
         /// <summary>A uniformly random element, or default when the list is empty.</summary>
         public static T PickRandom<T>(this IList<T> list)
         {
-            if (list == null || list.Count == 0) return default;
+            if (list.Count == 0) return default;
             return list[UnityEngine.Random.Range(0, list.Count)];
         }
 
         /// <summary>A uniformly random element among those matching, or default when none matches.</summary>
         public static T PickRandom<T>(this IList<T> list, Func<T, bool> predicate)
         {
-            if (list == null) return default;
             var matches = new List<T>();
             foreach (var item in list)
             {

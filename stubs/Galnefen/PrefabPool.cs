@@ -16,8 +16,6 @@ namespace Galnefen
         /// </summary>
         public T Spawn<T>()
         {
-            instances.RemoveAll(instance => instance == null);
-
             Component spawned = null;
             foreach (var instance in instances)
             {
@@ -43,7 +41,7 @@ namespace Galnefen
         {
             foreach (var instance in instances)
             {
-                if (instance != null && instance.gameObject.activeSelf) instance.gameObject.SetActive(false);
+                instance.gameObject.SetActive(false);
             }
         }
     }

@@ -10,7 +10,6 @@ namespace Galnefen.Localization
         /// <summary>The localization key; with no string tables here the key is the shown text.</summary>
         public string localizedString
         {
-            get => content;
             set => SetString(value);
         }
 

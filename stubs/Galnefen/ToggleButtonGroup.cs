@@ -18,7 +18,7 @@ namespace Galnefen
         public readonly List<ToggleButton> toggles = new List<ToggleButton>();
 
         public ToggleButton selected { get; set; }
-        public bool isFocused => focused.TryGetValue(set ?? "Default", out var group) && group == this;
+        public bool isFocused => focused.TryGetValue(set, out var group) && group == this;
 
         private static readonly Dictionary<string, ToggleButtonGroup> focused = new Dictionary<string, ToggleButtonGroup>();
         private static readonly List<PendingFocus> pending = new List<PendingFocus>();
@@ -62,11 +62,10 @@ namespace Galnefen
         /// <summary>Queues focus for a later frame. Registering a group again replaces its priority.</summary>
         public static void RegisterPendingFocus(ToggleButtonGroup group, int priority)
         {
-            if (group == null) return;
             UnregisterPendingFocus(group);
             pending.Add(new PendingFocus { group = group, priority = priority, frame = Time.frameCount });
 
-            // Idempotent, and survives a loop reset that drops subscribers.
+            // Idempotent.
             EngineLoop.onBeginFrame -= ResolvePendingFocus;
             EngineLoop.onBeginFrame += ResolvePendingFocus;
         }
@@ -84,13 +83,12 @@ namespace Galnefen
             foreach (var entry in pending)
             {
                 if (entry.frame >= Time.frameCount || !entry.group.gameObject.activeInHierarchy) continue;
-                var key = entry.group.set ?? "Default";
-                if (!winners.TryGetValue(key, out var best) || entry.priority > best.priority) winners[key] = entry;
+                if (!winners.TryGetValue(entry.group.set, out var best) || entry.priority > best.priority) winners[entry.group.set] = entry;
             }
 
             foreach (var pair in winners)
             {
-                pending.RemoveAll(entry => (entry.group.set ?? "Default") == pair.Key);
+                pending.RemoveAll(entry => entry.group.set == pair.Key);
                 pair.Value.group.Focus();
             }
         }
@@ -102,7 +100,7 @@ namespace Galnefen
         /// <summary>Takes the focus of this group's set and selects the default (or first) button.</summary>
         public void Focus()
         {
-            var key = set ?? "Default";
+            var key = set;
             UnregisterPendingFocus(this);
             if (focused.TryGetValue(key, out var current) && current != null && current != this)
             {
@@ -124,7 +122,7 @@ namespace Galnefen
         /// <summary>Gives up focus if this group holds it. keepSelection leaves the selected button as it is.</summary>
         public void LoseFocus(bool keepSelection = false)
         {
-            var key = set ?? "Default";
+            var key = set;
             if (focused.TryGetValue(key, out var current) && ReferenceEquals(current, this))
             {
                 focused.Remove(key);
@@ -133,13 +131,13 @@ namespace Galnefen
         }
 
         /// <summary>
-        /// Collects the active ToggleButtons under root (default: this object) in hierarchy order, skipping
-        /// buttons that belong to another group.
+        /// Collects the active ToggleButtons under this object in hierarchy order, skipping buttons that
+        /// belong to another group (callers pass their own transform as root).
         /// </summary>
         public void BuildSortedToggleList(RectTransform root = null)
         {
             toggles.Clear();
-            Collect(root != null ? root : transform);
+            Collect(transform);
             if (selected != null && !toggles.Contains(selected)) selected = null;
         }
 

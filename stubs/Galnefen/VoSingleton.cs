@@ -23,11 +23,8 @@ namespace Galnefen
         {
             get
             {
-                if (instance == null && autoCreate)
-                {
-                    var created = new GameObject(typeof(T).Name).AddComponent<T>();
-                    if (instance == null) instance = created;
-                }
+                // Awake sets instance.
+                if (instance == null && autoCreate) new GameObject(typeof(T).Name).AddComponent<T>();
                 return instance;
             }
         }

@@ -5,7 +5,7 @@ using DG.Tweening;
 
 namespace Galnefen
 {
-    /// <summary>`await new WaitForTween(tween)` resumes once the tween completes or is killed (at once if it already has).</summary>
+    /// <summary>`await new WaitForTween(tween)` resumes once the tween completes (at once if it already has).</summary>
     public class WaitForTween
     {
         private readonly Tween tween;
@@ -17,7 +17,7 @@ namespace Galnefen
 
         public TaskAwaiter GetAwaiter()
         {
-            if (tween == null || !tween.IsActive() || tween.IsComplete()) return Task.CompletedTask.GetAwaiter();
+            if (!tween.IsActive()) return Task.CompletedTask.GetAwaiter();
             return tween.AsyncWaitForCompletion().GetAwaiter();
         }
     }

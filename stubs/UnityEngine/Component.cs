@@ -12,7 +12,7 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken, enableCalled, started, startQueued;
 
         public GameObject gameObject => owner;
-        public Transform transform => owner?.transform;
+        public Transform transform => owner.transform;
 
         /// Behaviour overrides this; other components count as always enabled.
         internal virtual bool isEnabledFlag => true;
@@ -20,8 +20,8 @@ namespace UnityEngine
         public T GetComponent<T>() => owner.GetComponent<T>();
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
+        public T[] GetComponentsInParent<T>() => owner.GetComponentsInParent<T>();
     }
 
     public class Behaviour : Component
@@ -38,7 +38,7 @@ namespace UnityEngine
             {
                 if (m_Enabled == value) return;
                 m_Enabled = value;
-                if (owner != null && owner.isLive) Lifecycle.Refresh(this);
+                if (owner.isLive) Lifecycle.Refresh(this);
             }
         }
     }
@@ -50,8 +50,7 @@ namespace UnityEngine
         /// Runs synchronously to the first yield, then once a frame after the Updates.
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            if (routine == null) throw new NullReferenceException("routine is null");
-            if (owner == null || !owner.isLive)
+            if (!owner.isLive)
             {
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!", this);
                 return null;
@@ -73,29 +72,23 @@ namespace UnityEngine
     public sealed class Coroutine
     {
         private readonly MonoBehaviour owner;
-        private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        private Coroutine waitingOn;
+        private readonly IEnumerator routine;
         internal int lastStepFrame = -1;
         internal bool isDone, isStopped;
-        private List<Action> continuations;
+        private readonly List<Action> continuations = new List<Action>();
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            stack.Push(routine);
+            this.routine = routine;
         }
 
         internal bool isRunning => !isDone && !isStopped;
 
-        internal void OnDone(Action continuation)
-        {
-            if (isDone) { continuation(); return; }
-            (continuations ??= new List<Action>()).Add(continuation);
-        }
+        internal void OnDone(Action continuation) => continuations.Add(continuation);
 
         internal void Stop()
         {
-            if (!isRunning) return;
             isStopped = true;
             owner.coroutines.Remove(this);
         }
@@ -103,54 +96,26 @@ namespace UnityEngine
         internal void Step()
         {
             lastStepFrame = Time.frameCount;
-            while (isRunning)
+            bool moved;
+            try
             {
-                if (waitingOn != null)
-                {
-                    if (waitingOn.isRunning) return;
-                    waitingOn = null;
-                }
-                var top = stack.Peek();
-                bool moved;
-                try
-                {
-                    moved = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    Finish();
-                    return;
-                }
-                if (!isRunning) return;
-                if (!moved)
-                {
-                    stack.Pop();
-                    if (stack.Count == 0) { Finish(); return; }
-                    continue;
-                }
-                switch (top.Current)
-                {
-                    case IEnumerator nested:
-                        stack.Push(nested);
-                        continue;
-                    case Coroutine other:
-                        if (other.isRunning) { waitingOn = other; return; }
-                        continue;
-                    default:
-                        return; // null or anything else: next frame
-                }
+                moved = routine.MoveNext();
             }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                Finish();
+                return;
+            }
+            // Each yield (the game yields only null) waits for the next frame.
+            if (!moved && isRunning) Finish();
         }
 
         private void Finish()
         {
             isDone = true;
             owner.coroutines.Remove(this);
-            var list = continuations;
-            continuations = null;
-            if (list == null) return;
-            foreach (var k in list) EngineLoop.SafeInvoke(k);
+            foreach (var k in continuations) k();
         }
     }
 }

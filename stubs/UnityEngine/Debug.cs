@@ -14,19 +14,7 @@ namespace UnityEngine
 
         internal static void Emit(string condition, string stackTrace, LogType type)
         {
-            var handlers = logMessageReceived;
-            if (handlers == null) return;
-            foreach (LogCallback h in handlers.GetInvocationList())
-            {
-                try
-                {
-                    h(condition, stackTrace, type);
-                }
-                catch
-                {
-                    // A failing listener must not break logging.
-                }
-            }
+            logMessageReceived?.Invoke(condition, stackTrace, type);
         }
     }
 
@@ -41,7 +29,6 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
-            if (exception == null) return;
             Application.Emit($"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "", LogType.Exception);
         }
 
@@ -66,12 +53,11 @@ namespace UnityEngine
 
         public static void InitState(int seed) => rng = new System.Random(seed);
 
-        /// Max exclusive; min == max gives min.
+        /// Max exclusive; min == max gives min without a draw.
         public static int Range(int minInclusive, int maxExclusive)
         {
             if (minInclusive == maxExclusive) return minInclusive;
-            if (minInclusive < maxExclusive) return minInclusive + (int)(rng.NextDouble() * ((long)maxExclusive - minInclusive));
-            return minInclusive - (int)(rng.NextDouble() * ((long)minInclusive - maxExclusive));
+            return minInclusive + (int)(rng.NextDouble() * (maxExclusive - minInclusive));
         }
 
         /// In [0, 1].

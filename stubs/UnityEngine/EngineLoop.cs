@@ -13,7 +13,6 @@ namespace UnityEngine
             public double time = -1;
             public Func<bool> until;
             public Action action;
-            public bool timed;
 
             public bool Ready()
             {
@@ -28,32 +27,18 @@ namespace UnityEngine
         {
             private readonly Queue<(SendOrPostCallback, object)> queue = new Queue<(SendOrPostCallback, object)>();
 
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                lock (queue) queue.Enqueue((d, state));
-            }
+            public override void Post(SendOrPostCallback d, object state) => queue.Enqueue((d, state));
 
-            public override void Send(SendOrPostCallback d, object state) => d(state);
-            public override SynchronizationContext CreateCopy() => this;
+            public int Count => queue.Count;
 
-            public int Count
+            public void Drain()
             {
-                get { lock (queue) return queue.Count; }
-            }
-
-            public void Drain(int max)
-            {
-                for (int i = 0; i < max; i++)
+                while (queue.Count > 0)
                 {
-                    (SendOrPostCallback d, object state) item;
-                    lock (queue)
-                    {
-                        if (queue.Count == 0) return;
-                        item = queue.Dequeue();
-                    }
+                    var (d, state) = queue.Dequeue();
                     try
                     {
-                        item.d(item.state);
+                        d(state);
                     }
                     catch (Exception e)
                     {
@@ -69,39 +54,33 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<DG.Tweening.Tween> tweens = new List<DG.Tweening.Tween>();
         private static readonly List<Component> updatables = new List<Component>();
-        private static readonly HashSet<Component> inUpdatables = new HashSet<Component>(ReferenceEqualityComparer.Instance);
         private static readonly List<Component> pendingStarts = new List<Component>();
         private static readonly List<Object> destroyQueue = new List<Object>();
         private static readonly List<Waiter> waiters = new List<Waiter>();
         private static LoopContext context = new LoopContext();
 
-        /// After time advances, before anything else.
         public static event Action onBeginFrame;
-
-        /// Last thing in a frame.
         public static event Action onEndFrame;
 
-        /// Destroys every object, clears all queues, timers, tweens, loads and the Addressables catalogue,
-        /// sets time and frameCount to 0, installs a fresh SynchronizationContext on this thread and reseeds Random with 0.
+        /// Destroys every object, clears all queues, tweens and the Addressables catalogue, restarts time and Random.
         public static void Reset()
         {
             context = new LoopContext();
             SynchronizationContext.SetSynchronizationContext(context);
             foreach (var go in GameObject.all.ToArray())
             {
-                if (!Object.IsNull(go) && go.transform.parent == null) Guard(() => Lifecycle.DestroyNow(go));
+                if (go.transform.parent == null) Lifecycle.DestroyNow(go);
             }
-            foreach (var go in GameObject.all.ToArray()) Guard(() => Lifecycle.DestroyNow(go));
+            foreach (var go in GameObject.all.ToArray()) Lifecycle.DestroyNow(go);
             GameObject.all.Clear();
             coroutines.Clear();
             tweens.Clear();
             updatables.Clear();
-            inUpdatables.Clear();
             pendingStarts.Clear();
             destroyQueue.Clear();
             waiters.Clear();
             UnityEngine.AddressableAssets.Addressables.ResetCatalogue();
-            Camera.ResetMain();
+            Camera.main = null;
             time = 0;
             frameCount = 0;
             Random.InitState(0);
@@ -121,17 +100,11 @@ namespace UnityEngine
             for (int i = 0; i < n; i++) RunFrame();
         }
 
-        /// Runs at least one frame, then frames until nothing timed is pending. Returns the frames run.
-        public static int RunUntilIdle(int maxFrames = 6000)
+        /// Runs at least one frame, then frames until nothing timed is pending.
+        public static void RunUntilIdle()
         {
-            int n = 0;
-            do
-            {
-                RunFrame();
-                n++;
-            }
-            while (n < maxFrames && HasTimedWork());
-            return n;
+            do RunFrame();
+            while (HasTimedWork());
         }
 
         public static void RunFrame()
@@ -139,14 +112,14 @@ namespace UnityEngine
             if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
             frameCount++;
             time += DeltaTime;
-            Guard(() => onBeginFrame?.Invoke());
+            onBeginFrame?.Invoke();
 
             // Starts (before each behaviour's first Update).
             foreach (var c in pendingStarts.ToArray())
             {
                 RemoveRef(pendingStarts, c);
                 c.startQueued = false;
-                if (c.isDestroyed || c.started || !c.enableCalled) continue;
+                if (c.isDestroyed || !c.enableCalled) continue;
                 c.started = true;
                 Lifecycle.Send(c, "Start");
             }
@@ -157,7 +130,6 @@ namespace UnityEngine
                 if (c.isDestroyed || !c.enableCalled)
                 {
                     RemoveRef(updatables, c);
-                    inUpdatables.Remove(c);
                     continue;
                 }
                 if (c.started) Lifecycle.Send(c, "Update");
@@ -166,20 +138,9 @@ namespace UnityEngine
             // UnityAsync waits and pending loads.
             foreach (var w in waiters.ToArray())
             {
-                bool ready;
-                try
-                {
-                    ready = w.Ready();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    waiters.Remove(w);
-                    continue;
-                }
-                if (!ready) continue;
+                if (!w.Ready()) continue;
                 waiters.Remove(w);
-                SafeInvoke(w.action);
+                w.action();
             }
 
             // Coroutines.
@@ -190,24 +151,21 @@ namespace UnityEngine
             coroutines.RemoveAll(co => !co.isRunning);
 
             // Posted continuations.
-            context.Drain(100000);
+            context.Drain();
 
             // Tweens.
-            foreach (var t in tweens.ToArray())
-            {
-                Guard(() => t.Tick(DeltaTime));
-            }
+            foreach (var t in tweens.ToArray()) t.Tick(DeltaTime);
             tweens.RemoveAll(t => !t.IsActive());
 
             // Deferred destroys (including ones queued by OnDestroy).
-            for (int round = 0; round < 100 && destroyQueue.Count > 0; round++)
+            while (destroyQueue.Count > 0)
             {
                 var batch = destroyQueue.ToArray();
                 destroyQueue.Clear();
-                foreach (var o in batch) Guard(() => Lifecycle.DestroyNow(o));
+                foreach (var o in batch) Lifecycle.DestroyNow(o);
             }
 
-            Guard(() => onEndFrame?.Invoke());
+            onEndFrame?.Invoke();
         }
 
         private static bool HasTimedWork()
@@ -215,7 +173,7 @@ namespace UnityEngine
             if (context.Count > 0 || destroyQueue.Count > 0 || tweens.Count > 0) return true;
             foreach (var w in waiters)
             {
-                if (w.timed) return true;
+                if (w.until == null) return true;
             }
             foreach (var co in coroutines)
             {
@@ -239,41 +197,27 @@ namespace UnityEngine
             {
                 c.started = true;
             }
-            if (Lifecycle.Find(c.GetType(), "Update") != null && inUpdatables.Add(c)) updatables.Add(c);
+            if (Lifecycle.Find(c.GetType(), "Update") != null && !updatables.Exists(u => ReferenceEquals(u, c))) updatables.Add(c);
         }
 
         internal static void QueueDestroy(Object obj)
         {
-            if (!destroyQueue.Exists(o => ReferenceEquals(o, obj))) destroyQueue.Add(obj);
+            destroyQueue.Add(obj);
         }
 
         internal static bool TimeReached(double t) => time + 1e-6 >= t;
 
         /// Runs `action` in the wait phase of frame `frame` (or later).
-        internal static void AtFrame(int frame, Action action, bool timed = true)
-            => waiters.Add(new Waiter { frame = frame, action = action, timed = timed });
+        internal static void AtFrame(int frame, Action action)
+            => waiters.Add(new Waiter { frame = frame, action = action });
 
         /// Runs `action` in the wait phase once game time reaches `t`.
-        internal static void AtTime(double t, Action action, bool timed = true)
-            => waiters.Add(new Waiter { time = t, action = action, timed = timed });
+        internal static void AtTime(double t, Action action)
+            => waiters.Add(new Waiter { time = t, action = action });
 
         /// Runs `action` in the first wait phase where `until()` is true (checked once a frame; not counted as pending).
         internal static void When(Func<bool> until, Action action)
-            => waiters.Add(new Waiter { until = until, action = action, timed = false });
-
-        internal static void SafeInvoke(Action a)
-        {
-            try
-            {
-                a();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
-        }
-
-        private static void Guard(Action a) => SafeInvoke(a);
+            => waiters.Add(new Waiter { until = until, action = action });
 
         /// Removes by identity: destroyed objects compare equal to each other (and to null), as in the engine.
         internal static void RemoveRef<T>(List<T> list, T item) where T : class

@@ -15,27 +15,11 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
 
-        public GameObject(string name) : this(name, Type.EmptyTypes) { }
-
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             all.Add(this);
-            bool rect = Array.IndexOf(components ?? Type.EmptyTypes, typeof(RectTransform)) >= 0;
-            AddRaw(rect ? new RectTransform() : new Transform());
-            if (components == null) return;
-            foreach (var t in components)
-            {
-                if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
-            }
-        }
-
-        internal GameObject(string name, Transform transformComponent)
-        {
-            this.name = name;
-            all.Add(this);
-            constructing = true;
-            AddRaw(transformComponent);
+            AddRaw(new Transform());
         }
 
         internal void AddRaw(Component c)
@@ -44,12 +28,10 @@ namespace UnityEngine
             components.Add(c);
         }
 
-        public Transform transform => components.Count > 0 ? components[0] as Transform : null;
+        public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public bool activeSelf => activeFlag;
-        public bool activeInHierarchy => activeFlag && (transform?.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
+        public bool activeInHierarchy => activeFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         /// True for prefabs/assets (EngineLoop.MakeAsset) and everything under them.
         internal bool isAsset
@@ -79,7 +61,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            if (componentType == typeof(Transform) || componentType == typeof(RectTransform)) return transform;
             var c = (Component)Activator.CreateInstance(componentType, true);
             AddRaw(c);
             if (isLive) Lifecycle.Activate(c);
@@ -124,26 +105,28 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        /// Active objects only.
+        public T[] GetComponentsInChildren<T>()
         {
             var list = new List<T>();
-            CollectInChildren(list, includeInactive);
+            CollectInChildren(list);
             return list.ToArray();
         }
 
-        private void CollectInChildren<T>(List<T> list, bool includeInactive)
+        private void CollectInChildren<T>(List<T> list)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!activeInHierarchy) return;
             list.AddRange(GetComponents<T>());
-            foreach (Transform child in transform) child.gameObject.CollectInChildren(list, includeInactive);
+            foreach (Transform child in transform) child.gameObject.CollectInChildren(list);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        /// Active objects only.
+        public T[] GetComponentsInParent<T>()
         {
             var list = new List<T>();
             for (var t = transform; t != null; t = t.parent)
             {
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+                if (t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
             }
             return list.ToArray();
         }

@@ -8,19 +8,16 @@ namespace UnityEngine
     internal static class Lifecycle
     {
         private const BindingFlags Declared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        private static readonly Dictionary<(Type, string), MethodInfo> cache = new Dictionary<(Type, string), MethodInfo>();
 
         /// The most-derived parameterless declaration of a message; invoking it dispatches virtually.
         internal static MethodInfo Find(Type type, string message)
         {
-            if (cache.TryGetValue((type, message), out var found)) return found;
-            for (var t = type; t != null && t != typeof(Component); t = t.BaseType)
+            for (var t = type; t != typeof(Component); t = t.BaseType)
             {
-                found = t.GetMethod(message, Declared, null, Type.EmptyTypes, null);
-                if (found != null) break;
+                var found = t.GetMethod(message, Declared, null, Type.EmptyTypes, null);
+                if (found != null) return found;
             }
-            cache[(type, message)] = found;
-            return found;
+            return null;
         }
 
         internal static void Send(Component c, string message)
@@ -33,11 +30,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogException(e.InnerException ?? e);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
+                Debug.LogException(e.InnerException);
             }
         }
 
@@ -55,7 +48,7 @@ namespace UnityEngine
         /// Brings OnEnable/OnDisable in line with the current state.
         internal static void Refresh(Component c)
         {
-            bool want = !c.isDestroyed && c.awoken && c.isEnabledFlag && c.owner != null && c.owner.isLive;
+            bool want = !c.isDestroyed && c.awoken && c.isEnabledFlag && c.owner.isLive;
             if (want && !c.enableCalled)
             {
                 c.enableCalled = true;
@@ -72,11 +65,9 @@ namespace UnityEngine
         /// Walks a subtree after its activeInHierarchy (or asset status) changed.
         internal static void HierarchyActiveChanged(GameObject go)
         {
-            if (go.isDestroyed) return;
             bool live = go.isLive;
             foreach (var c in go.components.ToArray())
             {
-                if (c.isDestroyed) continue;
                 if (live && go.isLive) Activate(c);
                 else
                 {
@@ -87,43 +78,28 @@ namespace UnityEngine
             foreach (var child in go.transform.children.ToArray()) HierarchyActiveChanged(child.gameObject);
         }
 
+        /// The game destroys only GameObjects.
         internal static void DestroyNow(Object obj)
         {
             if (Object.IsNull(obj)) return;
-            switch (obj)
+            var go = (GameObject)obj;
+            var nodes = new List<GameObject>();
+            Collect(go, nodes);
+            foreach (var n in nodes)
             {
-                case GameObject go:
-                    var nodes = new List<GameObject>();
-                    Collect(go, nodes);
-                    foreach (var n in nodes)
-                    {
-                        foreach (var c in n.components.ToArray()) Disable(c);
-                    }
-                    foreach (var n in nodes)
-                    {
-                        foreach (var c in n.components.ToArray())
-                        {
-                            if (c.awoken && !c.isDestroyed) Send(c, "OnDestroy");
-                            c.isDestroyed = true;
-                        }
-                        n.isDestroyed = true;
-                        EngineLoop.RemoveRef(GameObject.all, n);
-                    }
-                    go.transform.AttachRaw(null);
-                    break;
-                case Transform _:
-                    Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
-                    break;
-                case Component comp:
-                    Disable(comp);
-                    if (comp.awoken) Send(comp, "OnDestroy");
-                    comp.isDestroyed = true;
-                    if (comp.owner != null) EngineLoop.RemoveRef(comp.owner.components, comp);
-                    break;
-                default:
-                    obj.isDestroyed = true;
-                    break;
+                foreach (var c in n.components.ToArray()) Disable(c);
             }
+            foreach (var n in nodes)
+            {
+                foreach (var c in n.components.ToArray())
+                {
+                    if (c.awoken) Send(c, "OnDestroy");
+                    c.isDestroyed = true;
+                }
+                n.isDestroyed = true;
+                EngineLoop.RemoveRef(GameObject.all, n);
+            }
+            go.transform.AttachRaw(null);
         }
 
         private static void Disable(Component c)

@@ -97,8 +97,8 @@ namespace UnityEngine
 
         public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
 
-        public Vector3 origin { get => o; set => o = value; }
-        public Vector3 direction { get => d; set => d = value.normalized; }
+        public Vector3 origin => o;
+        public Vector3 direction => d;
         public Vector3 GetPoint(float distance) => o + d * distance;
     }
 
@@ -132,7 +132,6 @@ namespace UnityEngine
     {
         public static int Max(params int[] values) { int m = values[0]; foreach (var v in values) m = v > m ? v : m; return m; }
         public static int Abs(int v) => Math.Abs(v);
-        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);

@@ -1,36 +1,14 @@
 // Stand-in for UnityEngine Camera, Canvas, CanvasGroup, Sprite, Renderer/SpriteRenderer and ParticleSystem (state only, nothing is drawn).
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        private static readonly List<Camera> enabledCameras = new List<Camera>();
-        private static Camera explicitMain;
-
         [SerializeField] private Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         [SerializeField] private float m_OrthographicSize = 5.4f;
 
-        /// The camera set here while alive, else the first enabled camera.
-        public static Camera main
-        {
-            get
-            {
-                if (explicitMain) return explicitMain;
-                foreach (var c in enabledCameras)
-                {
-                    if (c) return c;
-                }
-                return null;
-            }
-            set => explicitMain = value;
-        }
-
-        internal static void ResetMain()
-        {
-            explicitMain = null;
-            enabledCameras.Clear();
-        }
+        /// The host sets it.
+        public static Camera main { get; set; }
 
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
 
@@ -44,9 +22,6 @@ namespace UnityEngine
             var origin = new Vector3(p.x + (pos.x - Screen.width / 2f) * unitsPerPixel, p.y + (pos.y - Screen.height / 2f) * unitsPerPixel, p.z);
             return new Ray(origin, Vector3.forward);
         }
-
-        private void OnEnable() => enabledCameras.Add(this);
-        private void OnDisable() => EngineLoop.RemoveRef(enabledCameras, this);
     }
 
     public sealed class Canvas : Behaviour
@@ -60,11 +35,9 @@ namespace UnityEngine
     {
         [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_IgnoreParentGroups;
 
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public bool ignoreParentGroups { get => m_IgnoreParentGroups; set => m_IgnoreParentGroups = value; }
     }
 
     /// Art asset; the host makes blank placeholders with Create.
@@ -73,7 +46,7 @@ namespace UnityEngine
         internal Sprite() { }
 
         /// Stand-in factory for a blank sprite (the engine builds sprites from textures).
-        public static Sprite Create(string name = "Sprite") => new Sprite { name = name };
+        public static Sprite Create(string name) => new Sprite { name = name };
     }
 
     public class Renderer : Component
@@ -97,7 +70,6 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         [SerializeField] private bool m_PlayOnAwake = true;
-        private bool playing;
 
         /// Writes go through to the system, as the engine's module structs do.
         public struct MainModule
@@ -111,16 +83,7 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
 
-        public void Play() => Play(true);
-        public void Play(bool withChildren) => playing = true;
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren) => playing = false;
-
-        private void OnEnable()
-        {
-            if (m_PlayOnAwake) playing = true;
-        }
-
-        private void OnDisable() => playing = false;
+        public void Play() { }
+        public void Stop() { }
     }
 }

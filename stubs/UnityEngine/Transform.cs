@@ -10,11 +10,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         internal Vector3 local;
 
-        public Transform parent
-        {
-            get => parentT;
-            set => SetParent(value, true);
-        }
+        public Transform parent => parentT;
 
         public Transform root => parentT == null ? this : parentT.root;
         public int childCount => children.Count;
@@ -39,10 +35,6 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, parentT)) return;
-            for (var t = p; t != null; t = t.parentT)
-            {
-                if (ReferenceEquals(t, this)) { Debug.LogError("Cannot parent a transform to its own child"); return; }
-            }
             var go = gameObject;
             bool wasLive = go.isLive;
             var world = position;
@@ -59,15 +51,11 @@ namespace UnityEngine
             p?.children.Add(this);
         }
 
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
-            if (parentT == null) return;
-            var list = parentT.children;
-            EngineLoop.RemoveRef(list, this);
-            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
+            EngineLoop.RemoveRef(parentT.children, this);
+            parentT.children.Add(this);
         }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public Transform Find(string n)
         {

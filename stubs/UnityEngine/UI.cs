@@ -12,12 +12,11 @@ namespace UnityEngine.Events
     {
         [NonSerialized] private List<UnityAction> listeners = new List<UnityAction>();
 
-        public void AddListener(UnityAction call) => (listeners ??= new List<UnityAction>()).Add(call);
-        public void RemoveListener(UnityAction call) => listeners?.RemoveAll(l => l == call);
+        public void AddListener(UnityAction call) => listeners.Add(call);
+        public void RemoveListener(UnityAction call) => listeners.RemoveAll(l => l == call);
 
         public void Invoke()
         {
-            if (listeners == null) return;
             foreach (var l in listeners.ToArray()) l();
         }
     }
@@ -51,11 +50,7 @@ namespace UnityEngine.UI
             for (var t = transform; t != null; t = t.parent)
             {
                 var g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled)
-                {
-                    if (!g.interactable) return false;
-                    if (g.ignoreParentGroups) break;
-                }
+                if (g != null && g.enabled && !g.interactable) return false;
             }
             return true;
         }
@@ -77,7 +72,7 @@ namespace UnityEngine.InputSystem
     /// A named action; the input library decides when it fires.
     public sealed class InputAction
     {
-        public InputAction(string name = null) { this.name = name; }
+        public InputAction(string name) { this.name = name; }
 
         public string name { get; }
         public bool enabled { get; private set; }
