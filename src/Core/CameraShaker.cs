@@ -1,3 +1,4 @@
+// Stand-in for the camera shake: there is no renderer here, so the shaker logs each shake.
 using UnityEngine;
 
 namespace BeastBreaker
