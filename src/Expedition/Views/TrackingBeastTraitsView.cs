@@ -31,9 +31,6 @@ namespace BeastBreaker.Expedition
 
         private void Update()
         {
-            // Buffs change the stats during the hunt, so revealed numbers are kept current.
-            if (statsRevealed) ShowStats();
-
             if (ToggleButtonGroup.GetFocusedGroup("Default") == buttonGroup)
             {
                 if (GalnefenInput.I.IsLeftButtonDown("Default") || GalnefenInput.I.IsCancelButtonDown("Default"))
@@ -48,7 +45,7 @@ namespace BeastBreaker.Expedition
             this.stats = stats;
             this.element = element;
             statsRevealed = false;
-            // Buffs land after this frame's Update, so a change refreshes the revealed numbers at once.
+            // Buffs change the stats during the hunt; every change refreshes the revealed numbers.
             foreach (var stat in new[] { stats.strength, stats.defense, stats.level, stats.aggro })
                 stat.onChanged += _ => { if (statsRevealed) ShowStats(); };
 
