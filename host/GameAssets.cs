@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using BeastBreaker;
 using BeastBreaker.AssetManagement;
 using BeastBreaker.Beasts;
@@ -22,6 +21,7 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using RO = BeastBreaker.RegionObjects;
 using Ty = BeastBreaker.Expedition.RegionObjectType;
+using static Host.TrackingScene;
 
 namespace Host;
 
@@ -32,7 +32,6 @@ public static class GameAssets
     public static readonly string[] Scenarios = { "plain", "tutorial1", "tutorial2", "conditions", "rescue", "clue" };
     public static Sprite Blank { get; private set; }
 
-    private const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     private static List<AssetReferenceGameObject> biomeObjects;
     private static Dictionary<CompanionId, CompanionData> companionData;
 
@@ -269,22 +268,10 @@ public static class GameAssets
         return text.gameObject.AddComponent<ToggleButton>();
     }
 
-    private static void Set(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, All | BindingFlags.DeclaredOnly);
-            if (f == null) continue;
-            f.SetValue(target, value);
-            return;
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
     private static void Phase(object controller, string field, params object[] values)
     {
-        var phase = Activator.CreateInstance(controller.GetType().GetField(field, All).FieldType, true);
-        for (int i = 0; i < values.Length; i += 2) Set(phase, (string)values[i], values[i + 1]);
+        var phase = Activator.CreateInstance(FieldOf(controller, field).FieldType, true);
+        SetAll(phase, values);
         Set(controller, field, phase);
     }
 
