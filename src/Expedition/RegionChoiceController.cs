@@ -37,8 +37,6 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public ToggleButtonGroup buttonGroup;
 
-        private RegionChoice pendingChoice;
-
         private void Awake()
         {
             notYetPanel.SetActive(false);
@@ -75,7 +73,7 @@ namespace BeastBreaker.Expedition
         private async Task<RegionChoice> Prompt(GameObject panel, TextView text, string message,
             ToggleButton first, RegionChoice firstChoice, ToggleButton second, RegionChoice secondChoice, bool confirmKeyCloses)
         {
-            pendingChoice = RegionChoice.None;
+            var pendingChoice = RegionChoice.None;
             bool answered = false;
 
             Action onFirst = () => { pendingChoice = firstChoice; answered = true; };
