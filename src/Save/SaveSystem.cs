@@ -46,10 +46,11 @@ namespace BeastBreaker.Save
 
             try
             {
-                Directory.CreateDirectory(saveDirectory);
+                var path = autosavePath;
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
                 // Written synchronously: the save is small and the caller resumes on the next line.
-                File.WriteAllText(autosavePath, JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true }));
-                Debug.Log($"Autosaved tracking to {autosavePath}");
+                File.WriteAllText(path, JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true }));
+                Debug.Log($"Autosaved tracking to {path}");
             }
             catch (Exception e)
             {
