@@ -14,9 +14,9 @@ namespace BeastBreaker.Expedition
 
         public void Clear()
         {
-            Set(nameText, null);
-            Set(costText, null);
-            Set(descriptionText, null);
+            nameText.SetString(null);
+            costText.SetString(null);
+            descriptionText.SetString(null);
         }
 
         public void SetData(ConsumableData consumable)
@@ -31,14 +31,9 @@ namespace BeastBreaker.Expedition
 
         private void Show(string displayName, int cost, string description)
         {
-            Set(nameText, displayName);
-            Set(costText, $"Cost: {cost}");
-            Set(descriptionText, description);
-        }
-
-        private static void Set(TextView view, string text)
-        {
-            view.SetString(text);
+            nameText.SetString(displayName);
+            costText.SetString($"Cost: {cost}");
+            descriptionText.SetString(description);
         }
     }
 }
