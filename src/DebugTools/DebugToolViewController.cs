@@ -77,8 +77,7 @@ namespace BeastBreaker.DebugTools
 
             foreach (var tool in newTools)
             {
-                var captured = tool;
-                toolButtons.Add(CreateButton(tool.name, tool.name, toolButtonParent, () => Execute(captured)));
+                toolButtons.Add(CreateButton(tool.name, tool.name, toolButtonParent, () => Execute(tool)));
             }
         }
 
