@@ -82,14 +82,23 @@ namespace Tests
         }
 
         [Fact]
-        public void SwitchCompanionPutsALoadedCompanionInTheSlotAndRebuildsTheMenu()
+        public void SwitchCompanionPutsAUsableCompanionInTheSlotAndTheMapStillMoves()
         {
             var scene = Open();
+            scene.Run("press Reveal Map");
             scene.Run("press Switch Companion");
-            scene.Run("press Choice 3");
-            scene.Run("press Choice 5");
-            Assert.Equal(new[] { "Alchemilla", "Poppy", "Granny" }, scene.rvc.chosenCompanions.Select(c => c.displayName));
-            Assert.Contains("Buttons: Alchemilla, Poppy, Granny", scene.Screen());
+            scene.Run("press Choice 2");
+            scene.Run("press Choice 9");
+            Assert.Contains("Buttons: Alchemilla, Tempest, Jonquil", scene.Screen());
+
+            scene.Run("debug");
+            scene.Run("press Tempest");
+            scene.Run("go -1 0 1");
+            Assert.Contains("Stamp: Pool destroyed!", scene.log);
+            Assert.Contains("O Pit (-1,0,1)", scene.Screen());
+            Assert.Contains("Buttons: Alchemilla, Tempest (used), Jonquil", scene.Screen());
+            scene.Run("go 2 0 -2");
+            Assert.Contains("party @ (2,0,-2)", scene.Screen());
         }
     }
 }

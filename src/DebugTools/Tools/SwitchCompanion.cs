@@ -35,15 +35,16 @@ namespace BeastBreaker.DebugTools.Tools
 			(
 				async newChoice =>
 				{
-					GameObject companionGo = await BBAssetManager.I.Load<GameObject>
+					var companion = await BBAssetManager.I.Instantiate<Companion>
 					(
 						companions[newChoice].trackingPrefab,
 						BBAssetGroup.ExpeditionLogic,
 						$"tracking prefab for companion \"{companions[newChoice].name}\""
 					);
-					// The slot gets the Companion component of the loaded prefab asset, not an
-					// instantiated copy.
-					RegionViewController.I.chosenCompanions[choice] = companionGo.GetComponent<Companion>();
+					// Its tracking character loads in the Regions group.
+					await BBAssetManager.I.WaitUntilLoaded(BBAssetGroup.Regions);
+					RegionViewController.I.chosenCompanions[choice] = companion;
+					RegionViewController.I.party.AddCharacter(companion.character);
 					// The controller is reset with the whole updated list.
 					RegionViewController.I.companions.SetCompanions(RegionViewController.I.chosenCompanions);
 				}
