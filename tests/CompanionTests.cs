@@ -5,7 +5,6 @@ using BeastBreaker.Characters;
 using BeastBreaker.Expedition;
 using Host;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
@@ -47,11 +46,6 @@ namespace Tests
             Do(s, "press Echo;go 3 -2 -1");
             Assert.True(C(s, "Echo").wasUsed);
             Assert.Contains("Buttons: Echo (used), Granny", s.Screen());
-            foreach (var (name, tip) in new[] { ("Echo", false), ("Granny", true) })
-            {
-                Btn(s, name).OnPointerEnter(new PointerEventData { pointerEnter = Btn(s, name).gameObject });
-                Assert.Equal(tip, Btn(s, name).shownTooltip != null);
-            }
         }
 
         // party (first acts), moves, bad target, target, expected log/screen, move after, cell shown then hidden
@@ -110,6 +104,17 @@ namespace Tests
             Assert.Contains("[Dialogue] Poppy: That smells strong!", s.Screen());
             Assert.Null(C(s, "Poppy").dialogueScript);
             Assert.False(Btn(s, "Poppy").speechBubble.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void PointingShowsTheTooltipButNotForTheBubbleOrAUsedCompanion()
+        {
+            var s = S("Poppy,Jonquil", "go 2 -1 -1;go 1 -1 0;go 2 -1 -1;go 3 -1 -2;press Health Potion;press Craft;press Back;point Talk");
+            Assert.DoesNotContain("[Tooltip]", s.Screen());
+            s.Run("point Poppy");
+            Assert.Contains("[Tooltip] Title: Poppy | Forage: Gather materials around a cell.", s.Screen());
+            Do(s, "press Poppy;go 2 0 -2;point Poppy");
+            Assert.DoesNotContain("[Tooltip]", s.Screen());
         }
 
         [Fact]

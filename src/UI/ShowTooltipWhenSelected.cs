@@ -11,7 +11,7 @@ namespace BeastBreaker.UI
     {
         public ToggleButton button;
 
-        public TooltipDetail shownTooltip { get; private set; }
+        private TooltipDetail shownTooltip;
 
         private bool wasSelected;
 
@@ -47,10 +47,14 @@ namespace BeastBreaker.UI
             if (detail == null) return;
 
             shownTooltip = detail;
+            TooltipView.I.Show(detail);
         }
 
         protected void OnDeselected()
         {
+            if (shownTooltip == null) return;
+
+            TooltipView.I.Hide(shownTooltip);
             shownTooltip = null;
         }
 
