@@ -35,7 +35,7 @@ public static class GameAssets
     private static List<AssetReferenceGameObject> biomeObjects;
     private static Dictionary<CompanionId, CompanionData> companionData;
 
-    public static ExpeditionData Load(string scenario, IList<string> companions)
+    public static ExpeditionData Load(string scenario, IList<string> companions, bool conditions, bool newGamePlus)
     {
         scenario = string.IsNullOrEmpty(scenario) ? "plain" : scenario.ToLowerInvariant();
         if (!Scenarios.Contains(scenario)) throw new ArgumentException("Unknown scenario: " + scenario);
@@ -46,12 +46,13 @@ public static class GameAssets
         var cv = cell.AddComponent<RegionCellView>();
         (cv.fogOfWar, cv.unexplored, cv.objectView) = (Renderer(cell, "FogOfWar"), Renderer(cell, "Unexplored"), Child<RegionObjectView>(cell, "ObjectView"));
         BuildRegionObjects();
+        var lures = scenario == "rescue" ? 1 : 0;
         var gen = Prefab("DefaultRegionGenerator", "prefab/generator/default").AddComponent<DefaultRegionGenerator>();
         gen.gridSize = 5;
         gen.objects = new List<DefaultRegionGenerator.GenerateObject>
         {
             Count(Ty.Settlement, 1, 1), Count(Ty.Beast, 1, 1), Count(Ty.CorruptionPool, 3, 3), Count(Ty.Tower, 2, 2), Count(Ty.Obstacle, 8, 13),
-            Count(Ty.Obstacle2, 3, 6), Count(Ty.Material1, 4, 6), Count(Ty.Material2, 2, 4), Count(Ty.Material3, 1, 3), Count(Ty.SpawnSite, 2, 2), Count(Ty.Lure, 0, 0),
+            Count(Ty.Obstacle2, 3, 6), Count(Ty.Material1, 4, 6), Count(Ty.Material2, 2, 4), Count(Ty.Material3, 1, 3), Count(Ty.SpawnSite, 2, 2), Count(Ty.Lure, lures, lures),
         };
         Prefab("Tutorial1Generator", "prefab/generator/tutorial1").AddComponent<Tutorial1Generator>();
         Prefab("Tutorial2Generator", "prefab/generator/tutorial2").AddComponent<Tutorial2Generator>();
@@ -98,6 +99,8 @@ public static class GameAssets
         }
 
         var game = GlobalGameData.I = new GlobalGameData();
+        // The player's progress, as a save holds it.
+        (game.avatarData.unlockedConditions, game.avatarData.isNewGamePlus) = (conditions, newGamePlus);
         if (scenario == "clue") game.avatarData.availableExpeditions.Add(clueExpedition);
         var party = companions != null && companions.Count > 0 ? companions : new[] { "Alchemilla", "Poppy", "Jonquil" };
         game.avatarData.selectedCompanions = party.Select(n => companionData[Enum.Parse<CompanionId>(n.Trim(), true)]).ToList();

@@ -1,4 +1,4 @@
-// Host start: [scenario] [--companions A,B,C], then one command a line until quit.
+// Host start: [scenario] [--companions A,B,C] [--conditions] [--new-game-plus], then one command a line until quit.
 using System;
 
 namespace Host;
@@ -8,15 +8,18 @@ public static class Program
     {
         var scenario = "plain";
         string[] companions = null;
+        bool conditions = false, newGamePlus = false;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--companions" && i + 1 < args.Length) companions = args[++i].Split(',', StringSplitOptions.RemoveEmptyEntries);
+            else if (args[i] == "--conditions") conditions = true;
+            else if (args[i] == "--new-game-plus") newGamePlus = true;
             else if (!args[i].StartsWith("-")) scenario = args[i];
-            else { Console.WriteLine($"usage: [{string.Join("|", GameAssets.Scenarios)}] [--companions A,B,C]"); return 2; }
+            else { Console.WriteLine($"usage: [{string.Join("|", GameAssets.Scenarios)}] [--companions A,B,C] [--conditions] [--new-game-plus]"); return 2; }
         }
         TrackingScene.Echo = Console.WriteLine;
         TrackingScene scene;
-        try { scene = TrackingScene.Start(scenario, companions); }
+        try { scene = TrackingScene.Start(scenario, companions, conditions: conditions, newGamePlus: newGamePlus); }
         catch (ArgumentException e) { Console.WriteLine(e.Message); return 2; }
         Console.WriteLine(scene.Screen());
         for (string line; (line = Console.ReadLine()?.Trim()) != null && line != "quit";)

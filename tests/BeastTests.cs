@@ -15,9 +15,9 @@ public class BeastTests
 {
     static Vector3Int V(int x, int y, int z) => new Vector3Int(x, y, z);
 
-    static TrackingScene Start(string scenario = "plain", Vector3Int? beastAt = null)
+    static TrackingScene Start(string scenario = "plain", Vector3Int? beastAt = null, bool conditions = false, bool newGamePlus = false)
     {
-        var s = TrackingScene.Start(scenario, skipAutosave: true);
+        var s = TrackingScene.Start(scenario, skipAutosave: true, conditions: conditions, newGamePlus: newGamePlus);
         if (beastAt != null) s.rvc.region.MoveObject(s.rvc.beast, beastAt.Value);
         EngineLoop.RunUntilIdle();
         return s;
@@ -53,10 +53,9 @@ public class BeastTests
     [InlineData(Buff.Aggro, false, 0, 5, 4, 4, 0, 1)]
     public void EatenPoolsBuffShowsAtOnce(Buff type, bool ngp, int aggro, int lv, int str, int def, int agg, int speed)
     {
-        var s = Start(beastAt: V(0, -1, 1));
+        var s = Start(beastAt: V(0, -1, 1), newGamePlus: ngp);
         var rvc = s.rvc;
         rvc.stats.beastBuffs[((CorruptionPool)rvc.region.GetCell(V(-1, 0, 1)).regionObject).crystalIndex].type = type;
-        GlobalGameData.I.avatarData.isNewGamePlus = ngp;
         rvc.beastStats.aggro.SetAmount(aggro);
         s.Run("go -1 0 1");
         s.Run("press Avoid");
@@ -82,6 +81,26 @@ public class BeastTests
         s.Run("go -1 0 1");
         Assert.Single(s.log, l => l.StartsWith("Stamp: Learned"));
         Assert.Contains("Recon: 1/1", s.Screen());
+    }
+
+    [Fact]
+    public void UnlockedConditionsLetReconRevealStrengthAndShowTheWardPotion()
+    {
+        var s = Start(conditions: true);
+        s.rvc.beast.isFrozen = true;
+        foreach (var c in new[] { "go 2 0 -2", "go 1 1 -2", "go 1 2 -3", "go 1 1 -2" }) s.Run(c);
+        Assert.Contains("Stamp: Learned Strength!", s.log);
+        Assert.Matches(@"Recon: 3/3 .*\n[\s\S]*Element: Earth \| Strength: \w+ \| Weakness: \w+\n", s.Screen());
+        s.Run("go 3 -1 -2");
+        Assert.Contains("Strength Potion, Ward Potion", s.Screen());
+    }
+
+    [Fact]
+    public void BeastTakesTheNearestLureWithoutGainingACrystal()
+    {
+        var s = Start("rescue", V(-1, 2, -1));
+        s.Run("go 2 -1 -1");
+        Assert.Equal((V(-2, 2, 0), 0, 0), (s.rvc.beast.coords, s.rvc.region.GetObjectCount(RegionObjectType.Lure), (int)s.rvc.stats.crystals));
     }
 
     [Theory]
@@ -142,7 +161,7 @@ public class BeastTests
     {
         var s = Start("rescue", V(2, -1, -1));
         var (r, quest, quests) = (s.rvc.region, s.rvc.expeditionData.quest, GlobalGameData.I.questManager);
-        foreach (var pool in r.GetAllObjectsOfType(RegionObjectType.CorruptionPool)) r.DestroyObject(pool);
+        foreach (var target in r.GetAllObjectsOfType(RegionObjectType.CorruptionPool).Concat(r.GetAllObjectsOfType(RegionObjectType.Lure))) r.DestroyObject(target);
         quest.markCompleteOnLose = markCompleteOnLose;
         quests.CompleteQuest(quest);
         s.Run("go 1 1 -2");
