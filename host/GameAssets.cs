@@ -31,6 +31,8 @@ public static class GameAssets
     public const string FoundClueView = "prefab/found-clue-view", DebugToolView = "prefab/debug-tool-view", CellView = "prefab/cell-view";
     public static readonly string[] Scenarios = { "plain", "tutorial1", "tutorial2", "conditions", "rescue", "clue" };
     public static Sprite Blank { get; private set; }
+    /// <summary>The prefabs of the current start, by catalogue key, for the scene's direct references.</summary>
+    public static readonly Dictionary<string, GameObject> Prefabs = new();
 
     private static List<AssetReferenceGameObject> biomeObjects;
     private static Dictionary<CompanionId, CompanionData> companionData;
@@ -70,7 +72,6 @@ public static class GameAssets
 
         var clueQuest = Quest("Old Ruins", null);
         clueQuest.clues = Data<ClueSetData>("Old Map");
-        clueQuest.clues.clueTexts = new[] { "A map corner.", "A map piece with a cave.", "The last map piece." };
         var clueExpedition = Expedition("Old Ruins", plains, beast, clueQuest);
         (clueExpedition.clueBiome, clueExpedition.cluesRequired, clueExpedition.nextClueIcon) = (plains, 3, Spr("sprite/clue/next"));
 
@@ -137,7 +138,7 @@ public static class GameAssets
             var name = type.Name;
             var key = name.ToLowerInvariant();
             var d = companionData[(CompanionId)i] = Data<CompanionData>(name, "data/companion/" + key, "CompanionData");
-            (d.id, d.displayName, d.description, d.trackingExpression, d.icon) = ((CompanionId)i, name, name + " joins the hunt.", (CharacterExpression)(i % 7), Spr("sprite/companion/" + key));
+            (d.id, d.displayName, d.trackingExpression, d.icon) = ((CompanionId)i, name, (CharacterExpression)(i % 7), Spr("sprite/companion/" + key));
             (d.trackingAbilityName, d.trackingAbilityDescription, d.hideTrackingChibiName) = (ability, text, type == typeof(Granny));
 
             var chibi = Prefab(name + "Chibi", "prefab/companion-chibi/" + key);
@@ -247,7 +248,7 @@ public static class GameAssets
         var go = new GameObject(name);
         EngineLoop.MakeAsset(go);
         Addressables.Register(key, go);
-        return go;
+        return Prefabs[key] = go;
     }
 
     private static T Child<T>(GameObject parent, string name) where T : Component

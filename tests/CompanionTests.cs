@@ -18,7 +18,7 @@ namespace Tests
         static Companion C(TrackingScene s, string name) => s.rvc.chosenCompanions.First(c => c.displayName == name);
         static bool Seen(TrackingScene s, string xyz) { var a = xyz.Split(' ').Select(int.Parse).ToArray(); return s.rvc.region.GetCell(new Vector3Int(a[0], a[1], a[2])).isVisible; }
         static string Err(Companion c) => "Stamp: " + typeof(Companion).GetField("errorString", (System.Reflection.BindingFlags)36).GetValue(c);
-        static CompanionButtonView Btn(TrackingScene s, string name) => s.rvc.companions.view.buttonPool.GetComponentsInChildren<CompanionButtonView>().First(b => b.nameStringEvent.text == name);
+        static CompanionButtonView Btn(TrackingScene s, string name) => Object.FindObjectsByType<CompanionButtonView>(FindObjectsSortMode.None).First(b => b.nameStringEvent.text == name);
 
         [Fact]
         public void MenuPromptAimCancelUse()
@@ -29,7 +29,7 @@ namespace Tests
             s.Run("press Echo");
             Assert.Contains("[Companions] Header: Echo | Ability: Look far from an obstacle.", s.Screen());
             Assert.Same(C(s, "Echo"), Sel(s));
-            Assert.NotNull(s.rvc.companions.view.companionParent.GetComponentInChildren<CharacterSpriteCollection>());
+            Assert.Contains(s.rvc.companions.view.companionParent.Cast<Transform>(), t => t.GetComponent<CharacterSpriteCollection>() != null);
             var cur = BBToolbox.I.cursor;
             s.Run("hover 3 -2 -1");
             Assert.True(cur.isAiming && !cur.isDisabled);
@@ -85,11 +85,11 @@ namespace Tests
             Do(s, "go 4 -2 -2;press Dandy;go 3 -2 -1");
             Assert.Equal(Err(dandy), s.log[^2]);
             s.Run("go 3 -1 -2");
-            Assert.True(dandy.wasUsed && dandy.retinue.isShowing);
+            Assert.True(dandy.wasUsed && dandy.retinue.gameObject.activeSelf);
             Assert.Equal(s.CellView(4, -2, -2).transform.position, dandy.retinue.transform.position);
             Assert.Contains("[Recipes]", s.Screen());
             s.Run("press Back");
-            Assert.False(dandy.retinue.isShowing);
+            Assert.False(dandy.retinue.gameObject.activeSelf);
             Assert.Equal(s.CellView(3, -1, -2).transform.position, dandy.retinue.transform.position);
         }
 

@@ -5,88 +5,90 @@ using BeastBreaker.Expedition;
 using BeastBreaker.RegionObjects;
 using Galnefen;
 using Host;
+using UnityEngine;
 using Xunit;
 
-namespace Tests;
-
-public class CraftingTests
+namespace Tests
 {
-    TrackingScene scene;
-    RegionStats Stats => scene.rvc.stats;
-
-    void Run(params string[] cs) { foreach (var c in cs) scene.Run(c); }
-
-    void Open(int materials, params string[] cs)
+    public class CraftingTests
     {
-        scene = TrackingScene.Start("plain", skipAutosave: true);
-        Stats.materials.SetAmount(materials);
-        Run(cs.Prepend("go 3 -1 -2").ToArray());
-    }
+        TrackingScene scene;
+        RegionStats Stats => scene.rvc.stats;
 
-    string[] Names(int pool) => scene.rvc.recipesViewController.GetComponentsInChildren<PrefabPool>()[pool]
-        .GetComponentsInChildren<TrackingRecipeView>().Select(v => v.data != null ? v.nameText.text : "").ToArray();
+        void Run(params string[] cs) { foreach (var c in cs) scene.Run(c); }
 
-    string Prompt => new[] { "InventoryFullWarning", "SettlementWarning", "CostWarning", "CraftPrompt" }
-        .Single(n => scene.rvc.recipesViewController.transform.Find(n).gameObject.activeSelf);
+        void Open(int materials, params string[] cs)
+        {
+            scene = TrackingScene.Start("plain", skipAutosave: true);
+            Stats.materials.SetAmount(materials);
+            Run(cs.Prepend("go 3 -1 -2").ToArray());
+        }
 
-    [Fact]
-    public void CraftingAPotionSpendsMaterialsFillsASlotAndBackCloses()
-    {
-        scene = TrackingScene.Start("plain", skipAutosave: true);
-        Run("go 2 0 -2", "go 1 0 -1", "go 1 -1 0", "go 2 -1 -1", "go 3 -1 -2");
-        Assert.Equal(new[] { "Fire Essence", "Frost Essence", "", "", "", "" }, Names(0));
-        Assert.Equal(new[] { "Health Potion", "Strength Potion", "", "" }, Names(1).Take(4));
+        string[] Names(int pool) => scene.rvc.recipesViewController.transform.Find(pool == 0 ? "Essences" : "Consumables").Cast<Transform>()
+            .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<TrackingRecipeView>()).Select(v => v.data != null ? v.nameText.text : "").ToArray();
 
-        Run("press Health Potion");
-        Assert.Contains("Health Potion | Cost: 2 | Description: Health Potion for the fight.", scene.Screen());
-        Assert.Equal("CraftPrompt", Prompt);
-        Run("press Craft");
-        Assert.Contains("Sound: play event:/Tracking/Craft", scene.log);
-        Assert.Contains("Dialogue trigger: OnItemCrafted", scene.log);
-        Assert.Contains("Materials: 2 | Crystals: 0/3 | Recon: 0/1 | Item1: Health Potion | Item2: -", scene.Screen());
+        string Prompt => new[] { "InventoryFullWarning", "SettlementWarning", "CostWarning", "CraftPrompt" }
+            .Single(n => scene.rvc.recipesViewController.transform.Find(n).gameObject.activeSelf);
 
-        Run("press Back");
-        Assert.False(scene.rvc.recipesViewController.gameObject.activeSelf);
-        Assert.Contains("Buttons: Alchemilla, Poppy, Talk, Jonquil", scene.Screen());
-    }
+        [Fact]
+        public void CraftingAPotionSpendsMaterialsFillsASlotAndBackCloses()
+        {
+            scene = TrackingScene.Start("plain", skipAutosave: true);
+            Run("go 2 0 -2", "go 1 0 -1", "go 1 -1 0", "go 2 -1 -1", "go 3 -1 -2");
+            Assert.Equal(new[] { "Fire Essence", "Frost Essence", "", "", "", "" }, Names(0));
+            Assert.Equal(new[] { "Health Potion", "Strength Potion", "", "" }, Names(1).Take(4));
 
-    [Fact]
-    public void FullSlotsWarnBeforeCostAndTooFewMaterialsCraftNothing()
-    {
-        Open(4, "press Health Potion", "confirm", "confirm", "press Strength Potion");
-        Assert.Equal(new[] { "Health Potion", "Health Potion" }, Stats.consumables.Take(2).Select(c => c.displayName));
-        Assert.Equal("InventoryFullWarning", Prompt);
-        Run("confirm", "press Fire Essence");
-        Assert.Equal("CostWarning", Prompt);
-        Assert.DoesNotContain(scene.PressableButtons(), b => b.name == "Craft");
-        Run("confirm");
-        Assert.Equal(2, scene.log.Count(l => l == "Sound: play event:/Tracking/Craft"));
-        Assert.Null(Stats.essence);
-        Run("cancel");
-        Assert.False(scene.rvc.recipesViewController.isReady);
-    }
+            Run("press Health Potion");
+            Assert.Contains("Health Potion | Cost: 2 | Description: Health Potion for the fight.", scene.Screen());
+            Assert.Equal("CraftPrompt", Prompt);
+            Run("press Craft");
+            Assert.Contains("Sound: play event:/Tracking/Craft", scene.log);
+            Assert.Contains("Dialogue trigger: OnItemCrafted", scene.log);
+            Assert.Contains("Materials: 2 | Crystals: 0/3 | Recon: 0/1 | Item1: Health Potion | Item2: -", scene.Screen());
 
-    [Fact]
-    public void AnEssenceReplacesTheOldOne()
-    {
-        Open(7, "press Fire Essence", "press Craft", "press Frost Essence", "press Craft");
-        Assert.Equal("Frost Essence", Stats.essence.displayName);
-        Assert.Contains("Materials: 0 |", scene.Screen());
-    }
+            Run("press Back");
+            Assert.False(scene.rvc.recipesViewController.gameObject.activeSelf);
+            Assert.Contains("Buttons: Alchemilla, Poppy, Talk, Jonquil", scene.Screen());
+        }
 
-    [Fact]
-    public void FreeModeShowsUnlockedRecipesSpendsNothingAndClosesAfterOneCraft()
-    {
-        scene = TrackingScene.Start("plain", skipAutosave: true);
-        GlobalGameData.I.avatarData.unlockedConditions = true;
-        Stats.materials.SetAmount(5);
-        AsyncUtils.FireAndForget(() => ((Settlement)scene.rvc.region.GetCell(scene.rvc.avatarCoords).regionObject).ShowBaseShop(true));
-        Run("screen");
-        Assert.Contains("Name: Fire Essence | Cost: Free", scene.Screen());
-        Assert.Equal("Ward Potion", Names(1)[2]);
-        Run("press Craft");
-        Assert.Equal("Fire Essence", Stats.essence.displayName);
-        Assert.Equal(5, Stats.materials.amount);
-        Assert.False(scene.rvc.recipesViewController.gameObject.activeSelf);
+        [Fact]
+        public void FullSlotsWarnBeforeCostAndTooFewMaterialsCraftNothing()
+        {
+            Open(4, "press Health Potion", "confirm", "confirm", "press Strength Potion");
+            Assert.Equal(new[] { "Health Potion", "Health Potion" }, Stats.consumables.Take(2).Select(c => c.displayName));
+            Assert.Equal("InventoryFullWarning", Prompt);
+            Run("confirm", "press Fire Essence");
+            Assert.Equal("CostWarning", Prompt);
+            Assert.DoesNotContain(scene.PressableButtons(), b => b.name == "Craft");
+            Run("confirm");
+            Assert.Equal(2, scene.log.Count(l => l == "Sound: play event:/Tracking/Craft"));
+            Assert.Null(Stats.essence);
+            Run("cancel");
+            Assert.False(scene.rvc.recipesViewController.isReady);
+        }
+
+        [Fact]
+        public void AnEssenceReplacesTheOldOne()
+        {
+            Open(7, "press Fire Essence", "press Craft", "press Frost Essence", "press Craft");
+            Assert.Equal("Frost Essence", Stats.essence.displayName);
+            Assert.Contains("Materials: 0 |", scene.Screen());
+        }
+
+        [Fact]
+        public void FreeModeShowsUnlockedRecipesSpendsNothingAndClosesAfterOneCraft()
+        {
+            scene = TrackingScene.Start("plain", skipAutosave: true);
+            GlobalGameData.I.avatarData.unlockedConditions = true;
+            Stats.materials.SetAmount(5);
+            AsyncUtils.FireAndForget(() => ((Settlement)scene.rvc.region.GetCell(scene.rvc.avatarCoords).regionObject).ShowBaseShop(true));
+            Run("screen");
+            Assert.Contains("Name: Fire Essence | Cost: Free", scene.Screen());
+            Assert.Equal("Ward Potion", Names(1)[2]);
+            Run("press Craft");
+            Assert.Equal("Fire Essence", Stats.essence.displayName);
+            Assert.Equal(5, Stats.materials.amount);
+            Assert.False(scene.rvc.recipesViewController.gameObject.activeSelf);
+        }
     }
 }

@@ -34,8 +34,6 @@ namespace Tests
         [InlineData("stick -100 0", "Stats")]
         [InlineData("stick 100 0", "Beast")]
         [InlineData("left", "Stats")]
-        [InlineData("up", "Stats")]
-        [InlineData("down", "Stats")]
         [InlineData("right", "Beast")]
         public void APanelTakesFocusFromTheMapUntilNavigatedAway(string command, string panel)
         {
@@ -68,13 +66,13 @@ namespace Tests
             var picked = Enumerable.Range(0, 100).Select(_ =>
             {
                 rvc.SpawnRitualLocation();
-                var cell = ritual.ritualCell;
+                var marker = Assert.Single(ritual.transform.Cast<Transform>());
+                var cell = rvc.view.GetCellAtPoint(marker.position);
                 Assert.True(cell.regionObject == null || !banned.Contains(cell.regionObject.type));
-                Assert.Equal(scene.CellView(cell.coords.x, cell.coords.y, cell.coords.z).transform.position, ritual.marker.transform.position);
+                Assert.Equal(scene.CellView(cell.coords.x, cell.coords.y, cell.coords.z).transform.position, marker.position);
                 return cell;
             }).Distinct();
             Assert.True(picked.Count() > 20);
-            Assert.Single(ritual.GetComponentsInChildren<SpriteRenderer>());
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -15,22 +14,8 @@ namespace BeastBreaker.AssetManagement
     {
         private static BBAssetManager instance;
 
-        /// <summary>
-        /// Created on first use. A new instance is made when the main-thread
-        /// SynchronizationContext changes (the engine was reset), so no stale loads are waited on.
-        /// </summary>
-        public static BBAssetManager I
-        {
-            get
-            {
-                var current = SynchronizationContext.Current;
-                if (instance == null || (current != null && instance.context != current))
-                {
-                    instance = new BBAssetManager();
-                }
-                return instance;
-            }
-        }
+        /// <summary>Created on first use.</summary>
+        public static BBAssetManager I => instance ??= new BBAssetManager();
 
         private class GroupState
         {
@@ -39,77 +24,64 @@ namespace BeastBreaker.AssetManagement
             public readonly List<TaskCompletionSource<int>> waiters = new List<TaskCompletionSource<int>>();
         }
 
-        private readonly SynchronizationContext context = SynchronizationContext.Current;
         private readonly Dictionary<BBAssetGroup, GroupState> groups = new Dictionary<BBAssetGroup, GroupState>();
 
         #region Loading
         /// <summary>
-        /// Loads an asset. A failed load logs an error and returns null (as Addressables does).
+        /// Loads an asset.
         /// </summary>
         public async Task<T> Load<T>(AssetReference reference, BBAssetGroup group, string label = null)
             where T : UnityEngine.Object
         {
             var state = BeginLoad(group);
-            var asset = await LoadAsset<T>(reference, label);
-            EndLoad(state, asset != null);
+            var asset = await LoadAsset<T>(reference);
+            EndLoad(state);
             return asset;
         }
 
         /// <summary>
         /// Loads an asset and passes it to onLoaded. The group counts the load as done only after
-        /// onLoaded has run. onLoaded is not called when the load fails.
+        /// onLoaded has run.
         /// </summary>
         public async Task Load<T>(AssetReference reference, Action<T> onLoaded, BBAssetGroup group, string label)
             where T : UnityEngine.Object
         {
             var state = BeginLoad(group);
-            var asset = await LoadAsset<T>(reference, label);
-            if (asset != null)
-            {
-                onLoaded(asset);
-            }
-            EndLoad(state, asset != null);
+            onLoaded(await LoadAsset<T>(reference));
+            EndLoad(state);
         }
         #endregion
 
         #region Instantiating
         /// <summary>
-        /// Loads a prefab, instantiates it at the root and returns its T component (null on failure).
+        /// Loads a prefab, instantiates it at the root and returns its T component.
         /// </summary>
         public async Task<T> Instantiate<T>(AssetReference reference, BBAssetGroup group, string label = null)
             where T : Component
         {
             var prefab = await Load<GameObject>(reference, group, label);
-            return prefab == null ? null : Spawn<T>(prefab, null);
+            return UnityEngine.Object.Instantiate(prefab).GetComponent<T>();
         }
 
         /// <summary>
-        /// Loads a prefab, instantiates it under parent (root when null) and passes its T component
-        /// to onCreated. The group counts the load as done only after onCreated has run.
+        /// Loads a prefab, instantiates it at the root and passes its T component to onCreated. The
+        /// group counts the load as done only after onCreated has run. Every caller passes a null
+        /// parent.
         /// </summary>
         public Task Instantiate<T>(AssetReference reference, Action<T> onCreated, BBAssetGroup group, Transform parent = null)
             where T : Component
         {
-            var label = $"prefab with {typeof(T).Name}";
             return Load<GameObject>(reference, prefab =>
             {
-                onCreated(Spawn<T>(prefab, parent));
-            }, group, label);
-        }
-
-        private static T Spawn<T>(GameObject prefab, Transform parent) where T : Component
-        {
-            var instance = parent != null
-                ? UnityEngine.Object.Instantiate(prefab, parent, false)
-                : UnityEngine.Object.Instantiate(prefab);
-            return instance.GetComponent<T>();
+                onCreated(UnityEngine.Object.Instantiate(prefab).GetComponent<T>());
+            }, group, null);
         }
         #endregion
 
         #region Waiting
         /// <summary>
         /// Completes once no load of the group is pending (loads queued while waiting included)
-        /// and returns how many loads of the group succeeded since the last wait.
+        /// and returns how many loads of the group finished since the last wait.
         /// </summary>
         public Task<int> WaitUntilLoaded(BBAssetGroup group)
         {
@@ -166,13 +138,10 @@ namespace BeastBreaker.AssetManagement
             return state;
         }
 
-        private void EndLoad(GroupState state, bool succeeded)
+        private void EndLoad(GroupState state)
         {
             state.pending--;
-            if (succeeded)
-            {
-                state.loadedSinceWait++;
-            }
+            state.loadedSinceWait++;
 
             if (state.pending > 0 || state.waiters.Count == 0)
             {
@@ -196,19 +165,9 @@ namespace BeastBreaker.AssetManagement
         }
 
 
-        private static async Task<T> LoadAsset<T>(AssetReference reference, string label) where T : UnityEngine.Object
+        private static Task<T> LoadAsset<T>(AssetReference reference) where T : UnityEngine.Object
         {
-            var what = string.IsNullOrEmpty(label) ? typeof(T).Name : label;
-
-            try
-            {
-                return await Addressables.LoadAssetAsync<T>(reference.RuntimeKey).Task;
-            }
-            catch (Exception e)
-            {
-                Debug.LogError($"Failed to load {what} (key {reference.RuntimeKey}): {e.Message}");
-                return null;
-            }
+            return Addressables.LoadAssetAsync<T>(reference.RuntimeKey).Task;
         }
     }
 }

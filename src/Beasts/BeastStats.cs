@@ -19,9 +19,9 @@ namespace BeastBreaker.Beasts
 
         public BeastStats(BeastIdentity identity, int level)
         {
-            strength = new Resource(identity != null ? identity.baseStrength : 0, MaxStat);
-            defense = new Resource(identity != null ? identity.baseDefense : 0, MaxStat);
-            aggro = new Resource(identity != null ? identity.baseAggro : 0, MaxStat);
+            strength = new Resource(identity.baseStrength, MaxStat);
+            defense = new Resource(identity.baseDefense, MaxStat);
+            aggro = new Resource(identity.baseAggro, MaxStat);
             this.level = new Resource(level, MaxStat);
         }
     }

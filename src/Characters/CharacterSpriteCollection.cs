@@ -29,16 +29,12 @@ namespace BeastBreaker.Characters
         /// </summary>
         public void SetExpression(CharacterExpression expression, bool instant, bool show)
         {
-            if (portrait == null) return;
-            if (expressions != null)
+            foreach (var entry in expressions)
             {
-                foreach (var entry in expressions)
+                if (entry.expression == expression)
                 {
-                    if (entry != null && entry.expression == expression)
-                    {
-                        portrait.sprite = entry.sprite;
-                        break;
-                    }
+                    portrait.sprite = entry.sprite;
+                    break;
                 }
             }
             portrait.enabled = show;

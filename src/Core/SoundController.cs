@@ -17,26 +17,15 @@ namespace BeastBreaker
         private readonly Dictionary<string, EventInstance> music = new Dictionary<string, EventInstance>();
         private readonly Dictionary<string, EventInstance> ambience = new Dictionary<string, EventInstance>();
 
-        public IEnumerable<string> playingMusic => music.Keys;
-        public IEnumerable<string> playingAmbience => ambience.Keys;
-
-        /// <summary>Fire-and-forget sound; an empty path (no sound assigned) does nothing.</summary>
+        /// <summary>Fire-and-forget sound.</summary>
         public void PlayOneShot(string path)
         {
-            if (string.IsNullOrEmpty(path))
-            {
-                return;
-            }
             RuntimeManager.PlayOneShot(path);
         }
 
-        /// <summary>Starts a music track unless it is already playing; an empty path does nothing.</summary>
+        /// <summary>Starts a music track unless it is already playing.</summary>
         public void PlayMusic(string path)
         {
-            if (string.IsNullOrEmpty(path))
-            {
-                return;
-            }
             Start(music, path);
         }
 
@@ -53,7 +42,7 @@ namespace BeastBreaker
         /// <summary>Sets a parameter on a playing ambience track; ignored when it is not playing.</summary>
         public void SetAmbienceParameter(string path, AmbienceParameter parameter, float value)
         {
-            if (path != null && ambience.TryGetValue(path, out var eventInstance))
+            if (ambience.TryGetValue(path, out var eventInstance))
             {
                 eventInstance.setParameterByName(parameter.ToString(), value);
             }
@@ -61,7 +50,7 @@ namespace BeastBreaker
 
         private static void Start(Dictionary<string, EventInstance> playing, string path)
         {
-            if (path != null && playing.ContainsKey(path))
+            if (playing.ContainsKey(path))
             {
                 return;
             }
@@ -73,7 +62,7 @@ namespace BeastBreaker
 
         private static void Stop(Dictionary<string, EventInstance> playing, string path)
         {
-            if (path == null || !playing.TryGetValue(path, out var eventInstance))
+            if (!playing.TryGetValue(path, out var eventInstance))
             {
                 return;
             }

@@ -7,7 +7,5 @@ namespace BeastBreaker.Data
     /// </summary>
     public class ClueSetData : ScriptableObject
     {
-        /// <summary>Text of each clue, in the order they are found.</summary>
-        public string[] clueTexts = new string[0];
     }
 }

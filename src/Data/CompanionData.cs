@@ -8,7 +8,6 @@ namespace BeastBreaker.Data
     {
         public CompanionId id;
         public string displayName;
-        public string description;
         public AssetReferenceSprite icon = new AssetReferenceSprite(string.Empty);
         /// <summary>Prefab with a CharacterSpriteCollection.</summary>
         public AssetReferenceGameObject spritesPrefab = new AssetReferenceGameObject(string.Empty);

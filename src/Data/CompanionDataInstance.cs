@@ -10,24 +10,11 @@ namespace BeastBreaker.Data
         public CompanionData data;
 
         /// <summary>
-        /// Tooltip with the name as title and the chosen parts in the description.
+        /// Tooltip with the name as title and the tracking ability in the description.
         /// </summary>
         public TooltipDetail GetTooltipDetail(bool showName, bool showTrackingAbility, bool showDescription)
         {
-            if (data == null)
-            {
-                return null;
-            }
-
-            var description = string.Empty;
-            if (showTrackingAbility)
-            {
-                description = $"{data.trackingAbilityName}: {data.trackingAbilityDescription}";
-            }
-            if (showDescription && !string.IsNullOrEmpty(data.description))
-            {
-                description = string.IsNullOrEmpty(description) ? data.description : description + "\n" + data.description;
-            }
+            var description = showTrackingAbility ? $"{data.trackingAbilityName}: {data.trackingAbilityDescription}" : string.Empty;
 
             return new TooltipDetail
             {

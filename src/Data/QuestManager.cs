@@ -9,20 +9,10 @@ namespace BeastBreaker.Data
     {
         public List<QuestData> completedQuests = new List<QuestData>();
 
-        public bool IsQuestComplete(QuestData quest) => completedQuests.Contains(quest);
-
-        public void CompleteQuest(QuestData quest)
-        {
-            if (quest != null && !completedQuests.Contains(quest))
-            {
-                completedQuests.Add(quest);
-            }
-        }
-
         /// <summary>Marks a quest as not completed again (e.g. after losing its region).</summary>
         public void UncompleteQuest(QuestData quest)
         {
-            if (quest != null && completedQuests.Remove(quest))
+            if (completedQuests.Remove(quest))
             {
                 Debug.Log($"Quest \"{quest.name}\" marked as not completed");
             }

@@ -21,10 +21,8 @@ namespace BeastBreaker.DebugTools
         public TextView valueText;
         public ToggleButton confirmValueButton;
 
-        private readonly List<GameObject> toolButtons = new List<GameObject>();
         private readonly List<GameObject> choiceButtons = new List<GameObject>();
 
-        private PopupResult<int> pendingChoice;
         private PopupResult<int> pendingValue;
         private string enteredValue = string.Empty;
 
@@ -69,15 +67,9 @@ namespace BeastBreaker.DebugTools
 
         public void SetTools(IEnumerable<DebugTool> newTools)
         {
-            foreach (var button in toolButtons)
-            {
-                Destroy(button);
-            }
-            toolButtons.Clear();
-
             foreach (var tool in newTools)
             {
-                toolButtons.Add(CreateButton(tool.name, tool.name, toolButtonParent, () => Execute(tool)));
+                CreateButton(tool.name, tool.name, toolButtonParent, () => Execute(tool));
             }
         }
 
@@ -86,7 +78,6 @@ namespace BeastBreaker.DebugTools
             ClosePopups();
 
             var result = new PopupResult<int>();
-            pendingChoice = result;
             for (int i = 0; i < options.Length; i++)
             {
                 var index = i;
@@ -134,9 +125,6 @@ namespace BeastBreaker.DebugTools
         public void ClosePopups()
         {
             ClearChoices();
-            pendingChoice?.Cancel();
-            pendingChoice = null;
-            pendingValue?.Cancel();
             pendingValue = null;
             choicePopup.SetActive(false);
             valuePopup.SetActive(false);
@@ -144,7 +132,6 @@ namespace BeastBreaker.DebugTools
 
         private void Choose(PopupResult<int> result, int index)
         {
-            pendingChoice = null;
             ClearChoices();
             choicePopup.SetActive(false);
             result.Resolve(index);

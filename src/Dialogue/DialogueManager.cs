@@ -18,22 +18,16 @@ namespace BeastBreaker.Dialogue
         {
             Debug.Log($"Dialogue trigger: {trigger}");
 
-            var rvc = RegionViewController.I;
-            if (rvc == null || rvc.chosenCompanions == null)
-            {
-                return Task.CompletedTask;
-            }
-
             foreach (var script in scripts)
             {
-                if (script == null || script.trigger != trigger)
+                if (script.trigger != trigger)
                 {
                     continue;
                 }
 
-                foreach (var companion in rvc.chosenCompanions)
+                foreach (var companion in RegionViewController.I.chosenCompanions)
                 {
-                    if (companion != null && companion.data != null && companion.id == script.companion)
+                    if (companion.id == script.companion)
                     {
                         companion.SetDialogueScript(script);
                     }

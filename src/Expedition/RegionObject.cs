@@ -23,7 +23,6 @@ namespace BeastBreaker.Expedition
         public SpriteRenderer fogSprite;
 
         public Vector3Int coords { get; set; }
-        public bool isFacingRight { get; private set; } = true;
 
         /// <summary>
         /// Generators call this on the prefab; the default only asks for an empty cell.
@@ -76,7 +75,6 @@ namespace BeastBreaker.Expedition
         /// </summary>
         private void SetFacing(bool faceRight)
         {
-            isFacingRight = faceRight;
             visibleSprite.flipX = !faceRight;
             fogSprite.flipX = !faceRight;
         }

@@ -9,13 +9,10 @@ namespace BeastBreaker.Expedition
     {
         public GameObject markerPrefab;
 
-        public GameObject marker { get; private set; }
-        public RegionCell ritualCell { get; private set; }
+        private GameObject marker;
 
         public void SpawnRitualLocation(RegionCell cell)
         {
-            ritualCell = cell;
-
             if (marker == null)
             {
                 marker = Instantiate(markerPrefab);

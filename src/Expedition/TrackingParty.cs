@@ -20,19 +20,8 @@ namespace BeastBreaker.Expedition
         public List<TrackingCharacter> characters { get; } = new();
         public RegionCell currentCell { get; private set; }
 
-        private void Update()
-        {
-            AdoptLateCharacters();
-        }
-
-        /// <summary>
-        /// Null is ignored: a companion whose character is still loading is adopted in Update
-        /// once it exists.
-        /// </summary>
         public void AddCharacter(TrackingCharacter character)
         {
-            if (character == null) return;
-
             character.party = this;
             character.transform.SetParent(transform, false);
             characters.Add(character);
@@ -65,12 +54,10 @@ namespace BeastBreaker.Expedition
         }
 
         /// <summary>
-        /// Walks the whole party along the path, one cell per step. A null path does nothing.
+        /// Walks the whole party along the path, one cell per step.
         /// </summary>
         public async Task TravelToPosition(List<RegionCell> path, string moveSound)
         {
-            if (path == null) return;
-
             var view = GetView();
             // Everyone walks bunched on the cell centre.
             skipper.localPosition = Vector3.zero;
@@ -126,26 +113,13 @@ namespace BeastBreaker.Expedition
         }
 
         /// <summary>
-        /// Companions stand where the party stands (for their own paths), including any whose
-        /// character has not loaded yet.
+        /// Companions stand where the party stands (for their own paths).
         /// </summary>
         private void SyncCompanionCoords(RegionCell cell)
         {
             foreach (var companion in RegionViewController.I.chosenCompanions)
             {
                 companion.coords = cell.coords;
-            }
-        }
-
-        private void AdoptLateCharacters()
-        {
-            // The companions are chosen before the party first takes a cell.
-            if (currentCell == null) return;
-
-            foreach (var companion in RegionViewController.I.chosenCompanions)
-            {
-                var character = companion.character;
-                if (character != null && character.party == null) AddCharacter(character);
             }
         }
 

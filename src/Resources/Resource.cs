@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using UnityEngine;
 
 namespace BeastBreaker.Resources
 {
@@ -87,25 +86,18 @@ namespace BeastBreaker.Resources
         {
             if (change.changeAmount > 0)
             {
-                await (onGain?.Invoke(change) ?? Task.CompletedTask);
+                await onGain.Invoke(change);
             }
             else
             {
-                await (onLose?.Invoke(change) ?? Task.CompletedTask);
+                await onLose.Invoke(change);
             }
-            await (onChanged?.Invoke(change) ?? Task.CompletedTask);
+            await onChanged.Invoke(change);
         }
 
         private async void RaiseAndForget(ResourceChangeRecord change)
         {
-            try
-            {
-                await RaiseAsync(change);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
+            await RaiseAsync(change);
         }
     }
 }

@@ -9,27 +9,12 @@ using UnityEngine;
 namespace BeastBreaker.Save
 {
     /// <summary>
-    /// Writes save files as JSON. The folder comes from the TRACKING_SAVE_DIR environment variable,
-    /// or a folder under the system temp path.
+    /// Writes save files as JSON, in a folder under the system temp path.
     /// </summary>
     public class SaveSystem
     {
-        public const string SaveDirVariable = "TRACKING_SAVE_DIR";
-        public const string AutosaveFileName = "tracking-autosave.json";
-
         private static SaveSystem instance;
         public static SaveSystem I => instance ??= new SaveSystem();
-
-        public string saveDirectory
-        {
-            get
-            {
-                var dir = Environment.GetEnvironmentVariable(SaveDirVariable);
-                return string.IsNullOrEmpty(dir) ? Path.Combine(Path.GetTempPath(), "tracking-saves") : dir;
-            }
-        }
-
-        public string autosavePath => Path.Combine(saveDirectory, AutosaveFileName);
 
         /// <summary>Saves the selected expedition on entering a tracking region.</summary>
         public Task AutosaveTracking()
@@ -44,18 +29,11 @@ namespace BeastBreaker.Save
                 ["savedAtUtc"] = DateTime.UtcNow.ToString("o")
             };
 
-            try
-            {
-                var path = autosavePath;
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                // Written synchronously: the save is small and the caller resumes on the next line.
-                File.WriteAllText(path, JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true }));
-                Debug.Log($"Autosaved tracking to {path}");
-            }
-            catch (Exception e)
-            {
-                Debug.LogError($"Tracking autosave failed: {e.Message}");
-            }
+            var path = Path.Combine(Path.GetTempPath(), "tracking-saves", "tracking-autosave.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            // Written synchronously: the save is small and the caller resumes on the next line.
+            File.WriteAllText(path, JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true }));
+            Debug.Log($"Autosaved tracking to {path}");
 
             return Task.CompletedTask;
         }

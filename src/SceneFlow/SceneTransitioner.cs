@@ -1,3 +1,4 @@
+// Stand-in for loading other scenes: there are none here, so a transition is logged and raised through onTransition.
 using System;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -18,8 +19,6 @@ namespace Shared
 
         public event Action<SceneID, SceneData> onTransition;
 
-        public SceneData lastSceneData { get; private set; }
-
         /// <summary>Called by a scene once it is ready; ends the loading screen.</summary>
         public Task MarkSceneAsSetUp(bool isSetUp)
         {
@@ -29,9 +28,8 @@ namespace Shared
 
         public void TransitionToScene(SceneID id, params object[] data)
         {
-            lastSceneData = new SceneData(data);
             Debug.Log($"Scene transition: {id}");
-            onTransition?.Invoke(id, lastSceneData);
+            onTransition?.Invoke(id, new SceneData(data));
         }
     }
 }

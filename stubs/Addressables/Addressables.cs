@@ -6,58 +6,16 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus { None, Succeeded, Failed }
-
-    internal sealed class LoadOperation<T>
-    {
-        public readonly TaskCompletionSource<T> source = new TaskCompletionSource<T>();
-        public T result;
-        public AsyncOperationStatus status;
-        public Action runNow;
-
-        public bool isDone => status != AsyncOperationStatus.None;
-
-        public void Succeed(T value)
-        {
-            if (isDone) return;
-            result = value;
-            status = AsyncOperationStatus.Succeeded;
-            source.TrySetResult(value);
-        }
-
-        public void Fail(Exception e)
-        {
-            if (isDone) return;
-            status = AsyncOperationStatus.Failed;
-            Debug.LogException(e);
-            source.TrySetException(e);
-        }
-    }
-
     public struct AsyncOperationHandle<TObject>
     {
-        private readonly LoadOperation<TObject> op;
+        internal AsyncOperationHandle(Task<TObject> task) { Task = task; }
 
-        internal AsyncOperationHandle(LoadOperation<TObject> op) { this.op = op; }
-
-        public Task<TObject> Task => op.source.Task;
-
-        /// Finishes the load now instead of on the next frame.
-        public TObject WaitForCompletion()
-        {
-            if (!op.isDone) op.runNow();
-            return op.result;
-        }
+        public Task<TObject> Task { get; }
     }
 }
 
 namespace UnityEngine.AddressableAssets
 {
-    public class InvalidKeyException : Exception
-    {
-        public InvalidKeyException(object key, Type type) : base($"No Location found for Key={key}, Type={type}") { }
-    }
-
     public static class Addressables
     {
         private sealed class Entry
@@ -83,37 +41,25 @@ namespace UnityEngine.AddressableAssets
 
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
         {
-            var op = new LoadOperation<TObject>();
-            op.runNow = () =>
-            {
-                var entry = catalogue.Find(e => Equals(e.key, key));
-                if (entry != null && entry.asset is TObject asset) op.Succeed(asset);
-                else op.Fail(new InvalidKeyException(key, typeof(TObject)));
-            };
-            EngineLoop.AtFrame(Time.frameCount + 1, () => op.runNow());
-            return new AsyncOperationHandle<TObject>(op);
+            var source = new TaskCompletionSource<TObject>();
+            EngineLoop.AtFrame(Time.frameCount + 1, () => source.SetResult((TObject)(object)catalogue.Find(e => Equals(e.key, key)).asset));
+            return new AsyncOperationHandle<TObject>(source.Task);
         }
 
         /// Every asset under the key or label (the game passes no callback).
         public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
         {
-            var op = new LoadOperation<IList<TObject>>();
-            op.runNow = () =>
+            var source = new TaskCompletionSource<IList<TObject>>();
+            EngineLoop.AtFrame(Time.frameCount + 1, () =>
             {
                 var found = new List<TObject>();
                 foreach (var e in catalogue)
                 {
                     if (Matches(e, key) && e.asset is TObject asset) found.Add(asset);
                 }
-                if (found.Count == 0)
-                {
-                    op.Fail(new InvalidKeyException(key, typeof(TObject)));
-                    return;
-                }
-                op.Succeed(found);
-            };
-            EngineLoop.AtFrame(Time.frameCount + 1, () => op.runNow());
-            return new AsyncOperationHandle<IList<TObject>>(op);
+                source.SetResult(found);
+            });
+            return new AsyncOperationHandle<IList<TObject>>(source.Task);
         }
     }
 

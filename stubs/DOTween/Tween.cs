@@ -11,11 +11,10 @@ namespace DG.Tweening
     {
         public TweenCallback onComplete;
 
-        private bool killed, complete;
+        private bool killed;
         private TaskCompletionSource<bool> finished;
 
         public bool IsActive() => !killed;
-        public bool IsComplete() => complete;
 
         /// Completes when the tween completes.
         public Task AsyncWaitForCompletion()
@@ -28,7 +27,6 @@ namespace DG.Tweening
 
         protected void Finish()
         {
-            complete = true;
             onComplete?.Invoke();
             killed = true;
             finished?.TrySetResult(true);

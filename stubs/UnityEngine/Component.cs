@@ -18,10 +18,6 @@ namespace UnityEngine
         internal virtual bool isEnabledFlag => true;
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
-        public T[] GetComponentsInParent<T>() => owner.GetComponentsInParent<T>();
     }
 
     public class Behaviour : Component
@@ -96,17 +92,7 @@ namespace UnityEngine
         internal void Step()
         {
             lastStepFrame = Time.frameCount;
-            bool moved;
-            try
-            {
-                moved = routine.MoveNext();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-                Finish();
-                return;
-            }
+            bool moved = routine.MoveNext();
             // Each yield (the game yields only null) waits for the next frame.
             if (!moved && isRunning) Finish();
         }

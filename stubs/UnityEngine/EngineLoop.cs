@@ -36,14 +36,7 @@ namespace UnityEngine
                 while (queue.Count > 0)
                 {
                     var (d, state) = queue.Dequeue();
-                    try
-                    {
-                        d(state);
-                    }
-                    catch (Exception e)
-                    {
-                        Debug.LogException(e);
-                    }
+                    d(state);
                 }
             }
         }

@@ -91,45 +91,6 @@ namespace UnityEngine
             }
             return list.ToArray();
         }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy) return default;
-            var own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (Transform child in transform)
-            {
-                var found = child.gameObject.GetComponentInChildren<T>(includeInactive);
-                if (found != null) return found;
-            }
-            return default;
-        }
-
-        /// Active objects only.
-        public T[] GetComponentsInChildren<T>()
-        {
-            var list = new List<T>();
-            CollectInChildren(list);
-            return list.ToArray();
-        }
-
-        private void CollectInChildren<T>(List<T> list)
-        {
-            if (!activeInHierarchy) return;
-            list.AddRange(GetComponents<T>());
-            foreach (Transform child in transform) child.gameObject.CollectInChildren(list);
-        }
-
-        /// Active objects only.
-        public T[] GetComponentsInParent<T>()
-        {
-            var list = new List<T>();
-            for (var t = transform; t != null; t = t.parent)
-            {
-                if (t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return list.ToArray();
-        }
     }
 
 }

@@ -23,15 +23,7 @@ namespace UnityEngine
         internal static void Send(Component c, string message)
         {
             var m = Find(c.GetType(), message);
-            if (m == null) return;
-            try
-            {
-                m.Invoke(c, null);
-            }
-            catch (TargetInvocationException e)
-            {
-                Debug.LogException(e.InnerException);
-            }
+            m?.Invoke(c, null);
         }
 
         /// Awake (once), then OnEnable if enabled; the caller checked the GameObject is live.

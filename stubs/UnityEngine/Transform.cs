@@ -12,7 +12,6 @@ namespace UnityEngine
 
         public Transform parent => parentT;
 
-        public Transform root => parentT == null ? this : parentT.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 

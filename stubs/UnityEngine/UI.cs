@@ -43,17 +43,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] private bool m_Interactable = true;
 
-        /// Interactable and not blocked by a parent CanvasGroup.
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable) return false;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled && !g.interactable) return false;
-            }
-            return true;
-        }
+        public virtual bool IsInteractable() => m_Interactable;
     }
 
     public class Button : Selectable

@@ -13,11 +13,8 @@ namespace Expedition
     {
         public float stepSeconds = 0.1f;
 
-        public bool isShowing { get; private set; }
-
         public async Task Show()
         {
-            isShowing = true;
             gameObject.SetActive(true);
             // Lets the retinue appear for a frame before it starts walking.
             await Await.NextUpdate();
@@ -39,7 +36,6 @@ namespace Expedition
 
         public void Hide()
         {
-            isShowing = false;
             gameObject.SetActive(false);
         }
     }

@@ -28,21 +28,22 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public event Action onNavigateAway;
 
-        public Region region { get; private set; }
-
         private RegionStats stats;
         private Resource materials, turns, crystals, recon;
 
-        private void OnDisable()
-        {
-            Unsubscribe();
-        }
-
         public void SetRegion(Region region)
         {
-            Unsubscribe();
-            this.region = region;
-            Subscribe();
+            stats = region.stats;
+            materials = stats.materials;
+            turns = stats.turns;
+            crystals = stats.crystals;
+            recon = stats.recon;
+
+            Hook(materials);
+            Hook(turns);
+            Hook(crystals);
+            Hook(recon);
+            stats.onUpdateItems += RefreshItems;
             Refresh();
         }
 
@@ -57,42 +58,10 @@ namespace BeastBreaker.Expedition
             }
         }
 
-        private void Subscribe()
-        {
-            stats = region.stats;
-            materials = stats.materials;
-            turns = stats.turns;
-            crystals = stats.crystals;
-            recon = stats.recon;
-
-            Hook(materials);
-            Hook(turns);
-            Hook(crystals);
-            Hook(recon);
-            stats.onUpdateItems += RefreshItems;
-        }
-
-        private void Unsubscribe()
-        {
-            if (stats == null) return;
-            Unhook(materials);
-            Unhook(turns);
-            Unhook(crystals);
-            Unhook(recon);
-            stats.onUpdateItems -= RefreshItems;
-            stats = null;
-        }
-
         private void Hook(Resource resource)
         {
             resource.onGain += OnResourceChanged;
             resource.onLose += OnResourceChanged;
-        }
-
-        private void Unhook(Resource resource)
-        {
-            resource.onGain -= OnResourceChanged;
-            resource.onLose -= OnResourceChanged;
         }
 
         private void OnResourceChanged(ResourceChangeRecord record)
@@ -108,10 +77,10 @@ namespace BeastBreaker.Expedition
 
         private void RefreshResources()
         {
-            Set(turnsText, ((int)turns).ToString());
-            Set(materialsText, ((int)materials).ToString());
-            Set(crystalsText, $"{(int)crystals}/{crystals.max}");
-            Set(reconText, $"{(int)recon}/{recon.max}");
+            turnsText.SetString(((int)turns).ToString());
+            materialsText.SetString(((int)materials).ToString());
+            crystalsText.SetString($"{(int)crystals}/{crystals.max}");
+            reconText.SetString($"{(int)recon}/{recon.max}");
         }
 
         private void RefreshItems()
@@ -119,16 +88,10 @@ namespace BeastBreaker.Expedition
             for (int i = 0; i < consumableTexts.Length; i++)
             {
                 var item = stats.consumables[i];
-                Set(consumableTexts[i], item != null ? item.displayName : emptySlotText);
+                consumableTexts[i].SetString(item != null ? item.displayName : emptySlotText);
             }
 
-            Set(essenceText, stats.essence != null ? stats.essence.displayName : emptySlotText);
-        }
-
-        private static void Set(TextView view, string text)
-        {
-            if (view.text == text) return;
-            view.SetString(text);
+            essenceText.SetString(stats.essence != null ? stats.essence.displayName : emptySlotText);
         }
     }
 }

@@ -6,7 +6,9 @@ namespace BeastBreaker.Expedition
 {
     /// <summary>
     /// Lays out one RegionCellView per cell. Positions use the same hex basis as
-    /// RegionCell.GetPixelPosition (x at 120 degrees, y at 60 degrees), scaled by cellSize.
+    /// RegionCell.GetPixelPosition (x at 120 degrees, y at 60 degrees), one unit between adjacent
+    /// cell centres. The x axis is mirrored so that (size, -size, 0) lies on the right edge, as the
+    /// cursor extents in RegionViewController expect.
     /// </summary>
     public class RegionView : MonoBehaviour
     {
@@ -16,17 +18,6 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public PrefabPool cellPool;
         public VoStampManager.StampInfo stampInfo;
-
-        /// <summary>
-        /// Distance between the centres of two adjacent cells.
-        /// </summary>
-        public float cellSize = 1f;
-
-        /// <summary>
-        /// Mirrors the x axis so that (size, -size, 0) lies on the right edge, as the cursor
-        /// extents in RegionViewController expect; distances are unchanged.
-        /// </summary>
-        public bool mirrorX = true;
 
         public Region region { get; private set; }
 
@@ -43,8 +34,7 @@ namespace BeastBreaker.Expedition
             pixel += VoHelp2D.GetVector(120f, coords.x);
             pixel += VoHelp2D.GetVector(60f, coords.y);
 
-            float x = mirrorX ? -pixel.x : pixel.x;
-            return new Vector3(x * cellSize, pixel.y * cellSize, 0f);
+            return new Vector3(-pixel.x, pixel.y, 0f);
         }
 
         /// <summary>
@@ -52,7 +42,7 @@ namespace BeastBreaker.Expedition
         /// </summary>
         public RegionCell GetCellAtPoint(Vector3 worldPoint)
         {
-            float maxDistance = cellSize / Mathf.Sqrt(3f);
+            float maxDistance = 1f / Mathf.Sqrt(3f);
             float bestSqr = maxDistance * maxDistance;
             RegionCell best = null;
 

@@ -49,11 +49,11 @@ namespace BeastBreaker.Expedition
             foreach (var stat in new[] { stats.strength, stats.defense, stats.level, stats.aggro })
                 stat.onChanged += _ => { if (statsRevealed) ShowStats(); };
 
-            Set(nameText, name);
-            Set(statsText, hiddenText);
-            Set(elementText, hiddenText);
-            Set(strengthText, hiddenText);
-            Set(weaknessText, hiddenText);
+            nameText.SetString(name);
+            statsText.SetString(hiddenText);
+            elementText.SetString(hiddenText);
+            strengthText.SetString(hiddenText);
+            weaknessText.SetString(hiddenText);
         }
 
         public void RevealStats()
@@ -64,36 +64,30 @@ namespace BeastBreaker.Expedition
 
         public void RevealElement()
         {
-            Set(elementText, element.ToString());
+            elementText.SetString(element.ToString());
         }
 
         public void RevealModifier(BeastModifier.Type type)
         {
             if (type == BeastModifier.Type.Strength)
             {
-                Set(strengthText, Describe(stats.strengthModifier));
+                strengthText.SetString(Describe(stats.strengthModifier));
             }
             else if (type == BeastModifier.Type.Weakness)
             {
-                Set(weaknessText, Describe(stats.weaknessModifier));
+                weaknessText.SetString(Describe(stats.weaknessModifier));
             }
         }
 
         private void ShowStats()
         {
-            Set(statsText, $"Lv {(int)stats.level}  Str {(int)stats.strength}  Def {(int)stats.defense}  Aggro {(int)stats.aggro}");
+            statsText.SetString($"Lv {(int)stats.level}  Str {(int)stats.strength}  Def {(int)stats.defense}  Aggro {(int)stats.aggro}");
         }
 
         private string Describe(BeastModifier modifier)
         {
             if (modifier.type == BeastModifier.Type.None) return "None";
             return modifier.conditionType.ToString();
-        }
-
-        private static void Set(TextView view, string text)
-        {
-            if (view.text == text) return;
-            view.SetString(text);
         }
     }
 }

@@ -19,11 +19,6 @@ namespace BeastBreaker.Expedition
         private readonly List<TextView> entries = new();
         private RegionStats stats;
 
-        private void OnDestroy()
-        {
-            if (stats != null) stats.onUpdateBuff -= OnUpdateBuff;
-        }
-
         public void SetRegion(Region region)
         {
             stats = region.stats;
@@ -59,7 +54,7 @@ namespace BeastBreaker.Expedition
                 else if (buff.wasDiscovered) text = $"{buff.type}: discovered";
                 else text = unknownText;
 
-                if (entry.text != text) entry.SetString(text);
+                entry.SetString(text);
 
                 var icon = entry.GetComponent<Image>();
                 icon.sprite = known ? RegionViewController.I.GetBeastBuffSprite(buff.type) : null;

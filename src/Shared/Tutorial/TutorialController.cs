@@ -35,14 +35,11 @@ namespace BeastBreaker.Shared.Tutorial
 
         protected void SetupPhases(params TutorialPhase[] phases)
         {
-            this.phases = phases ?? new TutorialPhase[0];
+            this.phases = phases;
             currentPhaseIndex = -1;
-            foreach (var phase in this.phases)
+            foreach (var phase in phases)
             {
-                if (phase != null)
-                {
-                    phase.controller = this;
-                }
+                phase.controller = this;
             }
         }
 

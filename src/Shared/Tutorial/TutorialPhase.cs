@@ -24,7 +24,7 @@ namespace BeastBreaker.Shared.Tutorial
         /// <summary>Advances the tutorial, but only while this is the current phase.</summary>
         protected void NextPhase()
         {
-            if (controller != null && controller.currentPhase == this)
+            if (controller.currentPhase == this)
             {
                 controller.NextPhase();
             }

@@ -13,10 +13,7 @@ namespace BeastBreaker.Shared.Tutorial
 
         public Task Show()
         {
-            if (textView != null && !string.IsNullOrEmpty(message))
-            {
-                textView.SetString(message);
-            }
+            textView.SetString(message);
             gameObject.SetActive(true);
             return Task.CompletedTask;
         }
