@@ -29,22 +29,18 @@ namespace BeastBreaker.Expedition
         public event Action onNavigateAway;
 
         private RegionStats stats;
-        private Resource materials, turns, crystals, recon;
 
         public void SetRegion(Region region)
         {
             stats = region.stats;
-            materials = stats.materials;
-            turns = stats.turns;
-            crystals = stats.crystals;
-            recon = stats.recon;
-
-            Hook(materials);
-            Hook(turns);
-            Hook(crystals);
-            Hook(recon);
+            foreach (var resource in new[] { stats.materials, stats.turns, stats.crystals, stats.recon })
+            {
+                resource.onGain += OnResourceChanged;
+                resource.onLose += OnResourceChanged;
+            }
             stats.onUpdateItems += RefreshItems;
-            Refresh();
+            RefreshResources();
+            RefreshItems();
         }
 
         private void Update()
@@ -58,29 +54,17 @@ namespace BeastBreaker.Expedition
             }
         }
 
-        private void Hook(Resource resource)
-        {
-            resource.onGain += OnResourceChanged;
-            resource.onLose += OnResourceChanged;
-        }
-
         private void OnResourceChanged(ResourceChangeRecord record)
         {
             RefreshResources();
         }
 
-        private void Refresh()
-        {
-            RefreshResources();
-            RefreshItems();
-        }
-
         private void RefreshResources()
         {
-            turnsText.SetString(((int)turns).ToString());
-            materialsText.SetString(((int)materials).ToString());
-            crystalsText.SetString($"{(int)crystals}/{crystals.max}");
-            reconText.SetString($"{(int)recon}/{recon.max}");
+            turnsText.SetString(((int)stats.turns).ToString());
+            materialsText.SetString(((int)stats.materials).ToString());
+            crystalsText.SetString($"{(int)stats.crystals}/{stats.crystals.max}");
+            reconText.SetString($"{(int)stats.recon}/{stats.recon.max}");
         }
 
         private void RefreshItems()
