@@ -53,8 +53,8 @@ public static class GameAssets
         gen.gridSize = 5;
         gen.objects = new List<DefaultRegionGenerator.GenerateObject>
         {
-            Count(Ty.Settlement, 1, 1), Count(Ty.Beast, 1, 1), Count(Ty.CorruptionPool, 3, 3), Count(Ty.Tower, 2, 2), Count(Ty.Obstacle, 8, 13),
-            Count(Ty.Obstacle2, 3, 6), Count(Ty.Material1, 4, 6), Count(Ty.Material2, 2, 4), Count(Ty.Material3, 1, 3), Count(Ty.SpawnSite, 2, 2), Count(Ty.Lure, lures, lures),
+            Count(Ty.Settlement, 1, 1), Count(Ty.Beast, 1, 1), Count(Ty.CorruptionPool, 3, 3), Count(Ty.Tower, 2, 2), Count(Ty.Obstacle, 8, 12),
+            Count(Ty.Obstacle2, 3, 5), Count(Ty.Material1, 4, 5), Count(Ty.Material2, 2, 3), Count(Ty.Material3, 1, 2), Count(Ty.SpawnSite, 2, 2), Count(Ty.Lure, lures, lures),
         };
         Prefab("Tutorial1Generator", "prefab/generator/tutorial1").AddComponent<Tutorial1Generator>();
         Prefab("Tutorial2Generator", "prefab/generator/tutorial2").AddComponent<Tutorial2Generator>();

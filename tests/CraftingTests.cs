@@ -21,7 +21,7 @@ namespace Tests
         {
             scene = TrackingScene.Start("plain", skipAutosave: true);
             Stats.materials.SetAmount(materials);
-            Run(cs.Prepend("go 3 -1 -2").ToArray());
+            Run(cs.Prepend("go 0 3 -3").ToArray());
         }
 
         string[] Names(int pool) => scene.rvc.recipesViewController.transform.Find(pool == 0 ? "Essences" : "Consumables").Cast<Transform>()
@@ -34,7 +34,7 @@ namespace Tests
         public void CraftingAPotionSpendsMaterialsFillsASlotAndBackCloses()
         {
             scene = TrackingScene.Start("plain", skipAutosave: true);
-            Run("go 2 0 -2", "go 1 0 -1", "go 1 -1 0", "go 2 -1 -1", "go 3 -1 -2");
+            Run("go 0 2 -2", "go -1 2 -1", "go 0 1 -1", "go 0 2 -2", "go 0 3 -3");
             Assert.Equal(new[] { "Fire Essence", "Frost Essence", "", "", "", "" }, Names(0));
             Assert.Equal(new[] { "Health Potion", "Strength Potion", "", "" }, Names(1).Take(4));
 

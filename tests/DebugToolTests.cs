@@ -69,7 +69,7 @@ namespace Tests
         [Fact]
         public void SetMaterialsReplacesTheAmountWithTheEnteredNumberOnly()
         {
-            var scene = Open("go 2 0 -2");
+            var scene = Open("go -1 2 -1");
             scene.Run("press Set Materials");
             scene.Run("type lots");
             scene.Run("confirm");
@@ -93,9 +93,9 @@ namespace Tests
 
             scene.Run("debug");
             scene.Run("press Tempest");
-            scene.Run("go -1 0 1");
+            scene.Run("go 0 0 0");
             Assert.Contains("Stamp: Pool destroyed!", scene.log);
-            Assert.Contains("O Pit (-1,0,1)", scene.Screen());
+            Assert.Contains("O Pit (0,0,0)", scene.Screen());
             Assert.Contains("Buttons: Alchemilla, Tempest (used), Jonquil", scene.Screen());
             scene.Run("go 2 0 -2");
             Assert.Contains("party @ (2,0,-2)", scene.Screen());

@@ -22,8 +22,8 @@ namespace Tests
             scene.Run("stick 0 -100");
             Assert.Equal(rvc.view.CoordsToWorld(new Vector3Int(0, -size - 1, size + 1)).y, cursor.transform.position.y, 3);
 
-            scene.Run("hover 2 0 -2");
-            Assert.Contains("[TileInfo] Name: Berries", scene.Screen());
+            scene.Run("hover -1 4 -3");
+            Assert.Contains("[TileInfo] Name: Watchtower", scene.Screen());
             PlatformState.isUsingMouse = true;
             try { scene.Run("wait 0.1"); } finally { PlatformState.isUsingMouse = false; }
             Assert.False(cursor.gameObject.activeSelf);

@@ -34,10 +34,10 @@ namespace Tests
         {
             var s = TrackingScene.Start("clue", skipAutosave: true);
             var expedition = GlobalGameData.I.avatarData.availableExpeditions[0];
-            foreach (var c in new[] { "go 4 -2 -2", "hover 5 -3 -2" }) s.Run(c);
+            foreach (var c in new[] { "go -3 4 -1", "hover -4 4 0" }) s.Run(c);
             Assert.Contains("[TileInfo] Name: Old Map", s.Screen());
 
-            s.Run("go 5 -3 -2");
+            s.Run("go -4 4 0");
             Assert.Contains("Sound: play event:/Tracking/CollectClue", s.log);
             Assert.Empty(Of(s, RegionObjectType.Clue));
             Assert.Contains("[FoundClueView] Message: Found a clue to Old Ruins! (1/3)", s.Screen());

@@ -41,7 +41,7 @@ namespace Tests
             Assert.Equal("Jonquil: The beast! Learn about it.", Line);
             Assert.Equal(new Vector3Int(-2, 1, 1), rvc.beast.coords);
             Assert.True(rvc.beast.visibleSprite.flipX);
-            Assert.Equal(1, rvc.beastStatsView.GetComponent<CanvasGroup>().alpha);
+            Assert.Equal((1f, 1f), (rvc.beastStatsView.GetComponent<CanvasGroup>().alpha, rvc.trackingCorruptionPoolsViewController.GetComponent<CanvasGroup>().alpha));
 
             Run("confirm");
             Assert.Contains("Tutorial TrackingTutorial1Controller: phase 2 of 4", scene.log);
@@ -111,23 +111,23 @@ namespace Tests
             Assert.False(rvc.companions.gameObject.activeSelf);
             Assert.Equal("Alchemilla: Get close to learn its weakness.", Line);
 
-            Run("confirm", "go 1 -3 2");
+            Run("confirm", "go 1 4 -5");
             Assert.Contains("Stamp: Learned Weakness!", scene.log);
             Assert.Equal(1, rvc.revealDeck.count);
             Assert.Equal("Alchemilla: Now we know its weakness!", Line);
-            Run("confirm", "press Back");
+            Run("confirm", "go 0 4 -4");
             Assert.Contains("Tutorial ConditionsTutorialTrackingController: phase 2 of 2", scene.log);
             Assert.Contains("Stamp: Learned Element!", scene.log);
 
-            Run("go 1 -2 1");
+            Run("go -1 4 -3");
             Assert.Equal("Alchemilla: Craft a potion first.", Line);
-            Assert.True(At(1, -1, 0));
+            Assert.True(At(0, -3, 3));
             Run("confirm");
             Assert.Equal("Poppy: A potion can use that.", Line);
             Run("confirm");
             Assert.Contains("CraftPrompt: Craft a potion.", scene.Screen());
 
-            Run("press Back", "go 4 -4 0", "go 5 -4 -1", "go 1 -1 0");
+            Run("press Back", "go 1 -4 3", "go 4 -5 1", "go 0 -3 3");
             Assert.True(string.IsNullOrEmpty(Line));
             Run("press Health Potion", "press Craft");
             Assert.Equal("Health Potion", rvc.stats.consumables[0].displayName);
@@ -135,7 +135,7 @@ namespace Tests
             Assert.Equal("Alchemilla: Good. Now fight!", Line);
             Assert.DoesNotContain("Craft a potion.", scene.Screen());
             Run("confirm", "press Back");
-            Fight(1, 0, -1);
+            Fight(1, -1, 0);
             Assert.Contains(scene.log, l => l.StartsWith("Transition to Battle") && l.Contains("Health Potion"));
         }
     }

@@ -34,9 +34,10 @@ namespace BeastBreaker.Expedition {
         }
 
         /// <summary>
-        /// Each call adds another onScriptChanged subscription for the given companion.
+        /// Moves the onScriptChanged subscription from the previous companion to the given one.
         /// </summary>
         public void ShowCompanion(Companion companion) {
+            if (this.companion != null) this.companion.onScriptChanged -= OnScriptChanged;
             this.companion = companion;
 
             nameStringEvent.localizedString = companion.displayName;
@@ -44,8 +45,8 @@ namespace BeastBreaker.Expedition {
             button.isUsable = !companion.wasUsed;
             // The icon is hidden until the sprite loads so a pooled button never shows the
             // previous companion's icon.
+            icon.enabled = false;
             if (companion.icon.RuntimeKeyIsValid()) {
-                icon.enabled = false;
                 BBAssetManager.I.Load<Sprite>(companion.icon, (spriteAsset) => {
                     icon.sprite = spriteAsset;
                     icon.enabled = true;

@@ -302,16 +302,15 @@ namespace BeastBreaker.Expedition
 
                     if (closed.Contains(neighbor)) continue;
                     
-                    // Each step lowers g by one, so longer routes score lower and are preferred,
-                    // not shorter ones.
-                    float tentativeG = g[lowestFCell] - 1f;
+                    // Each step costs one, so shorter routes score lower and are preferred.
+                    float tentativeG = g[lowestFCell] + 1f;
                     if (!open.Contains(neighbor))
                     {
                         open.Add(neighbor);
                     }
-                    else if (tentativeG < g[neighbor])
+                    else if (tentativeG >= g[neighbor])
                     {
-                        // A lower tentative score for an already open cell keeps the old parent.
+                        // A route that is no shorter to an already open cell keeps the old parent.
                         continue;
                     }
                     
@@ -346,11 +345,12 @@ namespace BeastBreaker.Expedition
             return final;
         }
         /// <summary>
-        /// Squared pixel distance, which grows much faster than the one-unit step cost.
+        /// Pixel distance; neighbouring cells are one unit apart, so it never overestimates the
+        /// steps left.
         /// </summary>
         private float GetHeuristicEstimate(RegionCell a, RegionCell b)
         {
-            return (a.GetPixelPosition() - b.GetPixelPosition()).sqrMagnitude;
+            return (a.GetPixelPosition() - b.GetPixelPosition()).magnitude;
         }
     }
 }

@@ -40,18 +40,17 @@ namespace BeastBreaker.Expedition
             transform.localPosition = regionView.CoordsToWorld(cell.coords);
             name = cell.coords.ToString();
             // Sets the covers directly without fading, since this is the initial state.
-            bool alwaysExplored = cell.regionObject != null && cell.regionObject.alwaysVisible;
+            bool alwaysExplored = cell.alwaysVisible || (cell.regionObject != null && cell.regionObject.alwaysVisible);
             bool explored = cell.wasVisible || alwaysExplored;
             bool unfogged = cell.isVisible && explored;
             unexplored.gameObject.SetActive(!explored);
             fogOfWar.gameObject.SetActive(!unfogged);
             objectView.SetObject(cell.isVisible ? cell.regionObject : null);
-            if (cell.regionObject != null) cell.regionObject.SetIsInFog(false);
+            if (cell.regionObject != null) cell.regionObject.SetIsInFog(!cell.isVisible);
             wasExplored = explored;
             wasUnfogged = unfogged;
-            // Can subscribe twice if the view is already enabled with this cell, as OnEnable does
-            // not check for that.
-            StartListeners();
+            // A disabled view subscribes in OnEnable instead, so it never subscribes twice.
+            if (isActiveAndEnabled) StartListeners();
         }
         
         private void StartListeners()
@@ -74,7 +73,7 @@ namespace BeastBreaker.Expedition
         /// </summary>
         private async void OnChangeVisibility()
         {
-            bool alwaysExplored = cell.regionObject != null && cell.regionObject.alwaysVisible;
+            bool alwaysExplored = cell.alwaysVisible || (cell.regionObject != null && cell.regionObject.alwaysVisible);
             bool explored = cell.wasVisible || alwaysExplored;
             bool unfogged = cell.isVisible && explored;
             

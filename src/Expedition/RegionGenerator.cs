@@ -46,9 +46,9 @@ namespace BeastBreaker.Expedition {
             foreach (var generateObject in objects) {
                 var min = generateObject.minCount;
                 var max = generateObject.maxCount;
-                // The int overload excludes max: minCount 1 and maxCount 3 give 1 or 2; equal
-                // values give exactly that count.
-                var quantity = UnityEngine.Random.Range(min, max);
+                // The int overload excludes its upper bound, so one is added to make maxCount
+                // reachable: minCount 1 and maxCount 3 give 1, 2 or 3.
+                var quantity = UnityEngine.Random.Range(min, max + 1);
                 for (var i = 0; i < quantity; i++) {
                     var objectViewPrefab = VoSingleton<RegionViewController>.I.objectPrefabs[generateObject.type];
                     var validCell = region.allCells.PickRandom(c => objectViewPrefab.IsValidCell(c, region));

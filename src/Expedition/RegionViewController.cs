@@ -457,7 +457,8 @@ namespace BeastBreaker.Expedition
                 ((hasRegionTutorial && expeditionData.quest.unlockConditions)) ||
                 GlobalGameData.I.avatarData.isNewGamePlus;
 
-            if (hasRegionTutorial)
+            // Only the first attempt instantiates it; a retry keeps that tutorial.
+            if (hasRegionTutorial && numAttempts == 0)
             {
                 TutorialController regionTutorial = await BBAssetManager.I.Instantiate<TutorialController>(
                     expeditionData.quest.trackingTutorial, BBAssetGroup.Tracking);

@@ -105,8 +105,8 @@ namespace BeastBreaker.Expedition {
 				            : GlobalGameData.I.selectedExpedition.biome;
 			var trackingData = biome.trackingData;
 
-			// Views are built once and kept across Shows. Their data and the isFree flag passed to
-			// SetData stay as they were on the first Show.
+			// Views are built once and kept across Shows; their data stays as it was on the first
+			// Show, and the isFree flag is passed to it again below.
 			if (this.essenceViews == null || this.essenceViews.Count == 0) {
 				this.essenceViews = new List<TrackingRecipeView>();
 				for (int i = 0; i < this.essenceViewMax; i++) {
@@ -153,6 +153,13 @@ namespace BeastBreaker.Expedition {
 					view.transform.SetAsLastSibling();
 					this.consumableViews.Add(view);
 				}
+			}
+
+			foreach (var view in this.essenceViews) {
+				if (view.data is EssenceData essence) view.SetData(essence, this.isFree);
+			}
+			foreach (var view in this.consumableViews) {
+				if (view.data is ConsumableData consumable) view.SetData(consumable, this.isFree);
 			}
 
 			this.diviningRodView.SetContentsVisible(false);

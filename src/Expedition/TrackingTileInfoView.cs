@@ -18,6 +18,8 @@ namespace BeastBreaker.Expedition {
 		/* Localized */  [SerializeField] private string emptyTitle = null!;
 		/* Localized */  [SerializeField] private string emptyDescription = null!;
 
+		private int showId;
+
 		public async void Show(RegionObject regionObject) {
 			// Objects without a visible sprite leave the panel as it was.
 			if (regionObject.visibleSprite == null) {
@@ -25,17 +27,23 @@ namespace BeastBreaker.Expedition {
 			}
 
 			this.unknownIcon.SetActive(false);
+			int id = ++this.showId;
 			
 			this.nameLabel.SetString(regionObject.displayName);
 			this.descriptionLabel.SetString(regionObject.description);
 			// The image is hidden while the sprite loads, so the previous tile's sprite is not
-			// shown next to the new text.
+			// shown next to the new text. A load that ends after the panel changed is dropped.
 			this.sprite.enabled = false;
-			this.sprite.sprite = await regionObject.GetSprite();
+			var loaded = await regionObject.GetSprite();
+			if (id != this.showId) {
+				return;
+			}
+			this.sprite.sprite = loaded;
 			this.sprite.enabled = true;
 		}
 
 		public void ShowUnknown() {
+			this.showId++;
 			this.unknownIcon.SetActive(true);
 			this.sprite.enabled = false;
 			this.nameLabel.SetString(this.unknownTitle);
@@ -43,6 +51,7 @@ namespace BeastBreaker.Expedition {
 		}
 
 		public void ShowEmpty() {
+			this.showId++;
 			this.unknownIcon.SetActive(false);
 			this.sprite.enabled = false;
 			this.nameLabel.SetString(this.emptyTitle);
@@ -50,6 +59,7 @@ namespace BeastBreaker.Expedition {
 		}
 
 		public void Hide() {
+			this.showId++;
 			this.sprite.enabled = false;
 			this.unknownIcon.SetActive(false);
 			this.nameLabel.SetString(null);

@@ -115,7 +115,11 @@ namespace BeastBreaker.RegionObjects
                     typeof(Clue));
                 
                 if (path == null || path.Count == 0)
+                {
+                    // The beast stays where it is this turn.
                     Debug.LogError("Beast failed to find path to next crystal!");
+                    return;
+                }
 
                 // Only one step is taken per call; further steps come from the recursive call at
                 // the end, which spends speedLeftThisTurn.

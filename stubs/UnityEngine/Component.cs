@@ -24,6 +24,8 @@ namespace UnityEngine
     {
         [SerializeField] internal bool m_Enabled = true;
 
+        public bool isActiveAndEnabled => m_Enabled && owner.activeInHierarchy;
+
         internal override bool isEnabledFlag => m_Enabled;
 
         /// Setting it runs OnEnable/OnDisable when the GameObject is active.

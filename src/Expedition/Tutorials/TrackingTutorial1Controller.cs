@@ -197,7 +197,8 @@ namespace BeastBreaker.Expedition.Tutorials
                 // it, so this relies on the object being set by that point.
                 VoSingleton<RegionViewController>.I.region.GetCell(VoSingleton<RegionViewController>.I.beast.coords).regionObject.FaceLeft();
                 await Await.Seconds(0.5f);
-                // Waits for the one-second fade-in so the stats panel is fully visible before the
+                VoSingleton<RegionViewController>.I.trackingCorruptionPoolsViewController.GetComponent<CanvasGroup>().DOFade(1, 1);
+                // Waits for the one-second fade-in so both panels are fully visible before the
                 // conversation starts.
                 await new WaitForTween(VoSingleton<RegionViewController>.I.beastStatsView.GetComponent<CanvasGroup>().DOFade(1, 1));
                 await Await.Seconds(0.5f);
