@@ -24,7 +24,7 @@ namespace UnityEngine
     {
         [SerializeField] internal bool m_Enabled = true;
 
-        public bool isActiveAndEnabled => m_Enabled && owner.activeInHierarchy;
+        public bool isActiveAndEnabled => m_Enabled && owner.isLive;
 
         internal override bool isEnabledFlag => m_Enabled;
 
